@@ -1,0 +1,105 @@
+using GARDENOR.Core.Mainframe.Services.FileSystem;
+using GARDENOR.Core.Util;
+using GARDENOR.Shared.DApp.CoCreate.ProjectCreator;
+using GARDENOR.Shared.DApp.Generic;
+using Shared.DB.DTO;
+using System;
+
+namespace GARDENOR.Core.DApp.CoCreate
+{
+	/// <summary>
+	/// One definition per modeling release 17.0. Equality also covers the modeling-specific fields
+	/// such as ConfigLang and LicServer.
+	/// </summary>
+	internal class GTModeling17Definition : GTAbstractModelingAppDefinition, IEquatable<GTModeling17Definition>
+	{
+		private const int ReleaseNumber = 17;
+
+		public GTModeling17Definition() : base("17.0")
+		{
+			// Set after the base constructor, which has already passed this object to its
+			// strategy.
+			base.ComparableVersion = 17.0;
+		}
+
+		/// <summary>
+		/// Keep this field list in step with GetHashCode, or equal objects could hash differently.
+		/// </summary>
+		private static bool EqualsInternal(GTModeling17Definition left, GTModeling17Definition right)
+		{
+			return object.Equals(left.ConfigLang, right.ConfigLang)
+				&& object.Equals(left.Demomode, right.Demomode)
+				&& object.Equals(left.Description, right.Description)
+				&& object.Equals(left.InstallType, right.InstallType)
+				&& object.Equals(left.LicServer, right.LicServer)
+				&& object.Equals(left.PathName, right.PathName)
+				&& left.ComparableVersion == right.ComparableVersion
+				&& object.Equals(left.Exe, right.Exe)
+				&& object.Equals(left.SoftwareVersion, right.SoftwareVersion)
+				&& object.Equals(left.Strategy, right.Strategy)
+				&& object.Equals(left.Title, right.Title)
+				&& object.Equals(left.AutoGroup, right.AutoGroup)
+				&& object.Equals(left.Name, right.Name)
+				&& object.Equals(left.Release, right.Release)
+				&& object.Equals(left.SoftwareType, right.SoftwareType)
+				&& object.Equals(left.Version, right.Version);
+		}
+
+		public virtual bool Equals(GTModeling17Definition other)
+		{
+			if (ReferenceEquals(null, other))
+			{
+				return false;
+			}
+			if (ReferenceEquals(this, other))
+			{
+				return true;
+			}
+			return EqualsInternal(this, other);
+		}
+
+		public override bool Equals(object obj)
+		{
+			if (ReferenceEquals(null, obj))
+			{
+				return false;
+			}
+			if (ReferenceEquals(this, obj))
+			{
+				return true;
+			}
+			// The exact runtime type must match, so a subclass instance is never equal to this
+			// type even with equal fields.
+			return GetType() == obj.GetType() && EqualsInternal(this, (GTModeling17Definition)obj);
+		}
+
+		/// <summary>
+		/// Combines the same fields that EqualsInternal compares, in the same order. Null strings
+		/// contribute 0.
+		/// </summary>
+		public override int GetHashCode()
+		{
+			// Multiplying by 397 can overflow int. unchecked makes it wrap instead of throwing.
+			unchecked
+			{
+				int hash = ConfigLang != null ? ConfigLang.GetHashCode() : 0;
+				hash = (hash * 397) ^ (Demomode != null ? Demomode.GetHashCode() : 0);
+				hash = (hash * 397) ^ (Description != null ? Description.GetHashCode() : 0);
+				hash = (hash * 397) ^ (InstallType != null ? InstallType.GetHashCode() : 0);
+				hash = (hash * 397) ^ (LicServer != null ? LicServer.GetHashCode() : 0);
+				hash = (hash * 397) ^ (PathName != null ? PathName.GetHashCode() : 0);
+				hash = (hash * 397) ^ ComparableVersion.GetHashCode();
+				hash = (hash * 397) ^ (Exe != null ? Exe.GetHashCode() : 0);
+				hash = (hash * 397) ^ (SoftwareVersion != null ? SoftwareVersion.GetHashCode() : 0);
+				hash = (hash * 397) ^ Strategy.GetHashCode();
+				hash = (hash * 397) ^ (Title != null ? Title.GetHashCode() : 0);
+				hash = (hash * 397) ^ (AutoGroup != null ? AutoGroup.GetHashCode() : 0);
+				hash = (hash * 397) ^ (Name != null ? Name.GetHashCode() : 0);
+				hash = (hash * 397) ^ (Release != null ? Release.GetHashCode() : 0);
+				hash = (hash * 397) ^ (SoftwareType != null ? SoftwareType.GetHashCode() : 0);
+				hash = (hash * 397) ^ (Version != null ? Version.GetHashCode() : 0);
+				return hash;
+			}
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System.Windows;
+
+namespace GARDENOR.Shared.DApp.Creo.UI
+{
+	public partial class GTIllustrateInformation
+	{
+		/// <summary>
+		/// No DataContext is set here, so bindings use an inherited or XAML-set one.
+		/// </summary>
+		public GTIllustrateInformation()
+		{
+			InitializeComponent();
+		}
+
+	}
+}

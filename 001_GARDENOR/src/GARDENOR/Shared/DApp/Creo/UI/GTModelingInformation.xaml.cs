@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace GARDENOR.Shared.DApp.Creo.UI
+{
+	public partial class GTModelingInformation : UserControl
+	{
+		public GTModelingInformation(GTModelingViewModel model)
+		{
+			InitializeComponent();
+			// The passed view model becomes the binding source for this panel's XAML.
+			DataContext = model;
+		}
+	}
+}

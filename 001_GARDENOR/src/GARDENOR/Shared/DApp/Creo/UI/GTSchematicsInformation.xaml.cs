@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace GARDENOR.Shared.DApp.Creo.UI
+{
+	public partial class GTSchematicsInformation
+	{
+		/// <summary>
+		/// No DataContext is set here, so bindings use an inherited or XAML-set one.
+		/// </summary>
+		public GTSchematicsInformation()
+		{
+			InitializeComponent();
+		}
+	}
+}

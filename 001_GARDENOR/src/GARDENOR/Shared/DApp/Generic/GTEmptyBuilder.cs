@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Windows.Controls;
+using NLog;
+
+using GARDENOR.Shared.DB.DTO;
+using Shared.DApp.Generic;
+using Shared.DB.DTO;
+
+namespace GARDENOR.Shared.DApp.Generic
+{
+    public partial class GTEmptyBuilder : IGTProjectBuilder<GTCreoProjectDto>
+    {
+        /// <summary>
+        /// A builder that produces nothing: Create returns an empty list regardless of force, and
+        /// CreateOne returns null.
+        /// </summary>
+        public IEnumerable<IGTGenericProject> Create(bool force)
+        {
+            List<IGTGenericProject> tmp = new List<IGTGenericProject>(0);
+            return tmp;
+        }
+
+        public IGTGenericProject CreateOne(GTCreoProjectDto prj)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.ObjectModel;
+using Shared.DApp.Generic;
+
+namespace GARDENOR.ViewModel
+{
+    /// <summary>
+    /// Bindable list of project groups with no behaviour of its own.
+    /// </summary>
+    public class GTGroupViewModel : ObservableCollection<GTProjectGroup> { }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace Shared.DApp.Generic.Interfaces {
+    internal sealed class GTProjectBuilderAttribute : Attribute {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Shared.ViewModel.MenuItem {
+    /// <summary>
+    /// Label and tooltip hold language keys, not display text.
+    /// </summary>
+    public interface IGTMenuItem {
+
+        string LabelLangKey { get; set; }
+
+        string ToolTipLangKey { get; set; }
+
+    }
+}

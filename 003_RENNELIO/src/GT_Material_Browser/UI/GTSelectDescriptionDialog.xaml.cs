@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+using RENNELIO;
+
+namespace GT_Material_Browser.UI {
+    public partial class GTSelectDescriptionDialog : UserControl {
+        /// <summary>
+        /// Layout and named controls come from the XAML; nothing else is set up here.
+        /// </summary>
+        public GTSelectDescriptionDialog() {
+            InitializeComponent();
+        }
+    }
+}

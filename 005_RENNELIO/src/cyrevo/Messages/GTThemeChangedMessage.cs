@@ -1,0 +1,7 @@
+namespace cyrevo.Messages {
+    /// <summary>
+    /// Carries no data, so receivers must read the current theme from settings themselves.
+    /// </summary>
+    public class GTThemeChangedMessage {
+    }
+}
