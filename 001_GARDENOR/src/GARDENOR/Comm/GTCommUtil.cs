@@ -1,6 +1,4 @@
 using System.ServiceModel;
-using GARDENOR.Shared.Extensions;
-using GARDENOR.Shared.Model;
 using GARDENOR.Shared.Util;
 using Shared.Extensions;
 using Shared.Util;

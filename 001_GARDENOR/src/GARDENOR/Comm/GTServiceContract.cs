@@ -5,7 +5,6 @@ using GARDENOR.Shared.DB;
 using GARDENOR.Shared.Messages;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using GARDENOR.Shared.DB.Master.GTModels;
 using GARDENOR.Shared.Util;
 using NLog;
 using Shared.AppStatus;

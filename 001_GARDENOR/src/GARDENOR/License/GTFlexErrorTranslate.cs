@@ -2,21 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GARDENOR.Shared.DApp.Generic.App;
-using GARDENOR.Shared.DB.Master.GTModels;
 using GARDENOR.Shared.Messages;
 using GARDENOR.Shared.Util;
 using F23.StringSimilarity;
 using Shared.AppStatus;
 using GARDENOR.Shared.DB;
-using GARDENOR.Shared.DB.Enums;
-using GARDENOR.UI.Common.Converter;
+using Shared.DB.Enums;
 using Shared;
 using Shared.DApp.Generic;
 using Shared.License;
 using GalaSoft.MvvmLight.Messaging;
-using AhoCorasick;
 using Shared.Util;
-using GARDENOR.Shared.Extensions;
+using Shared.Extensions;
 
 
 namespace GARDENOR.License

@@ -5,21 +5,17 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.InteropServices;
 using GARDENOR.Shared.DApp.Generic.App;
-using GARDENOR.Shared.DB.Master.GTModels;
 using GARDENOR.Shared.Messages;
 using GARDENOR.Shared.Util;
 using F23.StringSimilarity;
 using Shared.AppStatus;
 using GARDENOR.Shared.DB;
-using GARDENOR.Shared.DB.Enums;
-using GARDENOR.UI.Common.Converter;
 using Shared;
 using Shared.DApp.Generic;
 using Shared.DB.Enums;
 using Shared.License;
 using GalaSoft.MvvmLight.Messaging;
 using System.Threading.Tasks;
-using AhoCorasick;
 using Shared.Util;
 
 namespace GARDENOR.License

@@ -1,12 +1,9 @@
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
-using GARDENOR.DB;
-using GARDENOR.Globals;
-using GARDENOR.Sync.Result;
+using GARDENOR.Shared.DB;
 using NLog;
 using Shared;
 using Shared.AppStatus;
-using Shared.Exceptions;
 using Shared.Extensions;
 using Shared.Sync;
 using Shared.Sync.Result;

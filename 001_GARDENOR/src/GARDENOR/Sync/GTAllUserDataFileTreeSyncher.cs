@@ -1,13 +1,11 @@
 using System.IO;
 using System.Windows;
-using GARDENOR.Sync.Enums;
 using Shared;
 using Shared.Config;
 using Shared.Extensions;
 using Shared.Util;
 using GARDENOR.Shared.Config;
 using Shared.Enums.SUT;
-using Shared.Get.Enums;
 
 namespace GARDENOR.Sync
 {

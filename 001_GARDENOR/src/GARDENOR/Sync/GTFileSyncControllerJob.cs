@@ -2,8 +2,6 @@ using GalaSoft.MvvmLight.Messaging;
 using  GARDENOR.Shared.Quartz;
 using GARDENOR.Shared.Sync;
 using GARDENOR.Sync;
-using GARDENOR.Sync.Enums;
-using GARDENOR.Sync.Logics;
 using Quartz;
 using Shared.Messages;
 using IJobListener = Quartz.IJobListener;

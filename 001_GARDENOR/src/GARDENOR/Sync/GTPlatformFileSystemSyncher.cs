@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalaSoft.MvvmLight.Messaging;
-using GARDENOR.Shared.Handlers.Filesystem;
 using Shared;
 using Shared.AppStatus;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GARDENOR.Shared.Handlers.Filesystem;
 using Shared.AppStatus;
 
 namespace GARDENOR.Sync

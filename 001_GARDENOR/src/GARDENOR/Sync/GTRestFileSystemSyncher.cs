@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
-using GARDENOR.Shared.Handlers.Filesystem;
 using Shared;
 using Shared.AppStatus;
 

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using GARDENOR.Shared.Handlers;
-using GARDENOR.Shared.Handlers.Filesystem;
 using Shared.AppStatus;
 
 namespace GARDENOR.Sync

@@ -2,12 +2,10 @@ using System;
 using System.IO;
 using System.Windows;
 using GARDENOR.Shared.DB;
-using GARDENOR.Sync.Enums;
 using Shared;
 using Shared.Config;
 using Shared.DB;
 using Shared.Extensions;
-using Shared.Get.Enums;
 using Shared.Util;
 
 namespace GARDENOR.Sync

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using GalaSoft.MvvmLight.Messaging;
-using GARDENOR.Globals;
 using NLog;
 using Shared;
 using Shared.DB.DTO;

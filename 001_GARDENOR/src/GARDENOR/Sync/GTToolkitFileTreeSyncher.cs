@@ -1,8 +1,6 @@
 using System.Diagnostics;
 using System.IO;
 using GalaSoft.MvvmLight.Messaging;
-using GARDENOR.Shared.Handlers;
-using GARDENOR.Shared.Handlers.Filesystem;
 using Shared.AppStatus;
 using Shared.Messages;
 

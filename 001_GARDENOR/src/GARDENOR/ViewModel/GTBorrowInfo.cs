@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using GalaSoft.MvvmLight.Ioc;
 using GARDENOR.Core;
-using GARDENOR.Core.EventHandling;
 using GARDENOR.Shared.Lics;
 using Shared.ViewModel;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Shared;
 using Shared.DB.DTO;
 using Shared.DB.Enums;
-using Shared.Services;
 using Shared.Enums.SUT;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.Config;

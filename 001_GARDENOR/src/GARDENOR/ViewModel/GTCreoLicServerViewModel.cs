@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using GalaSoft.MvvmLight.Messaging;
 using GongSolutions.Wpf.DragDrop;
-using Shared.Services;
 using Shared.ViewModel;
 using Shared.Messages;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 namespace GARDENOR.ViewModel
 {
   using System;
-  using GARDENOR.Shared.MVVM;
   using GARDENOR.Shared.ViewModel;
   using GARDENOR.Shared.DB;
   using GARDENOR.Shared.DB.DTO;

@@ -5,11 +5,8 @@ using GARDENOR.Shared.DB.DTO;
 using Shared.Extensions;
 using Shared.i18n;
 using Shared.Messages;
-using Shared.Thread.HttpConnection;
-using Shared.Utils;
 using Shared.ViewModel;
 using Shared.ViewModel.MenuItem;
-using SharedWPF;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -19,10 +16,6 @@ using DB = GARDENOR.Shared.DB;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using MahApps.Metro.IconPacks;
-using Shared.Methods;
-using Shared.Thread;
-using Shared.ViewModel.Partials.Dialog;
-using ApplicationType = Shared.Utils.ApplicationType;
 
 namespace GARDENOR.ViewModel
 {

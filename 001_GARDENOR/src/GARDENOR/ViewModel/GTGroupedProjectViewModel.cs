@@ -1,10 +1,8 @@
 using System.Collections.ObjectModel;
 using GARDENOR.Core;
-using GARDENOR.Core.EventHandling;
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;
-using GARDENOR.Shared.DB.Model;
 using Shared.DApp.Generic;
 using Shared.DB.Model;
 using Shared.ViewModel;

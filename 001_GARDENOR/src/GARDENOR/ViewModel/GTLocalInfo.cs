@@ -1,5 +1,4 @@
 using System.Windows;
-using GARDENOR.Core.EventHandling;
 using Shared.Util;
 using Shared.ViewModel;
 

@@ -1,6 +1,5 @@
 using CommonServiceLocator;
 using GARDENOR.Shared.DB.DTO;
-using Shared.Methods;
 using System.Collections.ObjectModel;
 using DB = GARDENOR.Shared.DB;
 

@@ -14,7 +14,6 @@ using MahApps.Metro.Controls.Dialogs;
 using MahApps.Metro.IconPacks;
 using Shared;
 using Shared.AppStatus;
-using Shared.GenericClient;
 using Shared.Messages;
 using Shared.ViewModel;
 using Shared.ViewModel.MenuItem;

@@ -8,7 +8,6 @@ using GARDENOR.Shared.DB;
 using NLog;
 using Newtonsoft.Json;
 using Shared.Extensions;
-using Shared.Services;
 using Shared.ViewModel;
 
 namespace GARDENOR.ViewModel

@@ -1,9 +1,7 @@
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;
 using GARDENOR.Shared.ViewModel;
-using Shared.Services;
 using Shared.ViewModel;
-using Shared.Interfaces.Config.Model;
 using Shared.Extensions;
 
 namespace GARDENOR.ViewModel

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using GalaSoft.MvvmLight.Ioc;
 using GARDENOR.Core;
-using GARDENOR.Core.EventHandling;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;
 using Shared.DApp.Generic;

@@ -3,7 +3,6 @@ namespace GARDENOR.ViewModel
   using System;
   using GARDENOR.Shared.DB;
   using GARDENOR.Shared.DB.DTO;
-  using GARDENOR.Shared.MVVM;
   using GARDENOR.Shared.ViewModel;
   /// <summary>
   /// ToolTipViewModel to provide meaningful tooltips

@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight.Threading;
-using GARDENOR.Api.Enums.SUT;
+using Api.Enums.SUT;
 using GARDENOR.Properties;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;

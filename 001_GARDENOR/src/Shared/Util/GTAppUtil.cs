@@ -2,7 +2,6 @@ using Shared.DB.DTO;
 using Shared.DApp;
 using Shared.Enums;
 using Shared.Extensions;
-using Shared.Inf;
 using Shared.i18n;
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
-using Shared.i18n.Generic;
 
 namespace Shared.Util
 {

@@ -17,7 +17,6 @@ using GalaSoft.MvvmLight.Threading;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.Import;
 using GARDENOR.Shared.Util;
-using GARDENOR.Shared.UserSettings;
 using GARDENOR.Shared.UI;
 using GARDENOR.ViewModel;
 using MahApps.Metro.Controls.Dialogs;

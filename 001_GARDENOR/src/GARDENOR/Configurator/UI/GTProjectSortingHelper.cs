@@ -3,9 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Threading;
-using GARDENOR.Clock.Model;
-using GARDENOR.Clock.Model.Breaks;
-using GARDENOR.Clock.Model.DataSets;
 using GARDENOR.Shared.DB.DTO;
 using GARDENOR.Shared.ViewModel.Controls;
 using GARDENOR.ViewModel;
@@ -13,7 +10,7 @@ using NLog;
 using Shared.DApp.Generic;
 using Shared.DB.Model;
 using Shared.Extensions;
-using Shared.UI.Generics;
+using GARDENOR.Shared.UI.Generics;
 using Shared.ViewModel;
 
 namespace GARDENOR.Configurator.UI

@@ -9,7 +9,6 @@ using GARDENOR.Comm;
 using GARDENOR.Configurator.ViewModel;
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB.DTO;
-using GARDENOR.Shared.DB.Model;
 using GARDENOR.Shared.Import;
 using GARDENOR.Shared.Util;
 using MahApps.Metro.Controls.Dialogs;
@@ -692,7 +691,7 @@ namespace GARDENOR.Shared.DB
 
 		public abstract GTSyncServerDto GetSyncServer(long id);
 
-		internal Shared.DB.Model.SutEntities Entities { get; set; }
+		internal global::Shared.DB.Model.SutEntities Entities { get; set; }
 
 		public abstract List<GTSyncServerEnvRelationDto> GetSyncServerEnvByEnvId(long intSystemEnvId);
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB.DTO;
-using GARDENOR.Shared.DB.Model;
 using GARDENOR.Shared.Import;
 using Shared.DB.Enums;
 using Shared.DB.Model;

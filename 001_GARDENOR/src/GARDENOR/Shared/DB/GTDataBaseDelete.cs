@@ -5,7 +5,6 @@ using GARDENOR.Configurator.ViewModel;
 using GARDENOR.Core.DApp.Creo;
 using GARDENOR.Shared.DB.DTO;
 using GARDENOR.Shared.DApp.Generic;
-using GARDENOR.Shared.DB.Model;
 using GARDENOR.Shared.DB;
 
 using Shared.DApp.Generic;

@@ -6,7 +6,6 @@ using GARDENOR.Shared.DB.DTO;
 using Shared.DB.Enums;
 using Shared.DB.DTO;
 using Shared.Extensions;
-using GARDENOR.Shared.Extensions;
 
 namespace GARDENOR.Shared.DB
 {

@@ -1,4 +1,3 @@
-using GARDENOR.Clients.Workbench.Helper;
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB.DTO;
 using Shared.DB.Enums;

@@ -1,18 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GARDENOR.Clock.Model.Repository;
 using GARDENOR.Shared.DB.DTO;
 using GARDENOR.Shared.DApp.Generic;
-using GARDENOR.Shared.Enums.Enums;
-using GARDENOR.Shared.Globals;
 using NLog;
 using Shared.DB.Enums;
 using Shared.DB.DTO;
 using Shared.Enums;
 using Shared.Enums.SUT;
-using Shared.Enums.SYS_Enums;
-using Shared.Globals.Globals;
 
 using TreeviewUnitItem = Shared.DB.DTO.GTTreeViewUnitItemDto;
 

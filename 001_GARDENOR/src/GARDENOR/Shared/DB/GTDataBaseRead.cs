@@ -6,18 +6,15 @@ using TableExCellValuePair = System.Collections.Generic.Dictionary<int,
     System.Collections.Generic.Dictionary<int,
     string>>;
 
-using AppInfo = GARDENOR.Clients.Shared.AppInfo;
 
 using Shared.DB;
 using Shared.DB.Enums;
 using Shared.DB.Model;
 using Shared.Enums.SUT;
 
-using GARDENOR.Clients.Shared.DTO;
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB.DTO;
 
-using GARDENOR.Clients.Model.DB.Tables;
 
 
 
@@ -27,7 +24,7 @@ namespace GARDENOR.Shared.DB
     /// Read-side queries answered from the cache; only the authorization group list reads Entities
     /// directly, and most failures turn into a fallback value instead of an exception.
     /// </summary>
-    public abstract class
+    public abstract partial class
         GTDataBaseRead :
         GTDataBaseCacheQuery
     {

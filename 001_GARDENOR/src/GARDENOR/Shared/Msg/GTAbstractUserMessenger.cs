@@ -1,5 +1,4 @@
 using System.IO;
-using GARDENOR.Shared.Options;
 using NLog;
 using Shared;
 using Shared.AppStatus;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GARDENOR.Shared.Options;
 using NLog;
 using Shared;
 using Shared.AppStatus;

@@ -6,9 +6,7 @@ using GARDENOR.ViewModel;
 using Shared.Converter;
 
 using Shared.DB.DTO;
-using Shared.Entity;
 using Shared.Extensions;
-using Shared.Helpers;
 using Shared.Messages;
 
 using System;

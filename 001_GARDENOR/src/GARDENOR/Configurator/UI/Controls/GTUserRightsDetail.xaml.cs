@@ -6,7 +6,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using GARDENOR.Configurator.UI.Popups;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;
 using Shared.DB.Enums;

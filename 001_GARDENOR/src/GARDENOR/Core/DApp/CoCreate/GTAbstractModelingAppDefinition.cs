@@ -1,5 +1,4 @@
 using Shared.AppStatus;
-using GARDENOR.Shared.DApp.CoCreate.ProjectCreator;
 using GARDENOR.Shared.DApp.Generic;
 using Shared.DB.DTO;
 

@@ -1,6 +1,4 @@
 using System;
-using GARDENOR.Shared.DApp.Generic.DExceptions;
-using GARDENOR.Shared.Wrapper;
 using Shared.DApp.Generic;
 using Shared.DB.DTO;
 using Shared.Util;

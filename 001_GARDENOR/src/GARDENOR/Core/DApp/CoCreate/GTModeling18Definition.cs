@@ -1,6 +1,3 @@
-using GARDENOR.Core.Mainframe.Services.FileSystem;
-using GARDENOR.Core.Util;
-using GARDENOR.Shared.DApp.CoCreate.ProjectCreator;
 using GARDENOR.Shared.DApp.Generic;
 using Shared.DB.DTO;
 using System;

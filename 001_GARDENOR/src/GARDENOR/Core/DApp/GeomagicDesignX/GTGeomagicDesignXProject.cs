@@ -8,12 +8,10 @@ using GARDENOR.Shared.DB.DTO;
 using GARDENOR.Shared.Logging;
 using Shared.DApp;
 using Shared.DApp.Generic;
-using Shared.DApp.Generic.UI.Admin;
 using Shared.DB.DTO;
 using Shared.DB.Model;
 using Shared.Enums;
 using Shared.i18n;
-using Shared.UI.Admin;
 using System.Collections.Generic;
 using System.Windows;
 

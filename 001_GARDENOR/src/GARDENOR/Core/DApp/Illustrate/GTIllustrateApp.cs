@@ -4,7 +4,6 @@ using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DApp.Generic.App;
 using GARDENOR.Shared.DB.DTO;
 using Shared.DApp.Generic;
-using Shared.DApp.Generic.Save;
 
 namespace GARDENOR.Core.DApp.Illustrate;
 

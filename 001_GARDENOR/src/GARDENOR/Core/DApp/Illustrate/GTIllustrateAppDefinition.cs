@@ -1,6 +1,6 @@
 using GARDENOR.Shared.DApp.Generic;
 using Shared.DApp.Generic;
-using Shared.DApp.Generic.UI.Admin;
+using GARDENOR.Shared.DApp.Generic.UI.Admin;
 using Shared.DB.DTO;
 using Shared.Util;
 using System;

@@ -9,12 +9,10 @@ using GARDENOR.Shared.Logging;
 using Microsoft.Win32;
 using Shared.DApp;
 using Shared.DApp.Generic;
-using Shared.DApp.Generic.UI.Admin;
 using Shared.DB.DTO;
 using Shared.DB.Model;
 using Shared.Enums;
 using Shared.i18n;
-using Shared.UI.Admin;
 using System.Collections.Generic;
 using System.Windows;
 

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using Microsoft.Win32;
 using Shared.DApp;
 using Shared.DApp.Generic;
-using Shared.DApp.Generic.Save;
 using Shared.Enums;
-using Shared.Save;
 using Shared.Util;
 
 namespace GARDENOR.Core.DApp.KeyShot;

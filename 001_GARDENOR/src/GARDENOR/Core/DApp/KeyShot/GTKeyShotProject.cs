@@ -10,7 +10,6 @@ using GARDENOR.Shared.DB.DTO;
 using GARDENOR.Shared.Logging;
 using Shared.DApp;
 using Shared.DApp.Generic;
-using Shared.DApp.Generic.Save;
 using Shared.Enums;
 using Shared.i18n;
 

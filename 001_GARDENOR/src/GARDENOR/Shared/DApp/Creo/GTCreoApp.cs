@@ -6,17 +6,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GARDENOR.Buisness.DApp.Creo;
-using GARDENOR.Core.DApp.Creo.AppDef;
 using GARDENOR.Core.DApp.Creo.Builder;
-using GARDENOR.Core.DApp.Creo.Holder;
-using GARDENOR.Shared.DApp.Definitions;
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB.DTO;
-using GARDENOR.Shared.System.Conf.Values;
-using GARDENOR.System.Extensions.Conf.Values;
 using GARDENOR.License;
-using GARDENOR.Shared.System.Env;
 
 namespace GARDENOR.Shared.DApp.Creo
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GARDENOR.Shared.i18n;
+using Shared.i18n;
 using Shared.AppStatus;
 using Shared.DApp;
 using Shared.DApp.Generic;

@@ -6,7 +6,6 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using GARDENOR.Shared.DApp.Generic.UI;
 using GARDENOR.Shared.Enums;
-using GARDENOR.Shared.Extensions;
 using GARDENOR.Shared.Messages;
 using GARDENOR.Shared.Util;
 using GARDENOR.Shared.ViewModel;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GARDENOR.Clock.Rights;
 using GARDENOR.Shared.Util;
 using Shared;
 using Shared.DApp;

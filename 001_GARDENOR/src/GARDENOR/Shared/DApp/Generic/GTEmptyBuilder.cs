@@ -24,5 +24,9 @@ namespace GARDENOR.Shared.DApp.Generic
         {
             return null;
         }
+
+        public List<IGTGenericProject> DoCreate(bool force) => new List<IGTGenericProject>(0);
+
+        public IGTGenericProject DoCreateOne(GTCreoProjectDto prj) => null;
     }
 }

@@ -16,5 +16,11 @@ namespace GARDENOR.Shared.DApp.Generic
         {
 
         }
+
+        public override IGTGenericProject Copy(object tpl) => null;
+
+        public override void CreateNew(GTProjectGroup group)
+        {
+        }
     }
 }

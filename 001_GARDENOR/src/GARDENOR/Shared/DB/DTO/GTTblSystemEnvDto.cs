@@ -1,5 +1,4 @@
-using GARDENOR.Api.Enums.SUT;
-using GARDENOR.Shared.Enums.SUT;
+using Api.Enums.SUT;
 using Shared.Enums.SUT;
 
 namespace GARDENOR.Shared.DB.DTO

@@ -1,7 +1,5 @@
 using NLog;
 
-using GARDENOR.Exceptions.Client;
-using GARDENOR.Shared.DApp.Client;
 using GARDENOR.Sync;
 
 using Microsoft.Win32;

@@ -1,5 +1,4 @@
 using System.Linq;
-using GARDENOR.Opd.Sync;
 using System.Windows;
 using System.Windows.Controls;
 using Shared.DB.DTO;

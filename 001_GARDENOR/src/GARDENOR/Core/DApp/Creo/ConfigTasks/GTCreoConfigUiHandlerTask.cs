@@ -14,7 +14,6 @@ using Api.Enums.SUT;
 
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB.DTO;
-using GARDENOR.Shared.DB.Manager;
 using GARDENOR.Shared.Logging;
 using GARDENOR.Shared.DApp.Creo;
 

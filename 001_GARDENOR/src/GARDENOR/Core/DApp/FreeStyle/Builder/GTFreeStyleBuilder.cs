@@ -18,7 +18,6 @@ using Shared.Enums.SUT;
 using Shared.Extensions;
 using Shared.AppStatus;
 using Shared.Messages;
-using Shared.Properties;
 using Shared.Starter.License;
 using Environment = System.Environment;
 

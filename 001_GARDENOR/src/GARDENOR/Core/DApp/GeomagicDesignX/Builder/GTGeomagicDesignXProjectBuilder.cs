@@ -9,7 +9,6 @@ using Shared.Const;
 using Shared.DApp.Generic;
 using Shared.DApp.Generic.Interfaces;
 using Shared.DB.DTO;
-using Shared.DB.Util;
 using Shared.Enums;
 using Shared.i18n;
 using System;

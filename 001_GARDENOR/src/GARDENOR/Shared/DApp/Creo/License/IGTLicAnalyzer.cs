@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GARDENOR.Shared.DApp.Creo.License.impl;
 
 namespace GARDENOR.Shared.DApp.Creo.License {
 

@@ -1,12 +1,8 @@
 using System;
 using System.IO;
 using Shared.DApp.Generic;
-using Shared.DB.DAO;
 using Shared.DB.DTO;
-using Shared.DB.Interfaces;
-using Shared.Db.Util;
 using Shared.Extensions;
-using Shared.Interfaces;
 using Shared.Util;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;

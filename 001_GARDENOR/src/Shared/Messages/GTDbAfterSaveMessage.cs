@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The database has been saved.
+    /// </summary>
+    public class GTDbAfterSaveMessage
+    {
+    }
+}

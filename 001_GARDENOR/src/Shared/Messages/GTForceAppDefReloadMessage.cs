@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The application definitions are built again.
+    /// </summary>
+    public class GTForceAppDefReloadMessage
+    {
+    }
+}

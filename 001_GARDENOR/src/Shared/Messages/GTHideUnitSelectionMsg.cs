@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The unit selection is hidden.
+    /// </summary>
+    public class GTHideUnitSelectionMsg
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// A change of the language is requested.
+    /// </summary>
+    public class GTLangChangeMessage
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The language has been changed.
+    /// </summary>
+    public class GTLangChangedMessage
+    {
+    }
+}

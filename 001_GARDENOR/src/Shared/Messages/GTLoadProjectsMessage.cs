@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The projects are (re)loaded.
+    /// </summary>
+    public class GTLoadProjectsMessage
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The projects have been validated.
+    /// </summary>
+    public class GTProjectValidationFinished
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The view is refreshed.
+    /// </summary>
+    public class GTRefreshViewMessage
+    {
+    }
+}

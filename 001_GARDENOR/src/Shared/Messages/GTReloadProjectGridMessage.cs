@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The project grid is reloaded.
+    /// </summary>
+    public class GTReloadProjectGridMessage
+    {
+    }
+}

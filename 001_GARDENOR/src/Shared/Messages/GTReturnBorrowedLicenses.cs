@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// Borrowed licenses are returned.
+    /// </summary>
+    public class GTReturnBorrowedLicenses
+    {
+    }
+}

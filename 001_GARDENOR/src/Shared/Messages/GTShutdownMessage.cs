@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The application shuts down.
+    /// </summary>
+    public class GTShutdownMessage
+    {
+    }
+}

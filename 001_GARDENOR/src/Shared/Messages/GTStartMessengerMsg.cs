@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The global messenger starts.
+    /// </summary>
+    public class GTStartMessengerMsg
+    {
+    }
+}

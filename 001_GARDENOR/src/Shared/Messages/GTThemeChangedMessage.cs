@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// The theme has been changed.
+    /// </summary>
+    public class GTThemeChangedMessage
+    {
+    }
+}

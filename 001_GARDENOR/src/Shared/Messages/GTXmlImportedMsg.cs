@@ -1,0 +1,9 @@
+namespace Shared.Messages
+{
+    /// <summary>
+    /// An XML import has finished.
+    /// </summary>
+    public class GTXmlImportedMsg
+    {
+    }
+}
