@@ -164,7 +164,7 @@ namespace GARDENOR
             {
                 Thread.Sleep(500);
                 if ((GTGlobals.AppStatus.Contains(GTAppStates.SyncMode) &&
-                     SyncServer?.Active == SUT.GTYesNo.Yes &&
+                     SyncServer?.Active == global::Shared.Enums.SUT.GTYesNo.Yes &&
                      !GTFileUtil.HasWriteAccessToFolder(
                          GTAppUtil.GetDatabaseFolder(SyncServer.TxtPath, true))))
                 {
@@ -183,7 +183,7 @@ namespace GARDENOR
 			    // With sync active, autostart points at the executable in the local sync copy;
 			    // otherwise it points at this executable. Failures are only logged at Debug level.
 			    GTShortcutUtil.SetStartup(GTAppUtil.AppName,
-			        GTGlobals.SystemEnv.SyncActive == SUT.GTYesNo.Yes
+			        GTGlobals.SystemEnv.SyncActive == global::Shared.Enums.SUT.GTYesNo.Yes
 			            ? GTAppUtil.GetExecutable(Path.Combine(GTGlobals.SystemEnv.SyncDestinationResolved,
 			                GTAppUtil.GetAppSystem()))
 			            : GTAppUtil.GetExecutable(),
@@ -350,7 +350,7 @@ namespace GARDENOR
 			{
 				// Detect runmode
 				var syncServerPath = SyncServer == null ? "" : SyncServer.TxtPath;
-				var syncServerActive = SyncServer == null ? SUT.GTYesNo.No : SyncServer.Active;
+				var syncServerActive = SyncServer == null ? global::Shared.Enums.SUT.GTYesNo.No : SyncServer.Active;
 
                 GTRunModeHelper.CheckRunMode(syncServerPath, syncServerActive);
 
@@ -362,7 +362,7 @@ namespace GARDENOR
 				}
 
 				// Check Sync Configured
-				if (SyncServer?.Active != SUT.GTYesNo.Yes ||
+				if (SyncServer?.Active != global::Shared.Enums.SUT.GTYesNo.Yes ||
 					SyncServer.TxtPath.IsEmpty() ||
 					GTGlobals.SystemEnv.SyncDestinationResolved.IsEmpty())
 				{
@@ -439,7 +439,7 @@ namespace GARDENOR
 
 				Logger.Info("Synchronization enabled.");
 				Logger.Info("Source {0}{1} {2}", new string(' ', 5), '-', SyncServer.TxtPath);
-				Logger.Info("Type {0}{1} {2}", new string(' ', 5), '-', SyncServer.SyncType==SUT.GTSyncType.FileListGenerator ? "Service": "Filesystem");
+				Logger.Info("Type {0}{1} {2}", new string(' ', 5), '-', SyncServer.SyncType==global::Shared.Enums.SUT.GTSyncType.FileListGenerator ? "Service": "Filesystem");
 				var dto = GTGlobals.SystemEnv;
 				Logger.Info("Destination {0}{1} {2}", new string(' ', 5), '-',
 					dto.SyncDestinationResolved);
@@ -706,7 +706,7 @@ namespace GARDENOR
 					}
 
 					Logger.Info("Get database from sync server {0}", lastInfo.ServerPath);
-					var dbFolder = GTAppUtil.GetDatabaseFolder(lastInfo.ServerPath, createIfNotExists: true);
+					var dbFolder = GTAppUtil.GetDatabaseFolder(lastInfo.ServerPath, isRemote: true);
 
 					// copy dbFromMain
 					try
@@ -739,8 +739,8 @@ namespace GARDENOR
 			bool ret = false;
 			try
 			{
-				ret = GTResourceExtractor.Extract(Properties.Resources.SQLite_Interop_x64,
-						Path.Combine(Directory.GetParent(GTAppUtil.GetExecutable()).FullName, "x64"), "SQLite.Interop.dll");
+				ret = GTResourceExtractor.Extract(GARDENOR.Properties.Resources.SQLite_Interop_x64,
+						Path.Combine(Directory.GetParent(GTAppUtil.GetExecutable()).FullName, "x64"), "SQLite.Interop.dll", false);
 			}
 			catch (Exception ex)
 			{
@@ -924,7 +924,7 @@ namespace GARDENOR
 
                 try
                 {
-                    if (GTGlobals.SystemEnv.SendErrorResult == SUT.GTYesNo.Yes)
+                    if (GTGlobals.SystemEnv.SendErrorResult == global::Shared.Enums.SUT.GTYesNo.Yes)
                     {
                         var logPath = Path.Combine( GTGlobals.GetSyncServer.First(x => x.IsMain).TxtPath, GTAppUtil.GetAppSystem(), "serveronly", "_ErrorLog");
                         Directory.CreateDirectory(logPath);
@@ -1034,7 +1034,7 @@ namespace GARDENOR
 					}
 				}
 				wrt.WriteLine("CD /D \"{0}\"", dir);
-				if (GTGlobals.SystemEnv.SyncActive == SUT.GTYesNo.Yes)
+				if (GTGlobals.SystemEnv.SyncActive == global::Shared.Enums.SUT.GTYesNo.Yes)
 					wrt.WriteLine("call \"" +
 					              GTAppUtil.GetExecutable(Path.Combine(GTGlobals.SystemEnv.SyncDestinationResolved,
 					                  GTAppUtil.GetAppSystem())) + "\" " +

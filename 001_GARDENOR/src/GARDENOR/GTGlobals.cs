@@ -19,6 +19,7 @@ using GARDENOR.Sync;
 using MahApps.Metro.Controls.Dialogs;
 using Shared;
 using Shared.AppStatus;
+using Shared.Config;
 using Shared.DApp.Generic;
 using Shared.DB.DTO;
 using Shared.DB.Enums;

@@ -22,7 +22,7 @@ namespace GARDENOR.Dict
             return paragraph;
         }
 
-        public static TableCell ColHeaderCell(string text, TextAlignment textAlignment, FontWeight? fontWeight = null)
+        public static TableCell ColHeaderCell(string text, TextAlignment textAlignment = TextAlignment.Left, FontWeight? fontWeight = null)
         {
             var paragraph = DefaultParagraph();
             paragraph.Inlines.Add(new Run(text));
@@ -119,7 +119,7 @@ namespace GARDENOR.Dict
             return table;
         }
 
-        public static TableCell TableCell(string text, TextAlignment textAlignment, FontWeight? fontWeight = null)
+        public static TableCell TableCell(string text, TextAlignment textAlignment = TextAlignment.Left, FontWeight? fontWeight = null)
         {
             var paragraph = DefaultParagraph();
             paragraph.FontSize = 10;
@@ -151,7 +151,7 @@ namespace GARDENOR.Dict
             return cell;
         }
 
-        public static TableCell TableCellCmd(string text, TextAlignment textAlignment, FontWeight? fontWeight = null)
+        public static TableCell TableCellCmd(string text, TextAlignment textAlignment = TextAlignment.Left, FontWeight? fontWeight = null)
         {
             var paragraph = DefaultParagraph();
             paragraph.FontSize = 10;

@@ -17,7 +17,7 @@ namespace GARDENOR.Sync
     {
         private const string FolderToWatch = "userdata";
         private const string Subfolder = "allusers";
-        public GTAllUserDataFileTreeSyncher() : base("AllUserdata Syncher", AppStatus.GTAppStates.SystemSyncRunning)
+        public GTAllUserDataFileTreeSyncher() : base("AllUserdata Syncher", global::Shared.AppStatus.GTAppStates.SystemSyncRunning)
         {
         }
 

@@ -77,7 +77,7 @@ namespace GARDENOR.Sync {
                     var controller = new GTFileSyncControllerJob();
                     GTQuartzScheduler.GetInstance().SyncController = controller;
 
-                    var t = GTQuartzScheduler.GetInstance().StartJobAsync(controller.Job, controller.Trigger);
+                    var t = GTQuartzScheduler.GetInstance().StartJobAsync(controller.Job, controller.Trigger, false);
 
                     await t.ConfigureAwait(false);
                 }
@@ -266,7 +266,7 @@ namespace GARDENOR.Sync {
                     var linkName = (GTGlobals.SystemEnv.DesktopLinkDisplayName ?? "").IsEmpty()
                                        ? GTAppUtil.AppName
                                        : GTGlobals.SystemEnv.DesktopLinkDisplayName;
-                    if (GTGlobals.SystemEnv.CreateDesktopLink != YesNo.No)
+                    if (GTGlobals.SystemEnv.CreateDesktopLink != GTYesNo.No)
                         GTShortcutUtil.CreateShortcut(linkName, "", _destination, GTGlobals.SystemEnv.DesktopLinkExecutionPath, null,
                             GTGlobals.SystemEnv.DesktopLinkArguments);
 

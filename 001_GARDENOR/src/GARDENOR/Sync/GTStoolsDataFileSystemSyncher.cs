@@ -18,7 +18,7 @@ namespace GARDENOR.Sync
     {
         private const string FolderToWatch = "userdata";
         private readonly string _subfolder;
-        public GTStoolsDataFileSystemSyncher() : base("Stoolsdata Syncher", AppStatus.GTAppStates.SystemSyncRunning)
+        public GTStoolsDataFileSystemSyncher() : base("Stoolsdata Syncher", global::Shared.AppStatus.GTAppStates.SystemSyncRunning)
         {
             // An unknown user gets an empty alias, and with no subfolder nothing is copied.
             _subfolder = GTDataBase.GetInstance().GetUserByName(Environment.UserName)?.TxtSutAlias ?? string.Empty;

@@ -38,7 +38,7 @@ namespace GARDENOR.ViewModel
 		/// <summary>
 		/// The title argument is not used, because SetTitle always shows the same translated text.
 		/// </summary>
-		public GTAdminParameterToolTip(string title, string parameter, string value, string valueOrigin)
+		public GTAdminParameterToolTip(string title = "", string parameter = "", string value = "", string valueOrigin = "")
 		{
 			SetTitle(title);
 			SetParameter(parameter);

@@ -9,6 +9,7 @@ using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Threading;
 using GARDENOR.Core.DApp.Creo;
 using GARDENOR.Shared.DApp.Creo.License;
+using GARDENOR.Shared.DApp.Creo.License.impl;
 using GARDENOR.Shared.DApp.Creo.UI;
 using Shared.AppStatus;
 using Shared.Extensions;

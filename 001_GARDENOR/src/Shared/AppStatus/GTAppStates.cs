@@ -214,5 +214,9 @@ namespace Shared.AppStatus {
         [GTString("Validation")]
         Validation,
 
+        [GTAppStatusVoter("AppMode")]
+        [GTString("Disable")]
+        Disable,
+
     }
 }

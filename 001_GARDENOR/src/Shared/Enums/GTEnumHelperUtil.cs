@@ -10,17 +10,17 @@ namespace Shared.Enums
     /// </summary>
     public static class GTEnumHelperUtil
     {
-        public static string GetDisplayNameAttribute(Enum value)
+        public static string GetDisplayNameAttribute(this Enum value)
         {
             return GTStringEnumHelper<GTDisplayNameAttribute>.GetStringAttributeValue(value);
         }
 
-        public static string GetExecAttribute(Enum value)
+        public static string GetExecAttribute(this Enum value)
         {
             return GTStringEnumHelper<GTExecAttribute>.GetStringAttributeValue(value);
         }
 
-        public static string GetAppStatusVoterAttribute(Enum value)
+        public static string GetAppStatusVoterAttribute(this Enum value)
         {
             return GTStringEnumHelper<GTAppStatusVoterAttribute>.GetStringAttributeValue(value);
         }
@@ -30,12 +30,12 @@ namespace Shared.Enums
             return GTStringEnumHelper<GTCreoLangCmdArgAttribute>.GetStringAttributeValue(value);
         }
 
-        public static int GetDefaultSortPos(Enum value)
+        public static int GetDefaultSortPos(this Enum value)
         {
             return GTStringEnumHelper<GTDefaultSortPos>.GetIntAttributeValue(value);
         }
 
-        public static Type GetDefinitionAttribute(Enum value)
+        public static Type GetDefinitionAttribute(this Enum value)
         {
             // Null when the field has no definition attribute; throws for values that are not
             // defined, because the field lookup returns null.
@@ -57,21 +57,21 @@ namespace Shared.Enums
             return temp.Replace(", ", ",").Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
         }
 
-        public static string GetApplicationTypeAttribute(Enum value)
+        public static string GetApplicationTypeAttribute(this Enum value)
         {
             return GTStringEnumHelper<GTApplicationTypeAttribute>.GetStringAttributeValue(value);
         }
 
-        public static string GetStringAttribute(Enum value)
+        public static string GetStringAttribute(this Enum value)
         {
             return GTStringEnumHelper<GTStringAttribute>.GetStringAttributeValue(value);
         }
-        public static string GetIsoThreeLetterCode(Enum value)
+        public static string GetIsoThreeLetterCode(this Enum value)
         {
             return GTStringEnumHelper<GTIsoThreeLetterCode>.GetStringAttributeValue(value);
         }
         
-        internal static bool IsDeprecated(Enum value)
+        internal static bool IsDeprecated(this Enum value)
         {
             // Relies on the attribute storing exactly "DEPRECATED" for a true value.
             return GTStringEnumHelper<GTDeprecationTypeAttribute>.GetStringAttributeValue(value) == "DEPRECATED";

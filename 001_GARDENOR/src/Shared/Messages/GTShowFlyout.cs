@@ -21,7 +21,7 @@ namespace Shared.Messages
 
         public Action PostLoad { get; }
 
-        public GTShowFlyout(GTFlyoutPosition position, bool show, FrameworkElement content = null, Action postLoad = null)
+        public GTShowFlyout(GTFlyoutPosition position = GTFlyoutPosition.Top, bool show = false, FrameworkElement content = null, Action postLoad = null)
         {
             PostLoad = postLoad;
             Position = position;

@@ -385,7 +385,7 @@ namespace Shared.Util
             return Path.Combine(AppContext.BaseDirectory, GlobalizeDir);
         }
 
-        internal static string GetProjectFolder(string projectDir)
+        internal static string GetProjectFolder(this string projectDir)
         {
             return Path.Combine(GetProjectsFolder(), projectDir);
         }

@@ -7,7 +7,7 @@ namespace Shared.Util
 {
     public static class GTDriveUtil
     {
-        public static DriveType GetPathDriveType(string path)
+        public static DriveType GetPathDriveType(this string path)
         {
             // UNC paths are treated as network without querying drives.
             if (path.StartsWith(@"\\"))

@@ -153,7 +153,7 @@ namespace Shared.Util {
         /// Reads all lines while other processes may keep the file open for writing. Defaults to
         /// UTF-8 with no BOM detection.
         /// </summary>
-        public static string[] ReadNonBlocking(string path, Encoding encoding = null) {
+        public static string[] ReadNonBlocking(this string path, Encoding encoding = null) {
             if (encoding is null) encoding = Encoding.UTF8;
             var lines = new List<string>();
             const int BufferSize = 20480;

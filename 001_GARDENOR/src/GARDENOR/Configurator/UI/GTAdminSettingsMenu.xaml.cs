@@ -58,8 +58,8 @@ namespace GARDENOR.Configurator.UI
 
          // These set the initial check marks from the stored config. Later changes arrive through
          // AfterConfigChanged.
-         SetLangStates(GTAbstractGlobals.Config.Get<string>("lang"));
-         SetThemeStates(GTAbstractGlobals.Config.Get<string>("theme"));
+         SetLangStates(GTAbstractGlobals.Config.Get("lang"));
+         SetThemeStates(GTAbstractGlobals.Config.Get("theme"));
          // The handler ignores its message argument, so passing null here applies the current app
          // status once at construction, before any status change arrives.
          AfterAppStatusChanged(null);
@@ -108,7 +108,7 @@ namespace GARDENOR.Configurator.UI
                 // In Network or Local state both entries are hidden. Otherwise they are shown, the
                 // check mirrors the UnderConstruction state, and synchronization is disabled while
                 // construction mode is active.
-                if (GTGlobals.AppStatus.Contains(AppStatus.GTAppStates.Network) || GTGlobals.AppStatus.Contains(AppStatus.GTAppStates.Local))
+                if (GTGlobals.AppStatus.Contains(global::Shared.AppStatus.GTAppStates.Network) || GTGlobals.AppStatus.Contains(global::Shared.AppStatus.GTAppStates.Local))
                 {
                    UnderConstruction.Visibility = Visibility.Collapsed;
                    StartSynchronization.Visibility = Visibility.Collapsed;
@@ -117,8 +117,8 @@ namespace GARDENOR.Configurator.UI
                 {
                    UnderConstruction.Visibility = Visibility.Visible;
                    StartSynchronization.Visibility = Visibility.Visible;
-                   UnderConstruction.IsChecked = GTGlobals.AppStatus.Contains(AppStatus.GTAppStates.UnderConstruction);
-                   StartSynchronization.IsEnabled = !GTGlobals.AppStatus.Contains(AppStatus.GTAppStates.UnderConstruction);
+                   UnderConstruction.IsChecked = GTGlobals.AppStatus.Contains(global::Shared.AppStatus.GTAppStates.UnderConstruction);
+                   StartSynchronization.IsEnabled = !GTGlobals.AppStatus.Contains(global::Shared.AppStatus.GTAppStates.UnderConstruction);
                 }
              });
       }
@@ -436,7 +436,7 @@ namespace GARDENOR.Configurator.UI
 
          // A paused synchronization is carried over to the started starter as the extra
          // "-gardenor:noSync" argument. Otherwise only a trailing space is appended.
-         var noSync = GTGlobals.AppStatus.Contains(AppStatus.GTAppStates.SyncPaused) ? "-gardenor:noSync" : string.Empty;
+         var noSync = GTGlobals.AppStatus.Contains(global::Shared.AppStatus.GTAppStates.SyncPaused) ? "-gardenor:noSync" : string.Empty;
 
          // The same executable path and arguments as logged above are used. The starter runs
          // alongside this tool.

@@ -36,9 +36,9 @@ namespace GARDENOR.Configurator.UI
 			// The order matters: index 0 (Project type) matches the GTUserRightsDetail shown
 			// first, and index 1 (Unit type) opens GTProjectGroupDetails.
 			_types.Add(new GTProjectGroup(GTLangUtil.GetTranslation("Access_Right_Function_Access"), 1,
-				isFunctionAccessSystem: true, unitName: null, GTGroupType.Project));
+				isAutoGroup: true, creator: null, GTGroupType.Project));
 			_types.Add(new GTProjectGroup(GTLangUtil.GetTranslation("Access_Right_Project_Access"), 1,
-				isFunctionAccessSystem: true, unitName: null, GTGroupType.Unit));
+				isAutoGroup: true, creator: null, GTGroupType.Unit));
 			DetailsArea.Content = new GTUserRightsDetail();
 			Types.SelectedIndex = 0;
 		}
@@ -72,9 +72,9 @@ namespace GARDENOR.Configurator.UI
 			int si = Types.SelectedIndex;
 			_types.Clear();
 			_types.Add(new GTProjectGroup(GTLangUtil.GetTranslation("Access_Right_Function_Access"), 1,
-				isFunctionAccessSystem: true, unitName: null, GTGroupType.Project));
+				isAutoGroup: true, creator: null, GTGroupType.Project));
 			_types.Add(new GTProjectGroup(GTLangUtil.GetTranslation("Access_Right_Project_Access"), 1,
-				isFunctionAccessSystem: true, unitName: null, GTGroupType.Unit));
+				isAutoGroup: true, creator: null, GTGroupType.Unit));
 			Types.SelectedIndex = si;
 		}
 	}

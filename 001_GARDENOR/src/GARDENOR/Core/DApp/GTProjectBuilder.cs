@@ -199,7 +199,7 @@ namespace GARDENOR.Core.DApp
             {
                 var registry = SimpleIoc.Default.GetInstance<GTProjectRegistry>();
                 Logger.Info("Searching prj {0}", obj.ProjectName);
-                IGTLicenseContext context = new GTStarterAppLicenseContext();
+                var context = new GTStarterAppLicenseContext();
                 // First throws when no project matches. The empty catch below turns that into
                 // doing nothing. Project names are matched ignoring case.
                 IGTGenericProject project = registry.First(x =>

@@ -16,7 +16,7 @@ namespace GARDENOR.Shared.DApp
         /// Uses the first GTProjectCreatorAttribute on the enum member and falls back to
         /// GTGenericProjectCreator when the member has none.
         /// </summary>
-        public static IGTProjectCreator GetProjectCreator(Enum value)
+        public static IGTProjectCreator GetProjectCreator(this Enum value)
         {
             Type type = value.GetType();
             // Looks up the field by member name; a value that is not a named member gives null,

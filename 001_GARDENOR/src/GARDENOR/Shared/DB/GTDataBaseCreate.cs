@@ -497,7 +497,7 @@ namespace GARDENOR.Shared.DB
             }
             // The computer cache is rebuilt once, after all rows are written, instead of being
             // updated per row.
-            Cache.TblComputerDto = GetCacheCreate().CreateComputerCache();
+            Cache.TblComputerDto = GTDataBase.GetCacheCreate().CreateComputerCache();
         }
 
         /// <summary>
@@ -554,7 +554,7 @@ namespace GARDENOR.Shared.DB
                 Entities.SaveChanges();
                 // The user cache is rebuilt after every row, so a group created for one row is
                 // visible to the rows that follow.
-                Cache.TblUserDto = GetCacheCreate().CreateUserCache();
+                Cache.TblUserDto = GTDataBase.GetCacheCreate().CreateUserCache();
             }
         }
         /// <summary>

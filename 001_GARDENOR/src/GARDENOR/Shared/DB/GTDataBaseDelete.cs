@@ -514,8 +514,8 @@ namespace GARDENOR.Shared.DB
                 // IsAssignableFrom is true only if the selected type is GTCreoProject or one of
                 // its base types; every other type counts as a free style project.
                 GTProjectType prjType = selectedPrj.GetType().IsAssignableFrom(typeof(GTCreoProject))
-                    ? GTProjectType.CreoProject
-                    : GTProjectType.FreeStyleProject;
+                    ? GTProjectType.Creo
+                    : GTProjectType.FreeStyle;
 
                 // issue 1418 remove proper items not only the first one
                 this.Cache.CustomProjectGroupAssociationDto.RemoveAll(

@@ -110,7 +110,7 @@ namespace GARDENOR.Shared.DB
                 // Creo and FreeStyle projects are filtered in separate try blocks so a failure in
                 // one kind still returns the other; a failed kind adds nothing.
                 List<long?> idList = Cache.TblProjectrightsDto.Where(x => x.IntProjectGroupId == group.Id && x.ProjectType == GTProjectType.Creo).Select(x => x.IntProjectId).ToList();
-                allEntries.AddRange(Cache.TblProjectDto.Where(x => !idList.Contains(x.IntProjectId)).Select(prj => prj.ToSimpleProject()).ToList());
+                allEntries.AddRange(Cache.TblProjectDto.Where(x => !idList.Contains(x.IntProjectId)).Select(prj => prj.ToSimpleProject("")).ToList());
             }
             catch
             {
@@ -119,7 +119,7 @@ namespace GARDENOR.Shared.DB
             try
             {
                 List<long?> idList =  Cache.TblProjectrightsDto.Where(x => x.IntProjectGroupId == group.Id && x.ProjectType == GTProjectType.FreeStyle).Select(x => x.IntProjectId).ToList();
-                allEntries.AddRange(Cache.TblFreeStyleProjectDto.Where(x => !idList.Contains(x.IntId)).Select(prj => prj.ToSimpleProject()).ToList());
+                allEntries.AddRange(Cache.TblFreeStyleProjectDto.Where(x => !idList.Contains(x.IntId)).Select(prj => prj.ToSimpleProject("")).ToList());
             }
             catch
             {

@@ -22,7 +22,7 @@ namespace GARDENOR.Shared.DB
             List<GTSimpleProjectDto> retList = new List<GTSimpleProjectDto>();
 
             // Read creo projects
-            foreach (long? prjId in Cache.TblProjectrightsDto.Where(x => x.IntRightGroupId == groupId && x.Type == GTProjectType.Creo).Select(p => p.IntProjectId))
+            foreach (long? prjId in Cache.TblProjectrightsDto.Where(x => x.IntProjectGroupId == groupId && x.ProjectType == GTProjectType.Creo).Select(p => p.IntProjectId))
             {
                 try
                 {
@@ -53,7 +53,7 @@ namespace GARDENOR.Shared.DB
             }
 
             // read freeStyle projects
-            foreach (long? prjId in Cache.TblProjectrightsDto.Where(x => x.IntRightGroupId == groupId && x.Type == GTProjectType.FreeStyle).Select(p => p.IntProjectId))
+            foreach (long? prjId in Cache.TblProjectrightsDto.Where(x => x.IntProjectGroupId == groupId && x.ProjectType == GTProjectType.FreeStyle).Select(p => p.IntProjectId))
             {
                 try
                 {
@@ -256,7 +256,7 @@ namespace GARDENOR.Shared.DB
             try
             {
                 // The copy into a sized list gives the caller a list detached from the cache.
-                List<GTRightRightGroupAssociationDto> query = Cache.TblRightRightGroupAssociationDto.Where(x => x.IntGroupId == groupId).ToList();
+                List<GTRightRightGroupAssociationDto> query = Cache.TblRightRightGroupAssociationDto.Where(x => x.IntRightGroupId == groupId).ToList();
                 List<GTRightRightGroupAssociationDto> retvals = new List<GTRightRightGroupAssociationDto>(query.Count);
                 retvals.AddRange(query);
                 return retvals;

@@ -93,9 +93,9 @@ namespace GARDENOR.Shared.DB
             target.SutAutoReg = target.SutAutoReg == GTYesNo.Inherit ? source.SutAutoReg : target.SutAutoReg;
             target.SutAutoRen = target.SutAutoRen == GTYesNo.Inherit ? source.SutAutoRen : target.SutAutoRen;
             target.SutDtoolsUserDir = target.SutDtoolsUserDir.IsEmpty() ? source.SutDtoolsUserDir : target.SutDtoolsUserDir;
-            // The environment uses a sync type while the project uses yes/no. Off maps to No, and
+            // The environment uses a sync type while the project uses yes/no. No maps to No, and
             // any other sync type maps to Yes.
-            var syncProekeys = source.SutSyncProekeys == GTPsfSyncType.Off ? GTYesNo.No : GTYesNo.Yes;
+            var syncProekeys = source.SutSyncProekeys == GTPsfSyncType.No ? GTYesNo.No : GTYesNo.Yes;
             target.SutSyncProekeys = target.SutSyncProekeys == GTYesNo.Inherit ? syncProekeys : target.SutSyncProekeys;
             target.SutWcContext = target.SutWcContext.IsEmpty() ? source.SutWcContext : target.SutWcContext;
             target.SutWcContextType = (int)target.SutWcContextType == 0 ? source.SutWcContextType : target.SutWcContextType;

@@ -178,6 +178,6 @@ namespace GARDENOR.Shared.Lics
         }
 
         private static GTLicType GetLicType(string s) =>
-            string.Equals(s, "GENIUS", StringComparison.OrdinalIgnoreCase) ? GTLicType.Gt : GTLicType.Ptc;
+            string.Equals(s, "GENIUS", StringComparison.OrdinalIgnoreCase) ? GTLicType.Genius : GTLicType.Ptc;
     }
 }

@@ -140,7 +140,7 @@ namespace GARDENOR.Shared.Util
                     GTGlobals.CurrentUnits.ClearUnits();
                     if (GTGlobals.HasMultiUnits)
                     {
-                        Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, true, new GTMultiUnitSwitchDialog(firstStart: true)));
+                        Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, true, new GTMultiUnitSwitchDialog(force: true)));
                     }
                     else
                     {
@@ -156,7 +156,7 @@ namespace GARDENOR.Shared.Util
                 GTConfigDb.Instance.SaveLastUsedUnit(GTGlobals.CurrentUnits);
                 if (GTGlobals.HasMultiUnits)
                 {
-                    Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, true, new GTMultiUnitSwitchDialog(firstStart: true)));
+                    Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, true, new GTMultiUnitSwitchDialog(force: true)));
                 }
                 else
                 {

@@ -172,7 +172,7 @@ namespace GARDENOR.Shared.ViewModel
 
         #endregion
 
-        public void GetProjectsForGroup(string text, bool showHidden)
+        public void GetProjectsForGroup(string text, bool showHidden = false)
         {
             // _showHidden has to be set before Filter, because the Filter setter refreshes the
             // view and ApplyFilter reads _showHidden.
@@ -181,7 +181,7 @@ namespace GARDENOR.Shared.ViewModel
             FilteredProjects.View.Refresh();
         }
 
-        public void GetProjectsForGroup(long groupingId, bool showHidden)
+        public void GetProjectsForGroup(long groupingId, bool showHidden = false)
         {
             // Same order as above: the GroupingId setter refreshes the view, so _showHidden must
             // already hold the new value.

@@ -362,7 +362,7 @@ namespace GARDENOR.Starter.UI
         private void InternalSelect_Click(object sender, RoutedEventArgs e)
         {
             var project = this.PrjView?.SelectedItem as GTCreoProject;
-            project?.SelectAllSelectables();
+            project?.SelectAllSelectables(true);
         }
 
         private void LoadPrjInfo(object sender, SelectionChangedEventArgs e)
@@ -561,8 +561,8 @@ namespace GARDENOR.Starter.UI
             GTGlobals.CurrentProjectCollection = grp?.Name ?? string.Empty;
             (this.PrjView?.DataContext as GTFilteredProjects)?.GetProjectsForGroup(id);
             this._pView?.Refresh();
-            // Root groupings and anything ordered after them close the right-hand info flyout.
-            if (grp != null && grp.GroupType >= GTProjectGrouping.GTRootGrouping)
+            // Groupings of the other applications (numbered from 100 up) close the right-hand info flyout.
+            if (grp != null && grp.GroupType >= GTProjectGrouping.MathCad)
             {
                 Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Right, false, null, null));
             }

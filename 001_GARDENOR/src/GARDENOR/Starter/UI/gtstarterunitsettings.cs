@@ -275,9 +275,9 @@ namespace GARDENOR.Starter.UI
         private static void ShowMultiUnitSwitchDialog(bool force)
         {
             // When force is true the dialog is shown even for a single-unit user; the flyout
-            // itself is always sent with Force set.
+            // itself is always sent with show set.
             if (GTGlobals.HasMultiUnits || force)
-                Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, Force: true,
+                Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, show: true,
                     new GTMultiUnitSwitchDialog(force)));
         }
 

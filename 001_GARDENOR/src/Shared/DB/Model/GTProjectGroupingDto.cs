@@ -70,7 +70,7 @@ namespace Shared.DB.Model
             {
                 SetProperty(ref _groupType, value);
                 // Only user-defined groups stay editable; every other type becomes read-only.
-                ReadOnly = value != GTProjectGrouping.UserDefined;
+                ReadOnly = value != GTProjectGrouping.Custom;
             }
         }
 

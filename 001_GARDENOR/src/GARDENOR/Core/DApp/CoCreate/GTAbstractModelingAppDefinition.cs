@@ -28,7 +28,7 @@ namespace GARDENOR.Core.DApp.CoCreate
 		{
 			Release = release;
 			// The project group uses order value 350 and make: true.
-			AutoGroup = new global::Shared.DApp.Generic.GTProjectGroup("Creo Elements / Direct Modeling", 350, make: true, new GTGenericProjectCreator(), GTGroupType.Project);
+			AutoGroup = new global::Shared.DApp.Generic.GTProjectGroup("Creo Elements / Direct Modeling", 350, isAutoGroup: true, new GTGenericProjectCreator(), GTGroupType.Project);
 			Name = "Creo Elements / Direct Modeling";
 			SoftwareType = "";
 			Exe = "SolidDesigner.exe";

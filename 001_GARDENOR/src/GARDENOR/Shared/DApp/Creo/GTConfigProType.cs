@@ -20,6 +20,10 @@ namespace GARDENOR.Shared.DApp.Creo {
       Selectable_Page1,
       Selectable_Page2,
       Selectable_Page3,
-      Selectable_All
+      Selectable_All,
+      GlobalMd,
+      SearchmodeMd,
+      ProjectMd,
+      ProjectSearchmodeMd
    }
 }

@@ -108,7 +108,7 @@ namespace GARDENOR.Shared.DApp.Creo
         public override bool HasEducationLicense()
         {
             // Reports the application's education state, not the contents of any licence entry.
-            return GTGlobals.AppStatus.Contains(AppStatus.GTAppStates.Education);
+            return GTGlobals.AppStatus.Contains(global::Shared.AppStatus.GTAppStates.Education);
         }
 
         public override bool IsUnderLicenseControl()
@@ -135,7 +135,7 @@ namespace GARDENOR.Shared.DApp.Creo
         private static bool CheckPsfFile(string licEntry)
         {
             // Outside education mode every entry passes.
-            if (!GTGlobals.AppStatus.Contains(AppStatus.GTAppStates.Education))
+            if (!GTGlobals.AppStatus.Contains(global::Shared.AppStatus.GTAppStates.Education))
             {
                 return true;
             }

@@ -335,14 +335,14 @@ namespace GARDENOR.Shared.DApp.Generic
 
         private void CheckHasErrors()
         {
-            // An error is any severity other than OK and Warning, and a warning is exactly
+            // An error is any severity other than NoError and Warning, and a warning is exactly
             // Warning. A null error object clears both flags.
             HasErrors = ErrorObject != null &&
-                        ErrorObject.Severity != GTErrorObject.GTSeverity.OK &&
+                        ErrorObject.Severity != GTErrorObject.GTSeverity.NoError &&
                         ErrorObject.Severity != GTErrorObject.GTSeverity.Warning;
 
             HasWarnings = ErrorObject != null &&
-                          ErrorObject.Severity != GTErrorObject.GTSeverity.OK &&
+                          ErrorObject.Severity != GTErrorObject.GTSeverity.NoError &&
                           ErrorObject.Severity == GTErrorObject.GTSeverity.Warning;
         }
 

@@ -144,7 +144,7 @@ namespace GARDENOR.Shared.DApp.Generic
             Process.StartInfo.WorkingDirectory = _executionDir;
         }
 
-        protected virtual void OnDo(GTStartBehavior<Lc> behavior, GTAbstractLicenseContext starterContext, bool delete)
+        protected virtual void OnDo(GTStartBehavior<Lc> behavior, GTAbstractLicenseContext starterContext, bool delete = true)
         {
             // The file is opened to append, so these lines follow whatever batch content was
             // written earlier. Paths that are not ASCII are lost under this encoding.
@@ -163,7 +163,7 @@ namespace GARDENOR.Shared.DApp.Generic
         protected abstract void OnDoValidate(IGTBasicProject<P, S, Lc> prj, A app);
 
 
-        protected void SetEnvironmentVariable(string name, string value, ConcurrentBag<string> logMessages)
+        protected void SetEnvironmentVariable(string name, string value, ConcurrentBag<string> logMessages = null)
         {
             if (logMessages != null)
                 logMessages.Add("\tSet " + name + " " + value);

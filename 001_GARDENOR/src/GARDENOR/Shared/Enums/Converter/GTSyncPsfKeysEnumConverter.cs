@@ -25,7 +25,7 @@ namespace GARDENOR.Shared.Enums.Converter
         /// </returns>
         object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return GTEnumHelperUtil.GetDisplayNameAttribute(value as GTPsfSyncType? ?? GTPsfSyncType.Replace);
+            return GTEnumHelperUtil.GetDisplayNameAttribute(value as GTPsfSyncType? ?? GTPsfSyncType.Inherit);
         }
 
         /// <summary>

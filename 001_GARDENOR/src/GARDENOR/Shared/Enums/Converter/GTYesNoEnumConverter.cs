@@ -27,8 +27,8 @@ namespace GARDENOR.Shared.Enums.Converter
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // A value that is not a GTYesNo, including null, is shown as the display name of
-            // GTYesNo.None.
-            return GTEnumHelperUtil.GetDisplayNameAttribute(value as GTYesNo? ?? GTYesNo.None);
+            // GTYesNo.Inherit.
+            return GTEnumHelperUtil.GetDisplayNameAttribute(value as GTYesNo? ?? GTYesNo.Inherit);
         }
 
         /// <summary>

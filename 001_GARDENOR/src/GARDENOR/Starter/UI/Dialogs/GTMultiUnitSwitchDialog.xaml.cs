@@ -61,7 +61,7 @@ namespace GARDENOR.Starter.UI.Dialogs
 
             Units.Children[0].Visibility = Visibility.Visible;
             Navigate();
-            Messenger.Default.Send(new GTAddAppStatus(AppStatus.GTAppStates.ChangeUnit));
+            Messenger.Default.Send(new GTAddAppStatus(global::Shared.AppStatus.GTAppStates.ChangeUnit));
             // Set last so the messenger handlers ignore anything sent while the dialog is still
             // being built.
             _isInit = true;
@@ -126,7 +126,7 @@ namespace GARDENOR.Starter.UI.Dialogs
 
         private void Close(object sender, RoutedEventArgs e)
         {
-            Messenger.Default.Send(new GTRemoveAppStatus(AppStatus.GTAppStates.ChangeUnit, ret => SendClose()));
+            Messenger.Default.Send(new GTRemoveAppStatus(global::Shared.AppStatus.GTAppStates.ChangeUnit, ret => SendClose()));
         }
 
         /// <summary>

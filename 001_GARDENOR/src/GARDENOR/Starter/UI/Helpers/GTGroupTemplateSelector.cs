@@ -13,7 +13,7 @@ namespace GARDENOR.Starter.UI.Helpers
 
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            // Items that are not grouping DTOs, and every group type except GTCategory, get the
+            // Items that are not grouping DTOs, and every group type except Custom, get the
             // standard template.
             DataTemplate template = this.StandardGroup;
             if (!(item is GTProjectGroupingDto grt))
@@ -23,7 +23,7 @@ namespace GARDENOR.Starter.UI.Helpers
 
             switch (grt.GroupType)
             {
-                case GTProjectGrouping.GTCategory:
+                case GTProjectGrouping.Custom:
                     template = this.CustomGroup;
                     break;
                 default:

@@ -25,7 +25,7 @@ namespace CreoApp.DApp.Creo.UI.Info
             #region CREO SETTINGS
 
             // H2
-            doc.Blocks.Add(GARDENOR.Dict.GTFlowDocumentHelper.H2(GTLangUtil.GetTranslation("Creo_Control_Title"), "a_7", skipLine:true));
+            doc.Blocks.Add(GARDENOR.Dict.GTFlowDocumentHelper.H2(GTLangUtil.GetTranslation("Creo_Control_Title"), "a_7", pageBreak:true));
             // Sections are added in a fixed order: settings first, then the delete table, then the
             // write table, so the anchors a_7, a_8 and a_9 follow the page from top to bottom.
             // Blocks append to doc, so calling Create twice on the same document duplicates every

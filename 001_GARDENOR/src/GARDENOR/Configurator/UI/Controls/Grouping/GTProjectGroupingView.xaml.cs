@@ -31,11 +31,11 @@ namespace GARDENOR.Configurator.UI.Controls.Grouping
             _cv.Filter = GroupFilterFunc;
             // Sort keys apply in the order added: group position, then sort position, then the two
             // names as tie-breakers.
-            _cv.SortDescriptions.Add(new SortDescription(nameof(GTGenericProject.GroupPos),ListSortDirection.Ascending));
-            _cv.SortDescriptions.Add(new SortDescription(nameof(GTGenericProject.SortPos),ListSortDirection.Ascending));
+            _cv.SortDescriptions.Add(new SortDescription(nameof(IGTGenericProject.GroupPos),ListSortDirection.Ascending));
+            _cv.SortDescriptions.Add(new SortDescription(nameof(IGTGenericProject.SortPos),ListSortDirection.Ascending));
 
-            _cv.SortDescriptions.Add(new SortDescription(nameof(GTGenericProject.PrjName), ListSortDirection.Ascending));
-            _cv.SortDescriptions.Add(new SortDescription(nameof(GTGenericProject.DisplayName), ListSortDirection.Ascending));
+            _cv.SortDescriptions.Add(new SortDescription(nameof(IGTGenericProject.PrjName), ListSortDirection.Ascending));
+            _cv.SortDescriptions.Add(new SortDescription(nameof(IGTGenericProject.DisplayName), ListSortDirection.Ascending));
             // Registered with this view as recipient, so each message reaches this instance until
             // it is unregistered.
             Messenger.Default.Register<GTSortChangedMessage>(this, Refresh);

@@ -93,7 +93,7 @@ namespace GARDENOR.Core.DApp.Creo.Builder
 
 		public override IGTGenericProject DoCreateOne(GTCreoProjectDto prj)
 		{
-			GTTblSystemEnvDto sysEnv = GTDataBase.GetInstance().GetSystemEnv();
+			GTTblSystemEnvDto sysEnv = GTDataBase.GetInstance().GetSystemEnv(1);
 			GTTblSystemEnvDto mergedSysEnv = new GTTblSystemEnvDto();
 			try
 			{
@@ -292,11 +292,11 @@ namespace GARDENOR.Core.DApp.Creo.Builder
 				|| prj.HighestShipCode == "-1"
 				|| string.Equals(prj.HighestShipCode, "highest", StringComparison.OrdinalIgnoreCase))
 			{
-				return _appRegistry.GetHighestByNameAndRelease(prj.GetCreoRelease().GetDefinitionAttribute(), prj.GetCreoType().GetStringAttribute());
+				return _appRegistry.GetHighestByNameAndRelease(prj.GetCreoRelease().GetDefinitionAttribute(), prj.GetCreoType().GetStringAttribute()) as GTGenericCreoAppDefinition;
 			}
 
 			return _appRegistry.GetHighestBetweenByNameAndRelease(prj.GetCreoRelease().GetDefinitionAttribute(), prj.GetCreoType().GetStringAttribute(),
-				prj.LowestShipCode, prj.HighestShipCode);
+				prj.LowestShipCode, prj.HighestShipCode) as GTGenericCreoAppDefinition;
 		}
 
 		private static void LogProjectError(GTCreoProjectDto prj, GTTblSystemEnvDto mergedSysEnv, Exception e)

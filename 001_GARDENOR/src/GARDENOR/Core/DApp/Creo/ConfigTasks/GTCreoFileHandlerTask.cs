@@ -54,7 +54,7 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
 			if (_sysEnv == null)
 				_sysEnv = prj.SysEnv;
 
-			if (_sysEnv.DelConfigProInHome == SUT.GTYesNo.Yes && File.Exists(UserHomeCpro))
+			if (_sysEnv.DelConfigProInHome == global::Shared.Enums.SUT.GTYesNo.Yes && File.Exists(UserHomeCpro))
 			{
 				Logger.Info(DeletingFileLog, UserHomeCpro);
 				if (!GTFileUtil.Delete(UserHomeCpro, true, false) && GTGlobals.AppStatus.Contains(GTAppStates.Gui))
@@ -72,7 +72,7 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
 				Logger.Info(DeletingFileSkippedLog, UserHomeCpro);
 			}
 
-			if (_sysEnv.DelConfigProInStart == SUT.GTYesNo.Yes && File.Exists(_startDirCpro))
+			if (_sysEnv.DelConfigProInStart == global::Shared.Enums.SUT.GTYesNo.Yes && File.Exists(_startDirCpro))
 			{
 				Logger.Info(DeletingFileLog, _startDirCpro);
 
@@ -93,7 +93,7 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
 
 			// Unlike the other three checks, this text-dir config.pro is deleted only when the GUI
 			// state is present.
-			if (_sysEnv.DelConfigProInText == SUT.GTYesNo.Yes && File.Exists(_txtDirCpro) &&
+			if (_sysEnv.DelConfigProInText == global::Shared.Enums.SUT.GTYesNo.Yes && File.Exists(_txtDirCpro) &&
 			    GTGlobals.AppStatus.Contains(GTAppStates.Gui))
 			{
 				Logger.Info(DeletingFileLog, _txtDirCpro);
@@ -113,7 +113,7 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
 				Logger.Info(DeletingFileSkippedLog, _txtDirCpro);
 			}
 
-			if (_sysEnv.DelConfigSupInText == SUT.GTYesNo.Yes && File.Exists(_txtDirCsup))
+			if (_sysEnv.DelConfigSupInText == global::Shared.Enums.SUT.GTYesNo.Yes && File.Exists(_txtDirCsup))
 			{
 				Logger.Info(DeletingFileLog, _txtDirCsup);
 
@@ -192,21 +192,21 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
 
 				// A file that does not exist needs no rights check. "has rwx" is logged afterwards
 				// whether or not the check ran.
-				if (_sysEnv.DelConfigProInHome == SUT.GTYesNo.Yes && File.Exists(UserHomeCpro) &&
+				if (_sysEnv.DelConfigProInHome == global::Shared.Enums.SUT.GTYesNo.Yes && File.Exists(UserHomeCpro) &&
 				    !GTFileUtil.HasWriteAccessToFile(UserHomeCpro, logContent))
 					throw new GTValidationException(Err4, "Insufficient rights for file " + UserHomeCpro,
 						GTErrorObject.GTSeverity.Error);
 
 				logContent.Add("\t" + UserHomeCpro + " has rwx");
 
-				if (_sysEnv.DelConfigProInStart == SUT.GTYesNo.Yes && File.Exists(_startDirCpro) &&
+				if (_sysEnv.DelConfigProInStart == global::Shared.Enums.SUT.GTYesNo.Yes && File.Exists(_startDirCpro) &&
 				    !GTFileUtil.HasWriteAccessToFile(_startDirCpro, logContent))
 					throw new GTValidationException(Err4, "Insufficient rights for file " + _startDirCpro,
 						GTErrorObject.GTSeverity.Error);
 
 				logContent.Add("\t" + _startDirCpro + " has rwx");
 
-				if (_sysEnv.DelConfigProInText == SUT.GTYesNo.Yes && File.Exists(_txtDirCpro) &&
+				if (_sysEnv.DelConfigProInText == global::Shared.Enums.SUT.GTYesNo.Yes && File.Exists(_txtDirCpro) &&
 				    !GTFileUtil.HasWriteAccessToFile(_txtDirCpro, logContent))
 					throw new GTValidationException(Err4, "Insufficient rights for file " + _txtDirCpro,
 						GTErrorObject.GTSeverity.Error);
@@ -216,7 +216,7 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
 
 				// Only the folder's writability is checked here, and only when config.sup copying
 				// is on.
-				if (prj.SysEnv.CopyConfigSup == SUT.GTYesNo.Yes && !GTFileUtil.HasWriteAccessToFolder(
+				if (prj.SysEnv.CopyConfigSup == global::Shared.Enums.SUT.GTYesNo.Yes && !GTFileUtil.HasWriteAccessToFolder(
 					    app.AppDefinition.GetTextDir(), logContent))
 					throw new GTValidationException(Err4, "Insufficient rights for file " + app.AppDefinition.GetTextDir(),
 						GTErrorObject.GTSeverity.Error);
@@ -267,13 +267,13 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
 		{
 			// Syncing needs both the project flag and write access to the text dir. Otherwise only
 			// the reason is logged.
-			if (prj.Prj.SutSyncProekeys == SUT.GTYesNo.Yes &&
+			if (prj.Prj.SutSyncProekeys == global::Shared.Enums.SUT.GTYesNo.Yes &&
 			    GTFileUtil.HasWriteAccessToFolder(app.AppDefinition.GetTextDir()))
 			{
 				logMessages.Add("Sync psf files is enabled");
 				// With project-only keys, if the user must define a key and none is set, every key
 				// in PsfKeyList is synced. Otherwise only TxtProeKey is synced.
-				if (prj.SysEnv.SutOnlyProjectkey == SUT.GTYesNo.Yes)
+				if (prj.SysEnv.SutOnlyProjectkey == global::Shared.Enums.SUT.GTYesNo.Yes)
 					if (((GTCreoProject) prj).UserMustDefine && prj.Prj.TxtProeKey.IsEmpty())
 						foreach (var psfKeyUsageDto in ((GTCreoProject) prj).PsfKeyList)
 							CopyProjectKeyOnly(psfKeyUsageDto.PsfKey, prj.Prj.TxtApplprojectdir, app, logMessages);
@@ -284,7 +284,7 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
 			}
 			else
 			{
-				if (prj.Prj.SutSyncProekeys == SUT.GTYesNo.Yes &&
+				if (prj.Prj.SutSyncProekeys == global::Shared.Enums.SUT.GTYesNo.Yes &&
 				    !GTFileUtil.HasWriteAccessToFolder(app.AppDefinition.GetTextDir()))
 					logMessages.Add("Error: Missing Write Permission in " + app.AppDefinition.GetTextDir());
 

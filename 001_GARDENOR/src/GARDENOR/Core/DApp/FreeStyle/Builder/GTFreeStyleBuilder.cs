@@ -65,7 +65,7 @@ namespace GARDENOR.Core.DApp.FreeStyle.Builder
         /// </summary>
         public override IGTGenericProject DoCreateOne(GTFreeStyleProjectDto prj)
         {
-            var gardenorSysEnv = GTDataBase.GetInstance().GetSystemEnv();
+            var gardenorSysEnv = GTDataBase.GetInstance().GetSystemEnv(1);
             var sysEnv = new GTTblSystemEnvDto();
             try
             {

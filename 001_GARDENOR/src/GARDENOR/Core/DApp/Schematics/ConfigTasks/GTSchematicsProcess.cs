@@ -23,14 +23,14 @@ namespace GARDENOR.Core.DApp.Schematics.ConfigTasks
                 // "creoschematics" is the process name watched, and SchematicsFound is the state
                 // reported while it runs.
                 var startBehavior = new GTStartBehavior<GTUnlicensedAutoProjectContext>(
-                        projectId: prj.Prj.IntProjectId,
-                        projectContext: prj.LicenseContext,
-                        folderName: null,
-                        fileName: GetTempFile(),
-                        constTxtExecProcess: "creoschematics",
-                        constTxtExecProcessActive: GTAppStates.SchematicsFound,
-                        errorExecProcess: "",
-                        update: prj.SendProgressDetail);
+                        pid: prj.Prj.IntProjectId,
+                        licenseContext: prj.LicenseContext,
+                        workingDir: null,
+                        startBatchFile: GetTempFile(),
+                        processName: "creoschematics",
+                        foundStatus: GTAppStates.SchematicsFound,
+                        progressMessage: "",
+                        sendProgressMessage: prj.SendProgressDetail);
                 OnDo(startBehavior, prj.StarterLicenseContext);
             }
             catch (GTHasNoValidLicenseException)

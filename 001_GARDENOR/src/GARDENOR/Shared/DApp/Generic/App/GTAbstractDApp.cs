@@ -100,8 +100,8 @@ namespace GARDENOR.Shared.DApp.Generic.App
 
         public bool HasErrors()
         {
-            // Only severities above Warning count. Null, None and Warning all return false.
-            return ErrorObject != null && ErrorObject.Severity != GTErrorObject.GTSeverity.None &&
+            // Only severities above Warning count. Null, NoError and Warning all return false.
+            return ErrorObject != null && ErrorObject.Severity != GTErrorObject.GTSeverity.NoError &&
                    ErrorObject.Severity != GTErrorObject.GTSeverity.Warning;
         }
 
