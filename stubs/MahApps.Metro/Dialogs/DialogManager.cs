@@ -5,7 +5,7 @@ using System.Windows;
 
 namespace MahApps.Metro.Controls.Dialogs
 {
-    public static class DialogManager
+    public static partial class DialogManager
     {
         public static Task<MessageDialogResult> ShowMessageAsync(this MetroWindow window, string title, string message,
             MessageDialogStyle style = MessageDialogStyle.Affirmative, MetroDialogSettings settings = null)
