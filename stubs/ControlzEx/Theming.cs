@@ -1,5 +1,6 @@
 // Stand-in for ControlzEx (not served here): ControlzEx.Theming as the theme switchers call it.
-// A theme is a resource dictionary; changing the theme swaps it in the application's merged dictionaries.
+// A theme is a resource dictionary; changing the theme swaps it in the application's merged
+// dictionaries.
 using System;
 using System.Collections.Generic;
 using System.IO;

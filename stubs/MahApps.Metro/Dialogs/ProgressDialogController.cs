@@ -1,5 +1,6 @@
 // Stand-in for MahApps.Metro (not served here): the progress dialog, a small WPF window with the
-// message and a progress bar (0 to 1). Its methods may be called from any thread.
+// message and a progress bar (0 to 1). Its methods may be called from any thread; they are queued
+// on the window's thread in the order of the calls.
 using System;
 using System.Threading.Tasks;
 using System.Windows;
@@ -39,8 +40,7 @@ namespace MahApps.Metro.Controls.Dialogs
 
         public Task CloseAsync()
         {
-            Run(() => _window.Close());
-            return Task.CompletedTask;
+            return Run(() => _window.Close());
         }
 
         public void SetIndeterminate()
@@ -67,9 +67,9 @@ namespace MahApps.Metro.Controls.Dialogs
             Run(() => _window.Title = title);
         }
 
-        private void Run(Action action)
+        private Task Run(Action action)
         {
-            _window.Dispatcher.Invoke(action);
+            return _window.Dispatcher.InvokeAsync(action).Task;
         }
     }
 }
