@@ -9,7 +9,6 @@ using Shared.DApp.Generic;
 using Shared.License;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using ICSharpCode.AvalonEdit.Search;
 using GARDENOR.Shared.DApp.Generic.App;
 using GARDENOR.Shared.DB;
 using Shared.DB.Enums;
