@@ -27,10 +27,62 @@ namespace MahApps.Metro.Controls
     }
 
     /// <summary>
-    /// A box to type a number in.
+    /// A box to type a number in. Value is the number typed (null when the text is no number), held
+    /// at most at Maximum; each change of it raises ValueChanged.
     /// </summary>
     public class NumericUpDown : TextBox
     {
+        public static readonly DependencyProperty ValueProperty =
+            DependencyProperty.Register(nameof(Value), typeof(double?), typeof(NumericUpDown),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged, CoerceValue));
+
+        public static readonly DependencyProperty MaximumProperty =
+            DependencyProperty.Register(nameof(Maximum), typeof(double), typeof(NumericUpDown),
+                new PropertyMetadata(double.MaxValue, (d, e) => d.CoerceValue(ValueProperty)));
+
+        public static readonly RoutedEvent ValueChangedEvent =
+            EventManager.RegisterRoutedEvent(nameof(ValueChanged), RoutingStrategy.Bubble,
+                typeof(RoutedPropertyChangedEventHandler<double?>), typeof(NumericUpDown));
+
+        public event RoutedPropertyChangedEventHandler<double?> ValueChanged
+        {
+            add => AddHandler(ValueChangedEvent, value);
+            remove => RemoveHandler(ValueChangedEvent, value);
+        }
+
+        public double? Value
+        {
+            get => (double?) GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
+        }
+
+        public double Maximum
+        {
+            get => (double) GetValue(MaximumProperty);
+            set => SetValue(MaximumProperty, value);
+        }
+
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            base.OnTextChanged(e);
+            SetCurrentValue(ValueProperty, double.TryParse(Text, out var value) ? value : (double?) null);
+        }
+
+        private static object CoerceValue(DependencyObject d, object value)
+        {
+            var maximum = ((NumericUpDown) d).Maximum;
+            return value is double number && number > maximum ? maximum : value;
+        }
+
+        private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var box = (NumericUpDown) d;
+            var value = (double?) e.NewValue;
+            // The text is rewritten only where it does not already show the value.
+            if (value != (double.TryParse(box.Text, out var shown) ? shown : (double?) null))
+                box.SetCurrentValue(TextProperty, value?.ToString() ?? string.Empty);
+            box.RaiseEvent(new RoutedPropertyChangedEventArgs<double?>((double?) e.OldValue, (double?) e.NewValue, ValueChangedEvent));
+        }
     }
 
     /// <summary>
