@@ -7,6 +7,7 @@ using CommonServiceLocator;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using RENNELIO.Config;
+using RENNELIO.i18n;
 using RENNELIO.Messages;
 using RENNELIO.Themes;
 using RENNELIO.UI;
@@ -49,6 +50,7 @@ namespace RENNELIO
             // log.
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             InitLanguage(null, e);
+            GTLangUtil.SetDefaultLanguage();
             GTGlobals.Init(BlueThemeXml, LightThemeXml, DarkThemeXml);
             GTGlobals.ThemeManager.SetDefaultTheme();
             // MainWindow cancels its own closing and sends GTShutdownMessage, so this handler is

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
 using RENNELIO.UI;
-using RENNELIO.UI.GTStartPage;
+using static RENNELIO.UI.GTStartPage;
 
 namespace cyrevo
 {

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using RENNELIO.UI;
-using RENNELIO.UI.GTStartPage; 
+using static RENNELIO.UI.GTStartPage; 
 
 namespace cyrevo
 {

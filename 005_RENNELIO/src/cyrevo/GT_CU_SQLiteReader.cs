@@ -10,7 +10,7 @@ using cyrevo.UI;
 using GalaSoft.MvvmLight.Messaging;
 using RENNELIO;
 using RENNELIO.Messages;
-using RENNELIO.UI.GTStartPage;
+using static RENNELIO.UI.GTStartPage;
 
 namespace cyrevo
 {

@@ -4,7 +4,7 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using cyrevo;
 using cyrevo.Util;
-using GTStartPage;
+using static RENNELIO.UI.GTStartPage;
 using RENNELIO.i18n;
 using RENNELIO.Messages;
 using RENNELIO.ViewModel;

@@ -611,7 +611,7 @@ namespace cyrevo.UI
                     break;
                 }
             }
-            Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top));
+            Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, false));
         }
 
         private void ConfEditor_Reload_Click(object sender, RoutedEventArgs e)
@@ -649,13 +649,13 @@ namespace cyrevo.UI
                     {
                         if (ret == MessageDialogResult.Affirmative)
                         {
-                            Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top));
+                            Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, false));
                         }
                     }));
             }
             else
             {
-                Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top));
+                Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, false));
             }
         }
 

@@ -14,11 +14,13 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using static RENNELIO.UI.GTStartPage;
-using Messages = RENNELIO.Messages;
 
 
 namespace cyrevo.UI
 {
+    // Declared inside the namespace so that it wins over the namespace cyrevo.Messages.
+    using Messages = RENNELIO.Messages;
+
     /// <summary>
     /// Interaktionslogik für GTSaveDialog.xaml
     /// </summary>
