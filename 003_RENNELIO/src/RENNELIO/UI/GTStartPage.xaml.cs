@@ -456,6 +456,8 @@ namespace RENNELIO.UI
 
         private void License_OK_Button_Click(object sender, RoutedEventArgs e)
         {
+            // The folder does not exist before the first shutdown has saved the settings.
+            Directory.CreateDirectory(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "galrora"));
             // File.Create returns an open stream that is not disposed here, so the file stays open
             // until that stream is finalised.
             File.Create(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "galrora", "GENIUS_TOOLS_MaterialBrowser_accept.txt"));

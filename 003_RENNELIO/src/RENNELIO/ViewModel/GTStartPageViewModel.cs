@@ -1,14 +1,10 @@
 using GalaSoft.MvvmLight.Messaging;
-using Draletor.Daten;
 using GT_Material_Browser;
 using GT_Material_Browser.Daten;
 using GT_Material_Browser.Properties;
 using GT_Material_Browser.UI;
 using GT_Material_Browser.ViewModel;
-using RENNELIO.Context;
-using RENNELIO.Daten;
 using RENNELIO.Messages;
-using RENNELIO.View;
 using MahApps.Metro.Controls.Dialogs;
 
 using System;
