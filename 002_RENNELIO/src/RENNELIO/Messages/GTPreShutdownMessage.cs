@@ -1,0 +1,9 @@
+namespace RENNELIO.Messages
+{
+    /// <summary>
+    /// Sent before shutdown; GTConfig writes its settings when it arrives.
+    /// </summary>
+    internal class GTPreShutdownMessage
+    {
+    }
+}
