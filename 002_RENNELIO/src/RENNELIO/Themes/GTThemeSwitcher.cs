@@ -45,6 +45,8 @@ namespace RENNELIO.Themes
             try
             {
                 SwitchTheme("LightTheme", BaseDark);
+                // The stored accent alone would start the next run in the light theme.
+                GTGlobals.Config.Set("theme", "DarkTheme");
                 return true;
             }
             catch (Exception ex)

@@ -30,6 +30,8 @@ namespace RENNELIO.Themes {
         public static bool DarkTheme ( ) {
             try {
                 SwitchTheme ( "LightTheme", BaseDark );
+                // The stored accent alone would start the next run in the light theme.
+                GTGlobals.Config.Set("theme", "DarkTheme");
             } catch ( Exception e ) {
                 Console.WriteLine ( e );
                 return false;
