@@ -133,7 +133,7 @@ namespace DataImporter
 
                 for (int i = 0; i < 3; i++)
                 {
-                    imgPath = Path.Combine(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_db_thumbnail_path"), folders[i]);
+                    imgPath = Path.Combine(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_db_thumbnail_path"), folders[i]);
                     if (!Directory.Exists(imgPath))
                     {
                         try

@@ -58,19 +58,19 @@ namespace DataImporter
         {
             bool bol = true;
 
-            if (string.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_csv_rule_file").Trim()) || !File.Exists(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_csv_rule_file").Trim()))
+            if (string.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_csv_rule_file").Trim()) || !File.Exists(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_csv_rule_file").Trim()))
             {
-                sharedMethods.logger("ERROR: ConfigOption \"drabevo_dataimporter_csv_rule_file\" does not exist or is defined wrong");
+                sharedMethods.logger("ERROR: ConfigOption \"gtl_dataimporter_csv_rule_file\" does not exist or is defined wrong");
                 bol = false;
             }
-            if (string.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_csv_header_bool")))
+            if (string.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_csv_header_bool")))
             {
-                sharedMethods.logger("ERROR: ConfigOption \"drabevo_dataimporter_csv_header_bool\" is not defined");
+                sharedMethods.logger("ERROR: ConfigOption \"gtl_dataimporter_csv_header_bool\" is not defined");
                 bol = false;
             }
-            if (string.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_csv_separator_char")))
+            if (string.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_csv_separator_char")))
             {
-                sharedMethods.logger("ERROR: ConfigOption \"drabevo_dataimporter_csv_separator_char\" is not defined");
+                sharedMethods.logger("ERROR: ConfigOption \"gtl_dataimporter_csv_separator_char\" is not defined");
                 bol = false;
             }
 
@@ -81,7 +81,7 @@ namespace DataImporter
         {
             try
             {
-                foreach (string line in File.ReadLines(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_csv_rule_file"))))
+                foreach (string line in File.ReadLines(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_csv_rule_file"))))
                 {
                     // Each rule line must be key=value with both parts non-blank. A blank line, a
                     // repeated key or a second '=' rejects the whole template.
@@ -99,7 +99,7 @@ namespace DataImporter
                 sharedMethods.logger("\r\n");
                 // Without a header line, rule values must be column indices. With a header, they
                 // are column titles that headerTransform resolves for each file.
-                if (!CfgParser.getInstance().GetConfigoptionAsBool("drabevo_dataimporter_csv_header_bool"))
+                if (!CfgParser.getInstance().GetConfigoptionAsBool("gtl_dataimporter_csv_header_bool"))
                 {
                     return minPositionsTemplate(csvStartTemplate);
                 }
@@ -119,13 +119,13 @@ namespace DataImporter
             {
                 // The pause comes before listing files, presumably so files still being written
                 // can finish. A bad value is only logged and reading goes on.
-                Thread.Sleep(CfgParser.getInstance().GetConfigoptionAsInt("drabevo_dataimporter_sleeptime_int"));
+                Thread.Sleep(CfgParser.getInstance().GetConfigoptionAsInt("gtl_dataimporter_sleeptime_int"));
             }
             catch (Exception ex)
             {
                 sharedMethods.logger("ERROR: Badly set sleeptime" + "\r\n" + ex.ToString() + "\r\n" + "Please check if your data has been imported properly");
             }
-            foreach (string dir in Directory.GetFiles(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_polling_dir")), "*.csv"))
+            foreach (string dir in Directory.GetFiles(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir")), "*.csv"))
             {
                 csvFilePathList.Add(dir);
             }
@@ -142,7 +142,7 @@ namespace DataImporter
                     csvFileLineList[j] = csvFileLineList[j].Trim();
                     // A line without the separator is accepted only when the template has fewer
                     // than two keys, meaning a single column.
-                    if (csvFileLineList[j].Contains(CfgParser.getInstance().GetConfigoptionsAsChar("drabevo_dataimporter_csv_separator_char")) || (csvStartTemplate.Keys.Count < 2))
+                    if (csvFileLineList[j].Contains(CfgParser.getInstance().GetConfigoptionsAsChar("gtl_dataimporter_csv_separator_char")) || (csvStartTemplate.Keys.Count < 2))
                     {
                         try
                         {
@@ -151,7 +151,7 @@ namespace DataImporter
                         catch (Exception ex)
                         {
                             sharedMethods.logger(string.Format("{0}" + Environment.NewLine, ex.ToString()) + "in this line:" + Environment.NewLine + string.Format("{0}" + Environment.NewLine, csvFileLineList[j]) + "of current file:" + Environment.NewLine + string.Format("{0}", csvFilePathList[i]));
-                            sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+                            sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
                             // Every error path moves the whole file to the error folder and clears
                             // the lines and collected records. After the break, the hand-off below
                             // finds an empty list, so no record from a faulty file is passed on.
@@ -160,13 +160,13 @@ namespace DataImporter
                         }
                         // With a header option, line 0 only builds the column map and is not
                         // imported as a record.
-                        if (CfgParser.getInstance().GetConfigoptionAsBool("drabevo_dataimporter_csv_header_bool") && (j == 0))
+                        if (CfgParser.getInstance().GetConfigoptionAsBool("gtl_dataimporter_csv_header_bool") && (j == 0))
                         {
                             csvWorkTemplate = headerTransform(csvLineAtoms);
                             if (!minPositionsTemplate(csvWorkTemplate))
                             {
                                 sharedMethods.logger("ERROR: Headerline" + Environment.NewLine + string.Format("{0}" + Environment.NewLine, csvFileLineList[j]) + "in file" + Environment.NewLine + string.Format("{0}" + Environment.NewLine, csvFilePathList[i]) + "does not fit into the current template");
-                                sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+                                sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
                                 fileClear();
                                 break;
                             }
@@ -180,7 +180,7 @@ namespace DataImporter
                             if (csvLineAtoms.Count <= maxValue)
                             {
                                 sharedMethods.logger("ERROR: CSV-line" + Environment.NewLine + string.Format("{0}" + Environment.NewLine, csvFileLineList[j]) + "in file" + Environment.NewLine + string.Format("{0}" + Environment.NewLine, csvFilePathList[i]) + "does not contain the right amount of separators");
-                                sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+                                sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
                                 fileClear();
                                 break;
                             }
@@ -193,7 +193,7 @@ namespace DataImporter
                             }catch(Exception ex)
                             {
                                 sharedMethods.logger("ERROR: At least one key or value doesn't fit the necessary format in file" + Environment.NewLine + string.Format("{0}" + Environment.NewLine, csvFilePathList[i]) + "line" + Environment.NewLine + string.Format("{0}" + Environment.NewLine, csvFileLineList[j]) + ex.ToString());
-                                sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+                                sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
                                 fileClear();
                                 // This break leaves only the key loop; the line checks below still
                                 // run on a partial record.
@@ -202,14 +202,14 @@ namespace DataImporter
                         }
                         // A record is kept only if it has "name", "Name" or the configured reverse
                         // lookup key when that option is not empty.
-                        if (actlineObject.ContainsKey("name") || actlineObject.ContainsKey("Name") || ((CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_reverse_lookup_parameter") != "") && (actlineObject.ContainsKey(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_reverse_lookup_parameter")))))
+                        if (actlineObject.ContainsKey("name") || actlineObject.ContainsKey("Name") || ((CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_reverse_lookup_parameter") != "") && (actlineObject.ContainsKey(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_reverse_lookup_parameter")))))
                         {
                             rawObjectDicList.Add(actlineObject);
                         }
                         else
                         {
                             sharedMethods.logger("ERROR: Line " + Environment.NewLine + string.Format("{0}", csvFileLineList[j]) + Environment.NewLine + "in File" + Environment.NewLine + Path.GetFileName(string.Format("{0}", csvFilePathList[i])) + Environment.NewLine + "does not contain the necessary attribute \"name\"");
-                            sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+                            sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
                             fileClear();
                             break;
                         }
@@ -217,8 +217,8 @@ namespace DataImporter
                     }
                     else
                     {
-                        sharedMethods.logger("ERROR: Line" + Environment.NewLine + string.Format("{0}", csvFileLineList[j]) + Environment.NewLine + "in file " + Path.GetFileName(string.Format("{0}", csvFilePathList[i])) + " does not contain the right Separator: \"" + string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_csv_separator_char")) + "\"");
-                        sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+                        sharedMethods.logger("ERROR: Line" + Environment.NewLine + string.Format("{0}", csvFileLineList[j]) + Environment.NewLine + "in file " + Path.GetFileName(string.Format("{0}", csvFilePathList[i])) + " does not contain the right Separator: \"" + string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_csv_separator_char")) + "\"");
+                        sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
                         fileClear();
                         break;
                     }
@@ -237,13 +237,13 @@ namespace DataImporter
                 catch (Exception ex)
                 {
                     sharedMethods.logger("ERROR: At least one line of file" + Environment.NewLine + string.Format("{0}" + Environment.NewLine, csvFilePathList[i]) + "could not be transformed into a tblObject" + Environment.NewLine + ex.ToString());
-                    sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+                    sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
                 }
                 rawObjectDicList.Clear();
                 csvWorkTemplate.Clear();
                 csvFileLineList.Clear();
             }
-            if (Directory.GetFiles(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_polling_dir")), "*.csv").Any())
+            if (Directory.GetFiles(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir")), "*.csv").Any())
             {
                 return true;
             }
@@ -327,7 +327,7 @@ namespace DataImporter
         private List<string> separate(string _line)
         {
             List<string> output = new List<string>();
-            string[] substrings = _line.Split(CfgParser.getInstance().GetConfigoptionsAsChar("drabevo_dataimporter_csv_separator_char"));
+            string[] substrings = _line.Split(CfgParser.getInstance().GetConfigoptionsAsChar("gtl_dataimporter_csv_separator_char"));
             // An odd total number of quotes throws, and readCsv then moves the file to the error
             // folder.
             if ((_line.Where(x => x == '"').Count() % 2) == 0)
@@ -335,7 +335,7 @@ namespace DataImporter
                 string workstring = "";
                 for (int i = 0; i < substrings.Count(); i++)
                 {
-                    workstring += (workstring != "") ? Convert.ToString(CfgParser.getInstance().GetConfigoptionsAsChar("drabevo_dataimporter_csv_separator_char")) : "";
+                    workstring += (workstring != "") ? Convert.ToString(CfgParser.getInstance().GetConfigoptionsAsChar("gtl_dataimporter_csv_separator_char")) : "";
                     workstring += substrings[i];
                     if ((workstring.Where(x => x == '"').Count() % 2) == 0)
                     {

@@ -19,7 +19,7 @@ namespace DataImporter
                 string jsonString = "";
 
                 // An empty batch size is stored as zero, which is passed to the service as is.
-                if (String.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_rest_query_int")))
+                if (String.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_rest_query_int")))
                 {
                     objectCounter = 0;
                 }
@@ -27,26 +27,26 @@ namespace DataImporter
                 {
                     try
                     {
-                        objectCounter = CfgParser.getInstance().GetConfigoptionAsInt("drabevo_dataimporter_rest_query_int");
+                        objectCounter = CfgParser.getInstance().GetConfigoptionAsInt("gtl_dataimporter_rest_query_int");
                     }
                     catch(Exception e)
                     {
-                        sharedMethods.logger("ERROR: The value of \"drabevo_dataimporter_rest_query_int\" is no proper int value. It is set as "+ CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_rest_query_int") + e.ToString());
+                        sharedMethods.logger("ERROR: The value of \"gtl_dataimporter_rest_query_int\" is no proper int value. It is set as "+ CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_rest_query_int") + e.ToString());
                         return false;
                     }
                 }
 
                 //If only a query interval is requested, several queries need to be done
-                if (!String.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_rest_query_days"))
-                    && (CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_rest_query_days").Trim() != "0"))
+                if (!String.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_rest_query_days"))
+                    && (CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_rest_query_days").Trim() != "0"))
                 {
                     try
                     {
-                        queryDays = CfgParser.getInstance().GetConfigoptionAsInt("drabevo_dataimporter_rest_query_days");
+                        queryDays = CfgParser.getInstance().GetConfigoptionAsInt("gtl_dataimporter_rest_query_days");
                     }
                     catch (Exception e)
                     {
-                        sharedMethods.logger("ERROR: The value of \"drabevo_dataimporter_rest_query_days\" is no proper int value. It is set as " + CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_rest_query_days")+e.ToString());
+                        sharedMethods.logger("ERROR: The value of \"gtl_dataimporter_rest_query_days\" is no proper int value. It is set as " + CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_rest_query_days")+e.ToString());
                         return false;
                     }
 
@@ -109,7 +109,7 @@ namespace DataImporter
                                 // The count appended to the query URL grows by one batch per
                                 // round, e.g. batch 50 gives 50, 100, 150 until the last item
                                 // falls before the window.
-                                objectCounter += CfgParser.getInstance().GetConfigoptionAsInt("drabevo_dataimporter_rest_query_int");
+                                objectCounter += CfgParser.getInstance().GetConfigoptionAsInt("gtl_dataimporter_rest_query_int");
                                 // The next response holds the earlier items again, so dates from
                                 // the previous round are dropped to avoid counting them twice.
                                 dates.Clear();
@@ -117,7 +117,7 @@ namespace DataImporter
                             }
                             catch(Exception e)
                             {
-                                sharedMethods.logger("ERROR: Your interval at \"drabevo_dataimporter_rest_query_int\" is probably set to big"+ e.ToString());
+                                sharedMethods.logger("ERROR: Your interval at \"gtl_dataimporter_rest_query_int\" is probably set to big"+ e.ToString());
                                 return false;
                             }
                         }
@@ -129,8 +129,8 @@ namespace DataImporter
                             {
                                 DateTime someDate = dates[i].Date;
                                 //date before the query interval
-                                if ((DateTime.Compare(someDate, DateTime.Now.Date.AddDays(-CfgParser.getInstance().GetConfigoptionAsInt("drabevo_dataimporter_rest_query_days"))) < 0)
-                                && (!String.IsNullOrEmpty(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_rest_query_days"))) && (CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_rest_query_days") != "0"))
+                                if ((DateTime.Compare(someDate, DateTime.Now.Date.AddDays(-CfgParser.getInstance().GetConfigoptionAsInt("gtl_dataimporter_rest_query_days"))) < 0)
+                                && (!String.IsNullOrEmpty(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_rest_query_days"))) && (CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_rest_query_days") != "0"))
                                 {
                                     dates.Remove(dates[i]);
                                 }
@@ -163,7 +163,7 @@ namespace DataImporter
                 // is not overwritten.
                 if (json["items"].Children().Count() != 0)
                 {
-                    File.WriteAllText(Path.Combine(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_polling_dir"), "_wcRest.json"), jsonString);
+                    File.WriteAllText(Path.Combine(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir"), "_wcRest.json"), jsonString);
                 }
                 else
                 {
@@ -172,7 +172,7 @@ namespace DataImporter
 
                 // The stylesheet path is trimmed of spaces, tabs and line breaks that the
                 // configuration value may carry.
-                return sharedMethods.jsonXmler(true, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wc_rest_xslt").Trim(new char[] { ' ', '\t', '\r', '\n' }));
+                return sharedMethods.jsonXmler(true, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_rest_xslt").Trim(new char[] { ' ', '\t', '\r', '\n' }));
             }
             catch (Exception e)
             {
@@ -192,7 +192,7 @@ namespace DataImporter
             JsonSerializer serializer = new JsonSerializer();
             string restResponse = "";
 
-            using (JsonTextReader reader = new JsonTextReader(new StreamReader((sharedMethods.webStream(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wc_rest_query")) + urlInt.ToString()).GetResponseStream()))))
+            using (JsonTextReader reader = new JsonTextReader(new StreamReader((sharedMethods.webStream(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_rest_query")) + urlInt.ToString()).GetResponseStream()))))
             {
                 restResponse = serializer.Deserialize(reader).ToString();
             }

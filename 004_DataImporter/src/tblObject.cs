@@ -123,7 +123,7 @@ namespace DataImporter
 
             try
             {
-                using (SQLiteConnection objConnectDB = new SQLiteConnection("URI=file:" + cfg.GetConfigoptionAsString("drabevo_dataimporter_db_path")))
+                using (SQLiteConnection objConnectDB = new SQLiteConnection("URI=file:" + cfg.GetConfigoptionAsString("gtl_dataimporter_db_path")))
                 {
                     objConnectDB.Open();
 
@@ -170,13 +170,13 @@ namespace DataImporter
                                                 // The configured change parameter acts as a revision
                                                 // stamp: when its stored value equals the incoming
                                                 // one the whole record is skipped.
-                                                if (oldParamReader["name"].ToString() == cfg.GetConfigoptionAsString("drabevo_dataimporter_change_parameter"))
+                                                if (oldParamReader["name"].ToString() == cfg.GetConfigoptionAsString("gtl_dataimporter_change_parameter"))
                                                 {
                                                     oldDate = oldParamReader["value"].ToString();
                                                     sharedMethods.logger("OldDate: " + oldDate);
                                                     foreach (KeyValuePair<string, string> pair in parameters)
                                                     {
-                                                        if (pair.Key == cfg.GetConfigoptionAsString("drabevo_dataimporter_change_parameter"))
+                                                        if (pair.Key == cfg.GetConfigoptionAsString("gtl_dataimporter_change_parameter"))
                                                         {
                                                             // If the incoming parameters hold the key several
                                                             // times, the last occurrence wins.
@@ -239,10 +239,10 @@ namespace DataImporter
                                 rdTableReader01.Dispose();
                                 objCommandDB.CommandText = "SELECT MAX(objID) FROM tblobjects";
 
-                                // New ids are MAX(objID)+1 read inside the same transaction; this
-                                // throws if the table is empty, because MAX returns NULL and
-                                // int.Parse fails on an empty string.
-                                objId = int.Parse(objCommandDB.ExecuteScalar().ToString()) + 1;
+                                // New ids are MAX(objID)+1 read inside the same transaction; an
+                                // empty table gives NULL, so the first object gets id 1.
+                                object maxId = objCommandDB.ExecuteScalar();
+                                objId = (maxId is DBNull ? 0 : int.Parse(maxId.ToString())) + 1;
 
                                 // sInsert is only a log line and a marker that a new row was
                                 // created; the parameterised insert below is what runs.
@@ -461,7 +461,7 @@ namespace DataImporter
                     case "thumbnail":
                         try
                         {
-                            if (!String.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_db_thumbnail_path")))
+                            if (!String.IsNullOrWhiteSpace(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_db_thumbnail_path")))
                             {
                                 if (thumbnail != null && !String.IsNullOrEmpty(thumbnail[0]) && !String.IsNullOrEmpty(thumbnail[1]) && !String.IsNullOrEmpty(thumbnail[2]))
                                 {
@@ -475,7 +475,7 @@ namespace DataImporter
                                         sharedMethods.logger("Trying to get thumbnail via Rest-Api");
                                         string restThumbnail = "";
                                         JsonSerializer jsons = new JsonSerializer();
-                                        using (JsonTextReader rest = new JsonTextReader(new StreamReader(sharedMethods.webStream(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wc_server").Trim(' ', '\t', '\r', '\n') + "/servlet/rest/visualization/objects/" + thumbnail[1]).GetResponseStream())))
+                                        using (JsonTextReader rest = new JsonTextReader(new StreamReader(sharedMethods.webStream(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_server").Trim(' ', '\t', '\r', '\n') + "/servlet/rest/visualization/objects/" + thumbnail[1]).GetResponseStream())))
                                         {
                                             restThumbnail = jsons.Deserialize(rest).ToString();
                                             if (!restThumbnail.Contains("twodthumbnail"))
@@ -500,8 +500,7 @@ namespace DataImporter
                                             }
                                         }
                                     }
-                                    stringBase64.stringConverter(thumbnail);
-                                    var picName = stringBase64.thumbSaver(thumbnail[0]);
+                                    var picName = stringBase64.stringConverter(thumbnail) ? stringBase64.thumbSaver(thumbnail[0]) : "";
                                     if (picName != "")
                                     {
                                         image = picName;

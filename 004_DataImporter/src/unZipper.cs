@@ -10,14 +10,14 @@ namespace DataImporter
         {
             bool extract = false;
             // Every zip in the polling directory is handled, not only the file just downloaded.
-            var filesToExtract = Directory.GetFiles(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_polling_dir"), "*.zip");
+            var filesToExtract = Directory.GetFiles(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir"), "*.zip");
             foreach (var f in filesToExtract)
             {
                 try
                 {
                     // A tick-stamped folder per archive keeps extractions from colliding with
                     // earlier runs.
-                    var extractingPath = Path.Combine(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_polling_dir"), "_" + DateTime.Now.Ticks + "_zipContent");
+                    var extractingPath = Path.Combine(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir"), "_" + DateTime.Now.Ticks + "_zipContent");
                     using (ZipArchive archive = System.IO.Compression.ZipFile.Open(f, ZipArchiveMode.Update))
                     {
                         System.IO.Compression.ZipFileExtensions.ExtractToDirectory(archive, extractingPath);

@@ -12,12 +12,12 @@ namespace DataImporter
         {
             try
             {
-                HttpWebResponse zipRespone = sharedMethods.webStream(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wc_server").Trim(' ', '\t', '\r', '\n') + "/wtcore/jsp/solrino/GET.jsp?action=GetAllObjectsZipped");
+                HttpWebResponse zipRespone = sharedMethods.webStream(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_server").Trim(' ', '\t', '\r', '\n') + "/wtcore/jsp/solrino/GET.jsp?action=GetAllObjectsZipped");
                 // Any response that is not a zip, such as an error page, ends the import with
                 // false before anything is written.
                 if (zipRespone.ContentType.Contains("application/zip"))
                 {
-                    using (var fileStream = System.IO.File.OpenWrite(Path.Combine(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_polling_dir"), DateTime.Now.Ticks + "_wcZip.zip")))
+                    using (var fileStream = System.IO.File.OpenWrite(Path.Combine(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir"), DateTime.Now.Ticks + "_wcZip.zip")))
                     {
                         zipRespone.GetResponseStream().CopyTo(fileStream);
                     }
@@ -46,7 +46,7 @@ namespace DataImporter
             // The XML conversion runs only when unzipping reported success.
             if (zipCheck)
             {
-                return sharedMethods.jsonXmler(false, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wc_webapi_xslt").Trim(' ', '\t', '\r', '\n'));
+                return sharedMethods.jsonXmler(false, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_webapi_xslt").Trim(' ', '\t', '\r', '\n'));
             }
             else
             {

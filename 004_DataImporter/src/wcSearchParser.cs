@@ -11,12 +11,12 @@ namespace DataImporter
     {
         public bool saveSearch()
         {
-            string hostname = CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wc_server");
+            string hostname = CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_server");
             string nonce;
             string nonceKey;
             string jsonstring;
 
-            NetworkCredential myCred = new NetworkCredential(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wc_login_name"), CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wc_login_password"));
+            NetworkCredential myCred = new NetworkCredential(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_login_name"), CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_login_password"));
 
             //Search ID
 
@@ -71,7 +71,7 @@ namespace DataImporter
 
             foreach (string searchItem in searchList)
             {
-                if (searchItem == CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wcSearch_name"))
+                if (searchItem == CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wcSearch_name"))
                 {
                     // If no saved search matches, jsonstring still holds the whole list response
                     // and the results address below is built from it.
@@ -85,9 +85,9 @@ namespace DataImporter
 
             //Getting Result
             sharedMethods.logger("CSRF header: " + nonceKey);
-            sharedMethods.logger(string.Format("{0}", hostname) + "/servlet/rest/search/saved-searches" + string.Format("{0}", jsonstring) + "/results?%24select=" + string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_rest_select")));
+            sharedMethods.logger(string.Format("{0}", hostname) + "/servlet/rest/search/saved-searches" + string.Format("{0}", jsonstring) + "/results?%24select=" + string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_rest_select")));
 
-            httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(string.Format("{0}", hostname) + "/servlet/rest/search/saved-searches" + string.Format("{0}", jsonstring) + "/results?%24select=" + string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_rest_select")));
+            httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(string.Format("{0}", hostname) + "/servlet/rest/search/saved-searches" + string.Format("{0}", jsonstring) + "/results?%24select=" + string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_rest_select")));
             httpWebRequest.UseDefaultCredentials = true;
             httpWebRequest.PreAuthenticate = true;
             httpWebRequest.Credentials = myCred;
@@ -97,9 +97,6 @@ namespace DataImporter
                 // Asks for up to 100000 results in a single page.
                 string postData = "{\"maxResults\": 100000}";
                 var data = Encoding.ASCII.GetBytes(postData);
-                var stream = httpWebRequest.GetRequestStream();
-                stream.Write(data, 0, data.Length);
-                stream.Close();
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Accept = "application/json";
                 // The nonce header name comes from the server's nonce_key, so it is not fixed
@@ -110,6 +107,9 @@ namespace DataImporter
                     httpWebRequest.CookieContainer = new CookieContainer();
                     httpWebRequest.CookieContainer.Add(csrftoken);
                 }
+                var stream = httpWebRequest.GetRequestStream();
+                stream.Write(data, 0, data.Length);
+                stream.Close();
 
                 webResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 
@@ -122,13 +122,13 @@ namespace DataImporter
                 // An empty result list returns false and leaves no json file for the converter.
                 if (myJobject["items"].Count() != 0)
                 {
-                    File.WriteAllText(Path.Combine(CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_polling_dir"), "_wcRest.json"), jsonstring);
+                    File.WriteAllText(Path.Combine(CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir"), "_wcSearch.json"), jsonstring);
                 }
                 else
                 {
                     return false;
                 }
-                return sharedMethods.jsonXmler(true, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wc_rest_xslt").Trim(' ', '\t', '\r', '\n'));
+                return sharedMethods.jsonXmler(true, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_rest_xslt").Trim(' ', '\t', '\r', '\n'));
             }
             catch (System.Exception ex)
             {

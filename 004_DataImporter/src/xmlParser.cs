@@ -30,7 +30,7 @@ namespace DataImporter
 
             // Only the top level is checked here, while xmlReader searches subfolders too; files
             // that sit only in subfolders make this return false without being read.
-            if (Directory.GetFiles(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_polling_dir")), "*.xml").Any())
+            if (Directory.GetFiles(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir")), "*.xml").Any())
             {
                 try
                 {
@@ -74,7 +74,7 @@ namespace DataImporter
             {
                 // The wait happens before the directory is listed; a bad setting is only logged
                 // and the import continues without it.
-                Thread.Sleep(CfgParser.getInstance().GetConfigoptionAsInt("drabevo_dataimporter_sleeptime_int"));
+                Thread.Sleep(CfgParser.getInstance().GetConfigoptionAsInt("gtl_dataimporter_sleeptime_int"));
             }
             catch (Exception ex)
             {
@@ -89,7 +89,7 @@ namespace DataImporter
             xmlFilePathList.Clear();
 
             //iterates over all files in directory
-            foreach (var file in Directory.GetFiles(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_polling_dir")), "*.xml", SearchOption.AllDirectories))
+            foreach (var file in Directory.GetFiles(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir")), "*.xml", SearchOption.AllDirectories))
             {
                 if (!xmlFilePathList.Contains(file) && !xmlFilePathListOld.Contains(file))
                 {
@@ -122,7 +122,7 @@ namespace DataImporter
                     {
                         sharedMethods.logger("ERROR: File " + string.Format("{0}", Path.GetFileName(path)) + " is invalid\r\n" + string.Format("{0}", ex));
 						// The file is moved and skipped; allObjects stays empty for it.
-						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
 						continue;
                     }
                     writer.Close();
@@ -136,14 +136,14 @@ namespace DataImporter
                     //creates an error if content is in XML but not adjusted in XSLT
                     if (String.IsNullOrEmpty(xmlOut.Trim()))
 					{
-						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
 						throw new Exception("ERROR: Xslt-File and xmlFile do not match. \r\nCheck xml-file " + string.Format("{0}", Path.GetFileName(path)) + " if there are objects. It was moved to error-folder");
                     }
 
                     //if there's no separator in transformed xml deny handling of Files
                     if (!xmlOut.Contains("-"))
 					{
-						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
 						throw new Exception("ERROR: Xslt-File does not include the necessary separator for single objects. xml-file " + string.Format("{0}", Path.GetFileName(path)) + " was moved to error-folder");
                     }
                     if (xmlOut.Contains("\n"))
@@ -153,7 +153,7 @@ namespace DataImporter
                     }
                     else
 					{
-						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
 						throw new Exception("ERROR: The xslt-file does not include any necessary '\\n'\nxml-file " + string.Format("{0}", Path.GetFileName(path)) + " was moved to error-folder");
                     }
 
@@ -219,7 +219,7 @@ namespace DataImporter
                                     " or file " + string.Format("{0}", Path.GetFileName(Path.GetFullPath(path))) + " for an object" +
                                     " without entry in corresponding name-tag.\r\n" +
                                     "No object in this file has been moved to database");
-								sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+								sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
 
 								// Clearing drops records already accepted from this file, so one
 								// object without a name keeps the whole file out of the database.
@@ -243,7 +243,7 @@ namespace DataImporter
                     else
                     {
                         // error if lines contain no '='
-						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
 						sharedMethods.logger("ERROR: Xslt-File does not include the necessary separator for keys and values: '=' in xml-Line " +
                             string.Format("{0}", output) + "\nxml-file " + string.Format("{0}", Path.GetFileName(path)) + " moved to error-folder");
                         // Records completed before this line stay in allObjects and are still
@@ -276,7 +276,7 @@ namespace DataImporter
                         else
                         {
 							//moves file into Error-Folder
-							sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+							sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
 							throw new Exception("ERROR: Key: \"" + string.Format("{0}", lineFromFake[0]) + "\" already exists!\nCheck xslt-file for invalid format! xml-file " +
                                 string.Format("{0}", Path.GetFileName(path)) + " moved to error-folder");
                         }
@@ -284,7 +284,7 @@ namespace DataImporter
                     catch (Exception ex)
                     {
 						//moves file into Error-Folder
-						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
 						// This rethrow leaves the method, so later files of this batch are not
 						// read and the batch is not moved into xmlFilePathListOld at the end; the
 						// next call moves it there at the top instead.
@@ -306,20 +306,20 @@ namespace DataImporter
                     sharedMethods.logger("ERROR: At least one line of file " + string.Format("{0}", Path.GetFileName(path))
                         + " could not be transformed into a tblObject\r\n" + string.Format("{0}", ex));
 					
-                    sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_error_dir"));
+                    sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
                 }
             }
             //resets list of handled files
             xmlFilePathListOld.AddRange(xmlFilePathList);
             xmlFilePathList.Clear();
 
-            if (orig != CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_wc_rest_xslt"))
+            if (orig != CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_rest_xslt"))
             {
                 xmlFilePathList.Clear();
             }
 
             //if there are still files in the pollDirectory call this function again
-            if (Directory.GetFiles(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("drabevo_dataimporter_polling_dir")), "*.xml", SearchOption.AllDirectories).Any())
+            if (Directory.GetFiles(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir")), "*.xml", SearchOption.AllDirectories).Any())
             {
                 return true;
             }
