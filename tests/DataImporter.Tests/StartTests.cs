@@ -36,5 +36,22 @@ namespace DataImporter.Tests
                 Assert.True(File.Exists(Path.Combine(l.Data, "polling", "parts.csv")));
             }
         }
+
+        [Fact]
+        public void Start_PFileThenCOption_OverrideMainCfg()
+        {
+            using (var l = new ImporterLayout())
+            {
+                l.CreateLibrary();
+                l.WriteMainCfg(l.Cfg("gtl_dataimporter_change_parameter=main", "gtl_dataimporter_reverse_lookup_parameter=p:main", "gtl_dataimporter_rest_select=main"));
+                string other = Path.Combine(l.Root, "other.cfg");
+                File.WriteAllLines(other, new[] { "gtl_dataimporter_change_parameter=file", "gtl_dataimporter_reverse_lookup_parameter=p:file" });
+                l.Run("-p", other, "-c", "gtl_dataimporter_reverse_lookup_parameter", "p:arg");
+                string final = l.ReadLog().Substring(l.ReadLog().IndexOf("####Final Configuration####"));
+                Assert.Contains("Key: gtl_dataimporter_change_parameter Value: file", final);
+                Assert.Contains("Key: gtl_dataimporter_reverse_lookup_parameter Value: p:arg", final);
+                Assert.Contains("Key: gtl_dataimporter_rest_select Value: main", final);
+            }
+        }
     }
 }
