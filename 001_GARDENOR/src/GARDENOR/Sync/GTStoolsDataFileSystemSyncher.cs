@@ -2,12 +2,10 @@ using System;
 using System.IO;
 using System.Windows;
 using GARDENOR.Shared.DB;
-using GARDENOR.Sync.Enums;
 using Shared;
 using Shared.Config;
 using Shared.DB;
 using Shared.Extensions;
-using Shared.Get.Enums;
 using Shared.Util;
 
 namespace GARDENOR.Sync
@@ -20,7 +18,7 @@ namespace GARDENOR.Sync
     {
         private const string FolderToWatch = "userdata";
         private readonly string _subfolder;
-        public GTStoolsDataFileSystemSyncher() : base("Stoolsdata Syncher", AppStatus.GTAppStates.SystemSyncRunning)
+        public GTStoolsDataFileSystemSyncher() : base("Stoolsdata Syncher", global::Shared.AppStatus.GTAppStates.SystemSyncRunning)
         {
             // An unknown user gets an empty alias, and with no subfolder nothing is copied.
             _subfolder = GTDataBase.GetInstance().GetUserByName(Environment.UserName)?.TxtSutAlias ?? string.Empty;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB.DTO;
-using GARDENOR.Shared.DB.Model;
 using GARDENOR.Shared.Import;
 using Shared.DB.Enums;
 using Shared.DB.Model;
@@ -498,7 +497,7 @@ namespace GARDENOR.Shared.DB
             }
             // The computer cache is rebuilt once, after all rows are written, instead of being
             // updated per row.
-            Cache.TblComputerDto = GetCacheCreate().CreateComputerCache();
+            Cache.TblComputerDto = GTDataBase.GetCacheCreate().CreateComputerCache();
         }
 
         /// <summary>
@@ -555,7 +554,7 @@ namespace GARDENOR.Shared.DB
                 Entities.SaveChanges();
                 // The user cache is rebuilt after every row, so a group created for one row is
                 // visible to the rows that follow.
-                Cache.TblUserDto = GetCacheCreate().CreateUserCache();
+                Cache.TblUserDto = GTDataBase.GetCacheCreate().CreateUserCache();
             }
         }
         /// <summary>

@@ -6,17 +6,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GARDENOR.Buisness.DApp.Creo;
-using GARDENOR.Core.DApp.Creo.AppDef;
 using GARDENOR.Core.DApp.Creo.Builder;
-using GARDENOR.Core.DApp.Creo.Holder;
-using GARDENOR.Shared.DApp.Definitions;
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB.DTO;
-using GARDENOR.Shared.System.Conf.Values;
-using GARDENOR.System.Extensions.Conf.Values;
 using GARDENOR.License;
-using GARDENOR.Shared.System.Env;
 
 namespace GARDENOR.Shared.DApp.Creo
 {
@@ -115,7 +108,7 @@ namespace GARDENOR.Shared.DApp.Creo
         public override bool HasEducationLicense()
         {
             // Reports the application's education state, not the contents of any licence entry.
-            return GTGlobals.AppStatus.Contains(AppStatus.GTAppStates.Education);
+            return GTGlobals.AppStatus.Contains(global::Shared.AppStatus.GTAppStates.Education);
         }
 
         public override bool IsUnderLicenseControl()
@@ -142,7 +135,7 @@ namespace GARDENOR.Shared.DApp.Creo
         private static bool CheckPsfFile(string licEntry)
         {
             // Outside education mode every entry passes.
-            if (!GTGlobals.AppStatus.Contains(AppStatus.GTAppStates.Education))
+            if (!GTGlobals.AppStatus.Contains(global::Shared.AppStatus.GTAppStates.Education))
             {
                 return true;
             }

@@ -13,16 +13,12 @@ using GARDENOR.Shared.Const.Translate;
 using GARDENOR.Shared.DApp.Generic.ConfigTasks;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;
-using GARDENOR.Shared.Key;
-using GARDENOR.Shared.Rnd;
-using GARDENOR.Shared.SingleSignOn;
 using GARDENOR.Shared.Util;
 using NLog;
 using Shared;
 using Shared.AppStatus;
 using Shared.DApp;
 using Shared.DApp.Generic;
-using Shared.DApp.GTAvalon;
 using Shared.Extensions;
 using Shared.License;
 using Shared.Messages;
@@ -148,7 +144,7 @@ namespace GARDENOR.Shared.DApp.Generic
             Process.StartInfo.WorkingDirectory = _executionDir;
         }
 
-        protected virtual void OnDo(GTStartBehavior<Lc> behavior, GTAbstractLicenseContext starterContext, bool delete)
+        protected virtual void OnDo(GTStartBehavior<Lc> behavior, GTAbstractLicenseContext starterContext, bool delete = true)
         {
             // The file is opened to append, so these lines follow whatever batch content was
             // written earlier. Paths that are not ASCII are lost under this encoding.
@@ -167,7 +163,7 @@ namespace GARDENOR.Shared.DApp.Generic
         protected abstract void OnDoValidate(IGTBasicProject<P, S, Lc> prj, A app);
 
 
-        protected void SetEnvironmentVariable(string name, string value, ConcurrentBag<string> logMessages)
+        protected void SetEnvironmentVariable(string name, string value, ConcurrentBag<string> logMessages = null)
         {
             if (logMessages != null)
                 logMessages.Add("\tSet " + name + " " + value);

@@ -18,7 +18,6 @@ using Shared.Enums.SUT;
 using Shared.Extensions;
 using Shared.AppStatus;
 using Shared.Messages;
-using Shared.Properties;
 using Shared.Starter.License;
 using Environment = System.Environment;
 
@@ -66,7 +65,7 @@ namespace GARDENOR.Core.DApp.FreeStyle.Builder
         /// </summary>
         public override IGTGenericProject DoCreateOne(GTFreeStyleProjectDto prj)
         {
-            var gardenorSysEnv = GTDataBase.GetInstance().GetSystemEnv();
+            var gardenorSysEnv = GTDataBase.GetInstance().GetSystemEnv(1);
             var sysEnv = new GTTblSystemEnvDto();
             try
             {

@@ -3,28 +3,18 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using GARDENOR.App.UI.Dialogs;
-using GARDENOR.Gringotts.App.Data;
-using GARDENOR.Gringotts.App.ViewModel;
 using Shared;
-using Shared.App;
-using Shared.Certificate;
 using Shared.DApp;
 using Shared.DApp.Generic;
 using Shared.License;
-using Message = GARDENOR.App.UI.Dialogs.Message;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using ControlzEx.Standard;
 using ICSharpCode.AvalonEdit.Search;
-using GARDENOR.Shared.Clone;
 using GARDENOR.Shared.DApp.Generic.App;
 using GARDENOR.Shared.DB;
-using GARDENOR.Shared.DB.Enums;
+using Shared.DB.Enums;
 using GARDENOR.Shared.Messages;
-using GARDENOR.UI.Common.ViewModel;
-using GARDENOR.UI.Extension;
-using GARDENOR.Shared.Extensions;
+using Shared.Extensions;
 using Shared.AppStatus;
 
 namespace GARDENOR.Shared.DApp.Generic.App
@@ -110,8 +100,8 @@ namespace GARDENOR.Shared.DApp.Generic.App
 
         public bool HasErrors()
         {
-            // Only severities above Warning count. Null, None and Warning all return false.
-            return ErrorObject != null && ErrorObject.Severity != GTErrorObject.GTSeverity.None &&
+            // Only severities above Warning count. Null, NoError and Warning all return false.
+            return ErrorObject != null && ErrorObject.Severity != GTErrorObject.GTSeverity.NoError &&
                    ErrorObject.Severity != GTErrorObject.GTSeverity.Warning;
         }
 
