@@ -2,7 +2,9 @@ using System;
 using System.Data.Entity;
 using System.Data.SQLite;
 using System.IO;
+using GalaSoft.MvvmLight.Messaging;
 using GARDENOR.Shared.DB;
+using Shared.Messages;
 using Shared.Util;
 
 namespace Shared.DB.Model
@@ -11,6 +13,7 @@ namespace Shared.DB.Model
     /// The context of sut.db, the central configuration. The schema is not created here: the
     /// database is used as it stands.
     /// </summary>
+    [DbConfigurationType(typeof(GTSQLiteDbConfiguration))]
     internal class SutEntities : DbContext
     {
         public virtual DbSet<GTSyncServerUsage> SyncServerUsage { get; set; }
@@ -78,6 +81,17 @@ namespace Shared.DB.Model
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Every save is announced with GTDbAfterSaveMessage: it marks the database changed and
+        /// enables the Configurator's Save item.
+        /// </summary>
+        public override int SaveChanges()
+        {
+            var count = base.SaveChanges();
+            Messenger.Default.Send(new GTDbAfterSaveMessage());
+            return count;
         }
 
         public void Close()
