@@ -807,9 +807,11 @@ namespace GARDENOR
 				else
 				{
 					Logger.Info("Starting without UI");
-					// Without a window, the locator is created directly and the rendered message
-					// is sent by hand, which triggers AfterGuiLoaded.
-					new GTViewModelLocator();
+					// Without a window, the locator and the main view model, which answers the
+					// dialog messages whose callbacks build and start the projects, are created
+					// directly, and the rendered message is sent by hand, which triggers
+					// AfterGuiLoaded.
+					_ = new GTViewModelLocator().MainViewModel;
 					Messenger.Default.Send(new GTWindowRenderedMessage());
 					Messenger.Default.Send(new GTLoadProjectsMessage());
 				}

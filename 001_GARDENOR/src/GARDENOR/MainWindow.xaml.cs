@@ -100,8 +100,22 @@ namespace GARDENOR
                                                   });
         }
 
+        /// <summary>
+        /// Without a state (a second start hands over to this one) the window comes to the front;
+        /// with one it takes that state, e.g. minimised after a project start. Senders may be off
+        /// the UI thread.
+        /// </summary>
         private void ChangeWindowState(GTWindowStateMessage obj)
         {
+            DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                                                  {
+                                                      if (obj.State != null) WindowState = obj.State.Value;
+                                                      else
+                                                      {
+                                                          if (WindowState == WindowState.Minimized) WindowState = WindowState.Normal;
+                                                          Activate();
+                                                      }
+                                                  });
         }
 
         private void CheckSwitchToLocal(object sender, System.EventArgs e)
