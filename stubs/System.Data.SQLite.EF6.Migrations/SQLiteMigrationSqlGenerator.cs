@@ -57,8 +57,9 @@ namespace System.Data.SQLite.EF6.Migrations
         }
 
         /// <summary>
-        /// A single identity key of integer type becomes the table's rowid ("integer PRIMARY KEY"),
-        /// so the database numbers new rows; other keys are a table constraint.
+        /// A single identity key of integer type becomes the table's rowid ("integer PRIMARY KEY
+        /// AUTOINCREMENT"), so the database numbers new rows and keeps the counter in
+        /// sqlite_sequence, which callers reset; other keys are a table constraint.
         /// </summary>
         private string CreateTable(CreateTableOperation operation)
         {
@@ -67,7 +68,7 @@ namespace System.Data.SQLite.EF6.Migrations
                 ? operation.Columns.FirstOrDefault(c => c.Name == keyColumns[0] && c.IsIdentity && IsInteger(c.Type))
                 : null;
             var lines = operation.Columns
-                .Select(c => c == rowidKey ? $"{Quote(c.Name)} integer PRIMARY KEY NOT NULL" : ColumnDefinition(c, false))
+                .Select(c => c == rowidKey ? $"{Quote(c.Name)} integer PRIMARY KEY AUTOINCREMENT NOT NULL" : ColumnDefinition(c, false))
                 .ToList();
             if (keyColumns.Count > 0 && rowidKey == null)
                 lines.Add($"PRIMARY KEY ({string.Join(", ", keyColumns.Select(Quote))})");

@@ -42,12 +42,13 @@ namespace GARDENOR.Tests
                 if (_installed || Type.GetType("Mono.Runtime") == null)
                     return;
                 _installed = true;
+                var attributes = new Dictionary<string, List<Type[]>>();
                 var interfaces = new HashSet<string>();
                 var valueTypes = new HashSet<string>();
                 var names = new HashSet<string>();
                 var dir = AppDomain.CurrentDomain.BaseDirectory;
                 foreach (var file in Directory.GetFiles(dir, "*.dll").Append(Path.Combine(dir, "GARDENOR.exe")))
-                    Collect(file, names, interfaces, valueTypes);
+                    Collect(file, names, interfaces, valueTypes, attributes);
                 AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
                 {
                     var name = new AssemblyName(e.Name);
@@ -63,6 +64,18 @@ namespace GARDENOR.Tests
                         {
                             if (interfaces.Contains(type))
                                 module.DefineType(type.Split('|')[1], TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
+                            else if (attributes.TryGetValue(type, out var constructors))
+                            {
+                                var attribute = module.DefineType(type.Split('|')[1], TypeAttributes.Public, typeof(Attribute));
+                                foreach (var parameters in constructors)
+                                {
+                                    var il = attribute.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, parameters).GetILGenerator();
+                                    il.Emit(OpCodes.Ldarg_0);
+                                    il.Emit(OpCodes.Call, typeof(Attribute).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null));
+                                    il.Emit(OpCodes.Ret);
+                                }
+                                attribute.CreateType();
+                            }
                             else if (valueTypes.Contains(type))
                                 module.DefineType(type.Split('|')[1], TypeAttributes.Public | TypeAttributes.Sealed, typeof(ValueType)).CreateType();
                             else
@@ -74,7 +87,8 @@ namespace GARDENOR.Tests
             }
         }
 
-        private static void Collect(string file, HashSet<string> names, HashSet<string> interfaces, HashSet<string> valueTypes)
+        private static void Collect(string file, HashSet<string> names, HashSet<string> interfaces, HashSet<string> valueTypes,
+            Dictionary<string, List<Type[]>> attributes)
         {
             using (var pe = new PEReader(File.OpenRead(file)))
             {
@@ -87,6 +101,20 @@ namespace GARDENOR.Tests
                     var key = Key(reader, handle);
                     if (key != null)
                         names.Add(key);
+                }
+                foreach (var attribute in reader.CustomAttributes.Select(reader.GetCustomAttribute))
+                {
+                    if (attribute.Constructor.Kind != HandleKind.MemberReference)
+                        continue;
+                    var constructor = reader.GetMemberReference((MemberReferenceHandle)attribute.Constructor);
+                    if (constructor.Parent.Kind == HandleKind.TypeReference && Key(reader, (TypeReferenceHandle)constructor.Parent) is string key)
+                    {
+                        var parameters = constructor.DecodeMethodSignature(provider, null).ParameterTypes.Cast<Type>().ToArray();
+                        if (!attributes.TryGetValue(key, out var list))
+                            attributes[key] = list = new List<Type[]>();
+                        if (parameters.All(x => x != null) && !list.Any(x => x.SequenceEqual(parameters)))
+                            list.Add(parameters);
+                    }
                 }
                 foreach (var type in reader.TypeDefinitions.Select(reader.GetTypeDefinition))
                 {
@@ -108,7 +136,10 @@ namespace GARDENOR.Tests
             return assembly + "|" + reader.GetString(type.Namespace) + "." + reader.GetString(type.Name);
         }
 
-        /// <summary>Notes the referenced types that a field signature names as value types.</summary>
+        /// <summary>
+        /// Notes the referenced types that a signature names as value types; gives the primitive
+        /// types of an attribute constructor's parameters.
+        /// </summary>
         private sealed class KindProvider : ISignatureTypeProvider<object, object>
         {
             private readonly HashSet<string> _valueTypes;
@@ -131,7 +162,7 @@ namespace GARDENOR.Tests
             public object GetModifiedType(object modifier, object unmodifiedType, bool isRequired) => null;
             public object GetPinnedType(object elementType) => null;
             public object GetPointerType(object elementType) => null;
-            public object GetPrimitiveType(PrimitiveTypeCode typeCode) => null;
+            public object GetPrimitiveType(PrimitiveTypeCode typeCode) => Type.GetType("System." + typeCode);
             public object GetSZArrayType(object elementType) => null;
             public object GetTypeFromDefinition(MetadataReader reader, TypeDefinitionHandle handle, byte rawTypeKind) => null;
             public object GetTypeFromSpecification(MetadataReader reader, object genericContext, TypeSpecificationHandle handle, byte rawTypeKind) => null;

@@ -528,7 +528,7 @@ namespace GARDENOR.Shared.Config {
 			var dbConn = new SQLiteConnection(conString);
 			try {
 				dbConn.Open();
-				dbConn.ChangePassword("DB_PASSPHRASE_PLACEHOLDER");
+				dbConn.ChangePassword("<DB_PASSWORD>");
 				dbConn.Close();
 			} catch {
 				dbConn.Close();

@@ -13,7 +13,6 @@ namespace Shared.DB.Model
     /// The context of sut.db, the central configuration. The schema is not created here: the
     /// database is used as it stands.
     /// </summary>
-    [DbConfigurationType(typeof(GTSQLiteDbConfiguration))]
     internal class SutEntities : DbContext
     {
         public virtual DbSet<GTSyncServerUsage> SyncServerUsage { get; set; }
