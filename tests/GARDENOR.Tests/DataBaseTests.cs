@@ -10,6 +10,7 @@ using GARDENOR.Shared.DApp.Creo;
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;
+using GARDENOR.Shared.Import;
 using GARDENOR.Shared.Util;
 using Shared;
 using Shared.DApp.Generic;
@@ -106,9 +107,9 @@ namespace GARDENOR.Tests
         public void Groups_UserComputerAndUserGroup_UserJoinsTheGroup()
         {
             var group = _db.CreateUserGroup("Designers");
-            var user = _db.SaveUser(new GTSimpleGroupEntryDto("anna", GTGroupType.User, -1));
-            _db.SaveComputer(new GTSimpleGroupEntryDto("PC-042", GTGroupType.Computer, -1));
-            _db.AddUserToGroup(user.Id, new GTSimpleGroupDto { Id = group.IntUserGroupId });
+            _db.ImportUsers(new[] { new GTImportUsr { USERNAME = "anna" } });
+            _db.ImportCmps(new[] { new GTImportCmp { COMPUTERNAME = "PC-042" } });
+            _db.AddUserToGroup(_db.GetUserByName("anna").IntUserId, _db.GetUserGroupsAsList().Single(x => x.Id == group.IntUserGroupId));
 
             Reopen();
 
@@ -121,13 +122,12 @@ namespace GARDENOR.Tests
         public void Rights_ProjectRightForAGroup_HidesTheProjectFromUsersOutsideIt()
         {
             var project = NewCreoProject("Restricted");
-            var anna = _db.SaveUser(new GTSimpleGroupEntryDto("anna", GTGroupType.User, -1));
-            _db.SaveUser(new GTSimpleGroupEntryDto("bob", GTGroupType.User, -1));
+            _db.ImportUsers(new[] { new GTImportUsr { USERNAME = "anna" }, new GTImportUsr { USERNAME = "bob" } });
             var projectGroup = _db.CreateProjectGroup();
             var members = _db.CreateAccessGroup();
-            _db.AddProjectToProjectGroup(project.IntProjectId, GTProjectType.Creo, new GTSimpleGroupDto { Id = projectGroup.IntProjectGroupId });
+            _db.AddProjectToProjectGroup(project.IntProjectId, GTProjectType.Creo, _db.GetProjectGroupsAsList().Single(x => x.Id == projectGroup.IntProjectGroupId));
             _db.SaveAccessGroupForGroup(projectGroup.IntProjectGroupId, members, GTAccessGroupType.ProjectRights);
-            _db.AddNamedUserToGroup(anna.Id, members.IntId);
+            _db.AddNamedUserToGroup(_db.GetUserByName("anna").IntUserId, members.IntId);
 
             Reopen();
 
@@ -169,7 +169,7 @@ namespace GARDENOR.Tests
             Messenger.Default.Register<GTDbAfterSaveMessage>(recipient, m => saves++);
             try
             {
-                _db.CreateUserGroup("Designers");
+                _db.CreateAccessGroup();
             }
             finally
             {
