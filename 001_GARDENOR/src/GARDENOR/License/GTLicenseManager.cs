@@ -373,8 +373,13 @@ namespace GARDENOR.License
                     BorrowLicense(borrowDate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture), license.GetFeature(), license.GetVersion(), LicServer);
                 }
                 
-                BorrowLicense(borrowDate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture), obj.Lc.GetFeature(), obj.Lc.GetVersion(), LicServer);
-                Messenger.Default.Send(new GTAddAppStatus(GTAppStates.Borrow));
+                var answer = BorrowLicense(borrowDate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture), obj.Lc.GetFeature(), obj.Lc.GetVersion(), LicServer);
+                // Only a granted borrow (1, as for the other calls) puts the application into
+                // Borrow; a refusal is reported like a refused checkout.
+                if (answer == 1)
+                    Messenger.Default.Send(new GTAddAppStatus(GTAppStates.Borrow));
+                else
+                    Messenger.Default.Send(new GTFlexLicErrorMessage(_errorTranslator.ContainsKey(answer) ? _errorTranslator[answer] : answer.ToString()));
             }
             finally
             {
