@@ -127,6 +127,7 @@ namespace GARDENOR.Tests
             server.RequestLicense(new List<string> { "PROE_Foundation" }, new List<string> { "PROE_Foundation", "247" }, plpfStatus, creo.LicResFile(), 10000);
 
             Assert.True(server.Up);
+            Assert.False(GTGlobals.AppStatus.Contains(GTAppStates.LicTimeout));
             Assert.Equal(new[] { "247", "PROE_Foundation" }, server.Requester.Keys.OrderBy(x => x));
             Assert.All(server.Requester.Values, x => Assert.False(x.NotFound));
             Assert.All(server.Requester.Values, x => Assert.Equal(0, x.Free));
