@@ -49,7 +49,14 @@ namespace GARDENOR
 
         public static GTAppDefinitionBuilder AppDefBuilder => _appDefBuilder ?? (_appDefBuilder = new GTAppDefinitionBuilder());
 
-        public static GTAppStatusHandler AppStatus => _appStatus ?? (_appStatus = new GTAppStatusHandler());
+        /// <summary>
+        /// Locked: GTUserMessageService's messengers ask for it from a worker thread while Init
+        /// runs, and a second handler would keep states of its own.
+        /// </summary>
+        public static GTAppStatusHandler AppStatus
+        {
+            get { lock (Lock) return _appStatus ?? (_appStatus = new GTAppStatusHandler()); }
+        }
 
         public static GTBorrowedLicHolder BorrowedLicHolder => _borrowedLicHolder ?? (_borrowedLicHolder = new GTBorrowedLicHolder());
 
@@ -158,7 +165,7 @@ namespace GARDENOR
             // gardenor-starter-<system>.log, matching SyncLogfileName.
             LogfileName = "gardenor-"+(CmdArgs.ContainsKey("gardenor:admin") ? "conf" : "starter")+"-" + GTAppUtil.GetAppSystem() + ".log";
             _appDefBuilder = new GTAppDefinitionBuilder();
-            _appStatus = new GTAppStatusHandler();
+            _ = AppStatus;
             _isInit = true;
             return true;
         }
@@ -217,7 +224,7 @@ namespace GARDENOR
         private static GTLicenseManager InitLicManager()
         {
             // Locked so concurrent first calls create only one license manager; the other lazy
-            // properties here have no lock.
+            // properties here, AppStatus aside, have no lock.
             lock (Lock)
                 return _licenseManager ?? (_licenseManager = new GTLicenseManager(!CmdArgs.GetCmdArg("gardenor:licDebug").IsEmpty()));
         }
