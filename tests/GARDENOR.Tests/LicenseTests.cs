@@ -38,11 +38,11 @@ namespace GARDENOR.Tests
 
         public LicenseTests()
         {
-            GTMonoWpf.Install();
             GTGlobals.Init(null, null);
             GTGlobals.Configure();
-            // A fresh start: no licence mode (education, full, fail-safe, borrow) is set yet.
-            typeof(GTGlobals).GetField("_appStatus", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // As at a fresh start, no licence mode is set yet.
+            foreach (var mode in new[] { GTAppStates.Education, GTAppStates.FullVersion, GTAppStates.FailSafe, GTAppStates.Borrow })
+                GTGlobals.AppStatus.GetAppStati().Remove(mode);
             var db = GTDataBase.GetInstance();
             db.ChangeDatabase(DataBaseTests.MakeSutDb(_dir));
             db.SaveGardenorLicServer(new GARDENORLicServerDto { Active = true, MainServers = "27000@localhost", SystemEnvId = 1 });
