@@ -668,7 +668,7 @@ namespace GARDENOR
 
         /// <summary>
         /// Opens the database with up to three attempts: the current file, then a .bak from the
-        /// user app folder moved into place, then a copy from the last known sync server. With no
+        /// user app folder copied into its place, then a copy from the last known sync server. With no
         /// recorded server or a failed copy, the user is told and the process ends with -1.
         /// </summary>
         private static void DoStartingDatabase()
@@ -687,9 +687,9 @@ namespace GARDENOR
 				{
 					var path = DataBase.DatabasePath;
 					var bakPath = Path.Combine(GTStageUtil.GetUserAppFolderWithStage(true), Path.GetFileName(path) + ".bak");
-					// File.Move throws when the destination exists, so while the failing file is
-					// still at path this step falls through to the server copy.
-					File.Move(bakPath, path);
+					// The backup replaces the file that failed; without one this step throws and
+					// falls through to the server copy.
+					File.Copy(bakPath, path, true);
 					StartingDatabase();
 				}
 				catch (Exception exx)

@@ -57,9 +57,16 @@ namespace Shared.DB.Model
             Database.SetInitializer<SutEntities>(null);
         }
 
+        /// <summary>
+        /// The database is read once here, so that a file that cannot be read (damaged, or locked
+        /// with another password) throws at its opening: App.DoStartingDatabase then falls back to
+        /// the backup.
+        /// </summary>
         public static SutEntities Create(string db)
         {
-            return new SutEntities("data source=" + db + ";Version=3;Password=" + GTAbstractDataBase.Pwd);
+            var entities = new SutEntities("data source=" + db + ";Version=3;Password=" + GTAbstractDataBase.Pwd);
+            entities.Database.ExecuteSqlCommand("SELECT count(*) FROM sqlite_master");
+            return entities;
         }
 
         /// <summary>
