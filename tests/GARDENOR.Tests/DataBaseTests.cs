@@ -60,10 +60,11 @@ namespace GARDENOR.Tests
         /// As the README says: the schema is run into a new file, which then gets the password
         /// GARDENOR opens sut.db with.
         /// </summary>
-        internal static string MakeSutDb(string dir)
+        internal static string MakeSutDb(string dir, string name = "sut.db")
         {
             Directory.CreateDirectory(dir);
-            var file = Path.Combine(dir, "sut.db");
+            var file = Path.Combine(dir, name);
+            File.Delete(file);
             var password = (string)typeof(GTAbstractDataBase).GetField("Pwd", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             using (var connection = new SQLiteConnection("Data Source=" + file))
             {

@@ -141,13 +141,13 @@ namespace GARDENOR.Tests
             var sutDb = Path.Combine(GTAppUtil.GetDatabaseFolder(), "sut.db");
             var userFolder = typeof(App).Assembly.GetType("GARDENOR.Shared.Util.GTStageUtil").GetMethod("GetUserAppFolderWithStage", Private);
             var backup = Path.Combine((string)userFolder.Invoke(null, new object[] { true }), "sut.db.bak");
-            MakeSutDb(sutDb);
+            DataBaseTests.MakeSutDb(Path.GetDirectoryName(sutDb));
             startingDatabase.Invoke(null, null);
 
             Assert.Equal(sutDb, db.DatabasePath);
             Assert.Equal(1L, db.GetSyncServer(1).IntId);
 
-            MakeSutDb(backup);
+            DataBaseTests.MakeSutDb(Path.GetDirectoryName(backup), "sut.db.bak");
             File.WriteAllText(sutDb, "not a database");
             startingDatabase.Invoke(null, null);
 
@@ -185,25 +185,6 @@ namespace GARDENOR.Tests
                     .ToDictionary(e => (string)e.Attribute(x + "Key"), e => e.Value);
                 Assert.Equal("Loc-" + lang, texts["ResourceDictionaryName"]);
                 Assert.Empty(keys.Where(k => !texts.ContainsKey(k)).Select(k => lang + ": " + k));
-            }
-        }
-
-        /// <summary>
-        /// A sut.db from the shipped schema, with the password GARDENOR opens it with.
-        /// </summary>
-        private static void MakeSutDb(string file)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.Delete(file);
-            using (var connection = new SQLiteConnection("Data Source=" + file))
-            {
-                connection.Open();
-                using (var command = connection.CreateCommand())
-                {
-                    command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sut.sql"));
-                    command.ExecuteNonQuery();
-                }
-                connection.ChangePassword((string)typeof(GTAbstractDataBase).GetField("Pwd", Private).GetValue(null));
             }
         }
     }
