@@ -28,8 +28,8 @@ namespace GARDENOR.Sync
 
         public IEnumerable<string> MakeFilesRelative(IEnumerable<GTFileInfo> directories, string rootPath)
         {
-            // Trims only '\\'; the root must be a prefix of each path.
-            return directories.Select(fi => fi.FullName.Substring(rootPath.Length).TrimStart('\\')).ToList();
+            // Trims the leading separator; the root must be a prefix of each path.
+            return directories.Select(fi => fi.FullName.Substring(rootPath.Length).TrimStart(Path.DirectorySeparatorChar)).ToList();
         }
 
         public List<string> MakeRelative(IEnumerable<string> directories, string rootPath)

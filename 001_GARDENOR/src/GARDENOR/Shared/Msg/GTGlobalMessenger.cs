@@ -10,8 +10,8 @@ using Shared.Util;
 namespace GARDENOR.Shared.Msg
 {
     /// <summary>
-    /// Shows alert files from the root information directory; it does nothing on CheckNewMessages
-    /// and acts only when forced.
+    /// Shows alert files from the root information directory: the unread ones after a sync, all of
+    /// them when forced.
     /// </summary>
     public class GTGlobalMessenger : GTAbstractUserMessenger
     {
@@ -24,6 +24,7 @@ namespace GARDENOR.Shared.Msg
 
         protected override void DoCheckNewMessages()
         {
+            DoShowMsgs(false);
         }
 
         protected override void ForceShowMsg()
