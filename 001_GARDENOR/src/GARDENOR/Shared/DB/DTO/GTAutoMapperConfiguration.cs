@@ -76,6 +76,8 @@ namespace GARDENOR.Shared.DB.DTO
                 .ConvertUsing(new GTGardenorStatusEnumToIntConverter());
                 cfg.CreateMap<int, GTGardenorStatus>()
                 .ConvertUsing(new GTIntToGardenorStatusConverter());
+                cfg.CreateMap<GTPsfSyncType, string>()
+                .ConvertUsing(new GTPsfKeySyncToStringConverter());
                 cfg.CreateMap<int, GTPsfAggregationType>()
                 .ConvertUsing(new GTIntToPsfAggregationTypeConverter());
                 cfg.CreateMap<GTPsfAggregationType, int>()
