@@ -60,7 +60,7 @@ namespace GARDENOR.Tests
         /// As the README says: the schema is run into a new file, which then gets the password
         /// GARDENOR opens sut.db with.
         /// </summary>
-        private static string MakeSutDb(string dir)
+        internal static string MakeSutDb(string dir)
         {
             Directory.CreateDirectory(dir);
             var file = Path.Combine(dir, "sut.db");

@@ -51,9 +51,11 @@ namespace GARDENOR.Sync
         public IEnumerable<string> GetDirsToWatch(string name, string path, List<string> excludedDirectories, bool unknownFolder)
         {
             GetFilesAndFolders();
-            // With unknownFolder false, only known folders that are not excluded pass. A filter
-            // exception counts as a pass.
-            var foldersToWatch = _folders.Where(!unknownFolder  ? IsNotExcludedAndKnown(name, excludedDirectories, path) : IsNotExcluded(name, excludedDirectories, path)).ToList();
+            // Like the disk handler, only the folders directly below path are candidates, so the
+            // subfolders of an excluded folder stay out. With unknownFolder false, only known
+            // folders that are not excluded pass. A filter exception counts as a pass.
+            var foldersToWatch = _folders.Where(x => string.Equals(Path.GetDirectoryName(x), path, StringComparison.OrdinalIgnoreCase))
+                .Where(!unknownFolder  ? IsNotExcludedAndKnown(name, excludedDirectories, path) : IsNotExcluded(name, excludedDirectories, path)).ToList();
             // Remove uses exact, case-sensitive comparison, so the root stays if its casing
             // differs.
             foldersToWatch.Remove(path);
