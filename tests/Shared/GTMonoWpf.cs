@@ -10,20 +10,20 @@ using System.Reflection.PortableExecutable;
 using Xunit.Abstractions;
 using Xunit.Sdk;
 
-[assembly: Xunit.TestFramework("GARDENOR.Tests.GTMonoWpf+Framework", "GARDENOR.Tests")]
-
-namespace GARDENOR.Tests
+namespace Tests.Shared
 {
     /// <summary>
     /// Test helper for Mono, which has no WPF. Entity Framework reads every type of GARDENOR.exe
     /// (model building, migrations); there the views, windows and converters fail to load, since
     /// PresentationFramework, PresentationCore, System.Printing and
     /// System.DirectoryServices.AccountManagement are missing, and Mono's lazy Assembly.DefinedTypes
-    /// lets that ReflectionTypeLoadException pass EF's own catch. This resolves each referenced
-    /// assembly that Mono lacks to an in-memory one holding empty types of the names that
-    /// GARDENOR.exe and the stubs use in base types, interfaces and fields, so that those types
-    /// load. No test runs their code. Mono keeps a type that failed to load as failed, so this is
-    /// set up before any test runs.
+    /// lets that ReflectionTypeLoadException pass EF's own catch; the RENNELIO programs keep their
+    /// logic in types nested in or beside WPF pages. This resolves each referenced assembly that
+    /// Mono lacks to an in-memory one holding empty types of the names that the programs and stubs
+    /// in the test's folder use in base types, interfaces and fields, so that those types load. No
+    /// test runs their code. Mono keeps a type that failed to load as failed, so this is set up
+    /// before any test runs: each test project names Framework in its own
+    /// [assembly: Xunit.TestFramework].
     /// </summary>
     internal static class GTMonoWpf
     {
@@ -47,7 +47,7 @@ namespace GARDENOR.Tests
                 var valueTypes = new HashSet<string>();
                 var names = new HashSet<string>();
                 var dir = AppDomain.CurrentDomain.BaseDirectory;
-                foreach (var file in Directory.GetFiles(dir, "*.dll").Append(Path.Combine(dir, "GARDENOR.exe")))
+                foreach (var file in Directory.GetFiles(dir, "*.dll").Concat(Directory.GetFiles(dir, "*.exe")))
                     Collect(file, names, interfaces, valueTypes, attributes);
                 AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
                 {

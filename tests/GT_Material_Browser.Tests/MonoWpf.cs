@@ -1,0 +1,2 @@
+// Sets up the shared WPF facade (tests/Shared/GTMonoWpf.cs) for this test assembly before any test runs.
+[assembly: Xunit.TestFramework("Tests.Shared.GTMonoWpf+Framework", "GT_Material_Browser.Tests")]
