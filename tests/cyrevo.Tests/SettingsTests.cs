@@ -9,8 +9,7 @@ using Xunit;
 namespace cyrevo.Tests
 {
     /// <summary>
-    /// The program's own settings (language, theme) in config.cfg. The option loading, editing and
-    /// saving hang on RENNELIO.UI.GTStartPage, a WPF page, and do not load under Mono.
+    /// The program's own settings (language, theme) in config.cfg.
     /// </summary>
     public class SettingsTests
     {

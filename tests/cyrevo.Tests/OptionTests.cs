@@ -1,0 +1,148 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using cyrevo.UI;
+using RENNELIO;
+using Xunit;
+using static RENNELIO.UI.GTStartPage;
+
+namespace cyrevo.Tests
+{
+    /// <summary>
+    /// The layered options through the pieces that GTStartPage joins, on a database, a language file
+    /// and an app and a user layer made here. The page's own loading stops under Mono in
+    /// GTConfigHandler.StdPathGen, which builds a GTSettingsMenu (a WPF UserControl) to read its De
+    /// box, so the tests run the other pieces in the page's order and the database names the app
+    /// layer. GTConfEditor reads and colours its fields through WPF controls and runs only inside WPF.
+    /// </summary>
+    public class OptionTests : IDisposable
+    {
+        private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        private readonly string _root = Path.Combine(Bin, "gtcu");
+        // Windows paths, as the layer options hold them; MONO_IOMAP maps them for the disk.
+        private string App => _root + @"\app";
+        private string User => _root + @"\user";
+
+        static OptionTests()
+        {
+            // ReadDb looks beside the entry assembly, which the test host lacks: cyrevo's own start
+            // sets it, and its WPF Main stops at the first WPF call.
+            Assert.Throws<NotSupportedException>(() => AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(Bin, "cyrevo.exe")));
+            Environment.SetEnvironmentVariable("appdata", Path.Combine(Bin, "appdata"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Bin, "appdata"));
+            GTGlobals.Config.Set("lang", "en-US");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+        }
+
+        public OptionTests()
+        {
+            Directory.CreateDirectory(App);
+            Directory.CreateDirectory(User);
+            File.Delete(Path.Combine(Bin, "gt_cfg_optionen.sqlite"));
+            using (var con = new SQLiteConnection("URI=file:" + Path.Combine(Bin, "gt_cfg_optionen.sqlite")))
+            {
+                con.Open();
+                using (var cmd = new SQLiteCommand(File.ReadAllText(Path.Combine(Bin, "gt_cfg_optionen.sql"))
+                    + "UPDATE gtdaoptionen SET Default_Values = @app WHERE GtfCoption = 'gt_confpath';"
+                    + "INSERT INTO gtdaoptionen (GtfCoption, Default_Values) VALUES ('gtm_db_lang', 'german');", con))
+                {
+                    cmd.Parameters.AddWithValue("@app", App);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            File.WriteAllText(Path.Combine(App, "gt_main.cfg"), "gt_conf_user=" + User + "\r\n");
+            ConfigOptions.Collection.Clear();
+            GTLog.LogCreate();
+        }
+
+        public void Dispose() => Directory.Delete(_root, true);
+
+        /// <summary>
+        /// GTStartPage's loading without StdPathGen: database, language texts, environment, cfg
+        /// files of every layer, then each history ordered by layer with its last entry in effect.
+        /// </summary>
+        private static void Load(string langDir = null)
+        {
+            new GT_CU_SQLiteReader();
+            if (langDir != null)
+                new GTTxtInterpreter().TxtReader(langDir);
+            new GTEnvVarReader().EnvVarConf();
+            new GTCfgFiler().CfgPather();
+            GTConfigHandler.SortByHistory();
+        }
+
+        private static GTConfigOption Option(string name) => ConfigOptions.Collection.Single(x => x.Name == name);
+
+        [Fact]
+        public void Load_DatabaseLanguageFileAndTwoLayers_EachHistoryEndsWithTheLayerThatWins()
+        {
+            // gt_main.cfg is read on every layer before gt_library.cfg, so the app value comes last.
+            File.AppendAllText(Path.Combine(User, "gt_main.cfg"), "gt_show_license_dialog=false\r\n");
+            File.WriteAllText(Path.Combine(App, "gt_library.cfg"), "gt_show_license_dialog=true\r\n");
+            Directory.CreateDirectory(Path.Combine(_root, "usascii"));
+            File.WriteAllText(Path.Combine(_root, "usascii", "gtm_message.txt"), "gtm_LANG\r\nenglish\r\n");
+
+            Load(Path.Combine(_root, "usascii"));
+
+            var licence = Option("gt_show_license_dialog");
+            Assert.Equal(new[] { "default", "app", "user" }, licence.HistoryVal.Select(x => x.Item3));
+            Assert.Equal(("false", "USER"), (licence.Value, licence.Change));
+            Assert.Equal(("english", "LANG"), (Option("gtm_db_lang").Value, Option("gtm_db_lang").Change));
+            Assert.Equal((User, "APP"), (Option("gt_conf_user").Value, Option("gt_conf_user").Change));
+        }
+
+        [Fact]
+        public void Save_ValueSetOnTheUserLayer_IsWrittenToItsGtMainCfg_AndTheOldFilesAreZipped()
+        {
+            File.WriteAllText(Path.Combine(User, "gt_main.cfg"), "gt_show_license_dialog=true\r\n");
+            File.WriteAllText(Path.Combine(User, "gt_library.cfg"), "gtl_use_lib=true\r\n");
+            Load();
+            // GTConfEditor's ConfSaver: the history with the editor's entry, then the value in effect.
+            var history = GTConfigHandler.CfgHistReader("gt_show_license_dialog");
+            history.Add(Tuple.Create("false", "ConfEditor", "user"));
+            GTConfigHandler.CfgHistAdder("gt_show_license_dialog", history);
+            GTConfigHandler.FillConfig("gt_show_license_dialog", "false", "user");
+
+            // GTSaveDialog is a WPF UserControl: its fields are set, then UserControl() stops the
+            // constructor before ChangeObsAll, run here. Save_Click writes every layer, then stops
+            // where it opens the next dialog.
+            var dialog = FormatterServices.GetUninitializedObject(typeof(GTSaveDialog));
+            Assert.IsType<NotSupportedException>(Assert.Throws<TargetInvocationException>(
+                () => typeof(GTSaveDialog).GetConstructor(Type.EmptyTypes).Invoke(dialog, null)).InnerException);
+            Call(dialog, "ChangeObsAll");
+            Assert.IsType<NotSupportedException>(Assert.Throws<TargetInvocationException>(() => Call(dialog, "Save_Click", null, null)).InnerException);
+
+            Assert.Contains("gt_show_license_dialog=false\r\n", File.ReadAllText(Path.Combine(User, "gt_main.cfg")));
+            Assert.False(File.Exists(Path.Combine(User, "gt_library.cfg")));
+            using (var zip = ZipFile.OpenRead(Assert.Single(Directory.GetFiles(User, "gt_old_cfg_*.zip"))))
+                Assert.Equal(new[] { "gt_library.cfg", "gt_main.cfg" }, zip.Entries.Select(x => x.Name).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void PathChecker_OptionsNamedInPercentSigns_AreExpanded_NestedOnesToo()
+        {
+            GT_CU_SQLiteReader.ReadDb();
+            GTConfigHandler.FillConfig("gt_resource_folder", @"C:\Res", "gt_main.cfg", "app");
+            GTConfigHandler.FillConfig("gt_conf_project", @"%gt_resource_folder%\Projects", "gt_main.cfg", "app");
+            GTConfigHandler.FillConfig("gt_conf_user", @"%GT_CONF_PROJECT%\Users\Me", "gt_main.cfg", "app");
+
+            Assert.Equal(@"c:\res\projects\users\me", GTPathBuilder.PathChecker("gt_conf_user"));
+        }
+
+        [Fact]
+        public void CheckRegExp_ValueOutsideTheDatabasePattern_IsRefused()
+        {
+            GT_CU_SQLiteReader.ReadDb();
+
+            Assert.True(Option("gt_show_license_dialog").CheckRegExp("false"));
+            Assert.False(Option("gt_show_license_dialog").CheckRegExp("maybe"));
+        }
+
+        private static void Call(object target, string method, params object[] args) =>
+            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
+    }
+}
