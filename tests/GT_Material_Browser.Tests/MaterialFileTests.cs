@@ -1,49 +1,103 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using GT_Material_Browser.Daten;
 using GT_Material_Browser.Properties;
+using MahApps.Metro.Controls.Dialogs;
+using RENNELIO.ViewModel;
 using Xunit;
 
 namespace GT_Material_Browser.Tests
 {
     /// <summary>
-    /// Saving a material file and keeping the user's choices. Reading the files, the value checks
-    /// and moving .mat files sit in GTStartPageViewModel, whose fields are WPF dialogs, so they do
-    /// not load under Mono.
+    /// Loading, checking and saving material files through GTStartPageViewModel, on a folder made
+    /// here, and keeping the user's choices. The view model holds WPF dialogs and
+    /// Application.Current in its fields: its lists are set, then the first dialog stops its
+    /// constructor, and the tests call the methods that the page's commands and grid call. What it
+    /// tells the user it reads from the application's resources, so a refusal ends there under Mono.
     /// </summary>
-    public class MaterialFileTests
+    public class MaterialFileTests : IDisposable
     {
-        [Fact]
-        public void Serialize_ChangedValue_IsWrittenWithModifiedOnAndBy_UnsetParameterLeftOut()
+        private static readonly string Home = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "home");
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "mtl_" + Guid.NewGuid().ToString("N"));
+        private readonly GTStartPageViewModel _vm = (GTStartPageViewModel)FormatterServices.GetUninitializedObject(typeof(GTStartPageViewModel));
+
+        static MaterialFileTests()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "mtl_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            try
-            {
-                var file = new GTMtlFile("steel.mtl", "STEEL");
-                var young = new GTParameter("PTC_YOUNG_MODULUS") { Type = "Real", Access = "Full" };
-                young.SetValueWithoutChange("2.000000e+05 MPa");
-                young.Value = "2.100000e+05 MPa";
-                file.Parameter.Add(young.Name, young);
-                file.Parameter.Add("SUPPLIER", new GTParameter("SUPPLIER") { Type = "String", Value = "ACME" });
-                file.Parameter.Add("NOTE", new GTParameter("NOTE") { Type = "String" });
+            // Under Mono user.config lies below XDG_DATA_HOME, whose place the settings take on first
+            // use, as the loading does.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Home);
+        }
 
-                file.Serialize(folder);
+        public MaterialFileTests()
+        {
+            Directory.CreateDirectory(_folder);
+            File.WriteAllText(Path.Combine(_folder, "steel.mtl"), Mtl("STEEL", "{ Name = PTC_YOUNG_MODULUS\n Type = Real\n Default = 2.000000e+05 MPa\n Access = Full },\n"
+                + "{ Name = SUPPLIER\n Type = String\n Default = 'ACME' }"));
+            File.WriteAllText(Path.Combine(_folder, "brass.mtl"), Mtl("BRASS", "{ Name = PTC_YOUNG_MODULUS\n Type = Real\n Default = 1.000000e+05 MPa },\n"
+                + "{ Name = LAYERS\n Type = Integer\n Default = 2 }"));
+            File.WriteAllText(Path.Combine(_folder, "steel.mat"), "old");
+            Assert.IsType<NotSupportedException>(Assert.Throws<TargetInvocationException>(
+                () => typeof(GTStartPageViewModel).GetConstructor(Type.EmptyTypes).Invoke(_vm, null)).InnerException);
+            var app = typeof(GTStartPageViewModel).GetField("app", BindingFlags.Instance | BindingFlags.NonPublic);
+            app.SetValue(_vm, FormatterServices.GetUninitializedObject(app.FieldType));
+            _vm.OrdnerClickCommandText = _folder;
+            Call("GetAllFiles", _folder);
+        }
 
-                string text = File.ReadAllText(Path.Combine(folder, "steel.mtl"));
-                Assert.True(young.Changed);
-                Assert.Contains("Name = STEEL", text);
-                Assert.Contains("  Name = PTC_YOUNG_MODULUS\r\n  Type = Real\r\n  Default = 2.100000e+05 MPa\r\n  Access = Full", text.Replace(Environment.NewLine, "\r\n"));
-                Assert.Contains("Default = 'ACME'", text);
-                Assert.DoesNotContain("NOTE", text);
-                Assert.Contains("Name = MAT_MODIFIED_ON\r\n  Type = String\r\n  Default = '" + DateTime.Today.ToString("yyyy-MM-dd") + "'", text.Replace(Environment.NewLine, "\r\n"));
-                Assert.Contains("Name = MAT_MODIFIED_BY\r\n  Type = String\r\n  Default = '" + Environment.UserName + "'", text.Replace(Environment.NewLine, "\r\n"));
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
+        public void Dispose() => Directory.Delete(_folder, true);
+
+        private static string Mtl(string name, string parameters) =>
+            "ND_RelParSet_K01 = {\nName = " + name + "\nPARAMETERS =\n" + parameters + "\n}\n";
+
+        private GTMtlFile Material(string material) => _vm.mtl_files.Single(x => x.MaterialName == material);
+
+        private void Call(string method, params object[] args) =>
+            typeof(GTStartPageViewModel).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_vm, args);
+
+        [Fact]
+        public void GetAllFiles_FolderOfTwoMtlFiles_LoadsTheirParametersIntoEveryFile_AndMovesTheMatFileToOld()
+        {
+            Assert.Equal(new[] { "BRASS", "STEEL" }, _vm.mtl_files.Select(x => x.MaterialName).OrderBy(x => x));
+            Assert.Equal(new[] { "LAYERS", "PTC_YOUNG_MODULUS", "SUPPLIER" }, _vm.OBS_parameter.Select(x => x.Name).OrderBy(x => x));
+            Assert.Equal(("ACME", "2.000000e+05 MPa"), (Material("STEEL").Parameter["SUPPLIER"].Value, Material("STEEL").Parameter["PTC_YOUNG_MODULUS"].Value));
+            // A parameter of the other file is added unset, marked red.
+            Assert.Equal((null, "Red"), (Material("STEEL").Parameter["LAYERS"].Value, Material("STEEL").Parameter["LAYERS"].Unset));
+            Assert.True(File.Exists(Path.Combine(_folder, "old", "steel._mat")));
+            Assert.False(File.Exists(Path.Combine(_folder, "steel.mat")));
+        }
+
+        [Fact]
+        public void CheckValue_RealIsStoredInScientificFormWithItsUnit_WrongUnitAndNonIntegerAreRefused()
+        {
+            Assert.True(_vm.CheckValue(Material("STEEL"), "PTC_YOUNG_MODULUS", "210000 GPa"));
+            Assert.Equal("2.100000e+05 GPa", Material("STEEL").Parameter["PTC_YOUNG_MODULUS"].Value);
+
+            Assert.Throws<NotSupportedException>(() => _vm.CheckValue(Material("STEEL"), "PTC_YOUNG_MODULUS", "210000 kg"));
+            Assert.Throws<NotSupportedException>(() => _vm.CheckValue(Material("BRASS"), "LAYERS", "2.5"));
+            Assert.Equal(("2.100000e+05 GPa", "2"), (Material("STEEL").Parameter["PTC_YOUNG_MODULUS"].Value, Material("BRASS").Parameter["LAYERS"].Value));
+        }
+
+        [Fact]
+        public void Save_ChangedValue_IsWrittenWithModifiedOnAndBy_UnsetParameterLeftOut_AndReadAgain()
+        {
+            // As the grid's binding sets a cell. Save_Click collects the changed files, then asks
+            // through WPF; the answer yes runs SaveChanges.
+            Material("STEEL").Parameter["SUPPLIER"].Value = "Foundry";
+            Assert.IsType<NotSupportedException>(Assert.Throws<TargetInvocationException>(() => Call("Save_Click")).InnerException);
+            Call("SaveChanges", MessageDialogResult.Affirmative);
+
+            string text = File.ReadAllText(Path.Combine(_folder, "steel.mtl")).Replace(Environment.NewLine, "\r\n");
+            Assert.Contains("  Name = PTC_YOUNG_MODULUS\r\n  Type = Real\r\n  Default = 2.000000e+05 MPa\r\n  Access = Full", text);
+            Assert.Contains("Default = 'Foundry'", text);
+            Assert.DoesNotContain("LAYERS", text);
+            Assert.Contains("Name = MAT_MODIFIED_ON\r\n  Type = String\r\n  Default = '" + DateTime.Today.ToString("yyyy-MM-dd") + "'", text);
+            Assert.Contains("Name = MAT_MODIFIED_BY\r\n  Type = String\r\n  Default = '" + Environment.UserName + "'", text);
+            Assert.Equal("Foundry", Material("STEEL").Parameter["SUPPLIER"].Value);
+            Assert.False(Material("STEEL").Parameter["SUPPLIER"].Changed);
         }
 
         [Fact]
@@ -61,9 +115,6 @@ namespace GT_Material_Browser.Tests
         [Fact]
         public void UserSettings_PathSubfolderAndTickedParameters_AreKeptAcrossStarts()
         {
-            // Under Mono user.config lies below XDG_DATA_HOME.
-            string home = Path.Combine(Path.GetTempPath(), "gtmb_" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
             Settings.Default.PathSetting = "/data/materials";
             Settings.Default.SubfolderSetting = true;
             Settings.Default.ParameterSetting = new List<GTListParameter>
@@ -80,9 +131,8 @@ namespace GT_Material_Browser.Tests
             Assert.Equal("PTC_MASS_DENSITY", kept.Name);
             Assert.True(kept.Selected);
             Assert.Equal(2, kept.Index);
-            Assert.Single(Directory.GetFiles(home, "user.config", SearchOption.AllDirectories));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            Directory.Delete(home, true);
+            Assert.Single(Directory.GetFiles(Home, "user.config", SearchOption.AllDirectories));
+            Directory.Delete(Home, true);
         }
     }
 }
