@@ -84,6 +84,7 @@ namespace GT_DBC.Tests
             Assert.IsType<NotSupportedException>(Assert.Throws<TargetInvocationException>(
                 () => typeof(GTStartPage).GetConstructor(Type.EmptyTypes).Invoke(page, null)).InnerException);
             var rows = (ObservableCollection<GTStartPage.Tables>)typeof(GTStartPage).GetField("tableView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+            // Both ticked: the steps are chosen by the row's version.
             foreach (var row in List())
             {
                 row.replace = row.IsEnabled = true;

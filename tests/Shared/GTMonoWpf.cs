@@ -17,13 +17,15 @@ namespace Tests.Shared
     /// (model building, migrations); there the views, windows and converters fail to load, since
     /// PresentationFramework, PresentationCore, System.Printing and
     /// System.DirectoryServices.AccountManagement are missing, and Mono's lazy Assembly.DefinedTypes
-    /// lets that ReflectionTypeLoadException pass EF's own catch; the RENNELIO programs keep their
-    /// logic in types nested in or beside WPF pages. This resolves each referenced assembly that
-    /// Mono lacks to an in-memory one holding empty types of the names that the programs and stubs
-    /// in the test's folder use in base types, interfaces and fields, so that those types load. No
-    /// test runs their code. Mono keeps a type that failed to load as failed, so this is set up
-    /// before any test runs: each test project names Framework in its own
-    /// [assembly: Xunit.TestFramework].
+    /// lets that ReflectionTypeLoadException pass EF's own catch. The RENNELIO programs keep their
+    /// logic in types nested in or beside WPF pages, in methods that name MessageBox or
+    /// Application.Current, and Mono compiles no method that names a missing member. This resolves
+    /// each referenced assembly that Mono lacks to an in-memory one holding the types of the names
+    /// that the binaries in the test's folder use, as interfaces, value types or attributes where
+    /// they use them so, with the members they call; every such member throws
+    /// NotSupportedException, so no test relies on WPF and a path that really runs it still fails.
+    /// Mono keeps a type that failed to load as failed, so this is set up before any test runs: each
+    /// test project names Framework in its own [assembly: Xunit.TestFramework].
     /// </summary>
     internal static class GTMonoWpf
     {
