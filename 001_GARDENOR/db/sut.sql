@@ -485,3 +485,20 @@ INSERT INTO "TblSYSTEMENV" ("IntSystemEnvId", "PsfAggregationType", "SyncBeforeP
 INSERT INTO "TblSYNCSERVER" ("IntId", "IsMain", "Active", "CheckSumValidate", "SyncType") VALUES (1, 1, 1, 0, 0);
 -- The status row of the Advanced Extension (GTGardenorStatus.AdvancedExt), off.
 INSERT INTO "TblGardenorStatus" ("IntId", "GardenorStatusType", "IntValue") VALUES (1, 0, 0);
+-- The built-in project groupings, one per GTProjectGrouping type other than Custom, at the type's
+-- default position (with no image of their own they show the type's); the Configurator's grouping
+-- page and the Starter's groupings look them up by type.
+INSERT INTO "TblCustomProjectGroup" ("GroupType", "Name", "Pos", "Locked") VALUES
+    (1, 'Creo Parametric', 100, 0),
+    (2, 'Creo Direct', 101, 0),
+    (3, 'Creo Simulate', 102, 0),
+    (4, 'Creo Layout', 103, 0),
+    (5, 'Creo Options Modeler', 104, 0),
+    (6, 'Apps', 150, 0),
+    (100, 'Mathcad', 200, 0),
+    (101, 'Creo Illustrate', 300, 0),
+    (102, 'Direct Modeling', 350, 0),
+    (103, 'Direct Drafting', 360, 0),
+    (104, 'Creo Schematics', 400, 0),
+    (105, 'KeyShot', 500, 0),
+    (106, 'Geomagic Design X', 800, 0);

@@ -22,7 +22,8 @@ namespace GARDENOR.Tests
     /// lets that ReflectionTypeLoadException pass EF's own catch. This resolves each referenced
     /// assembly that Mono lacks to an in-memory one holding empty types of the names that
     /// GARDENOR.exe and the stubs use in base types, interfaces and fields, so that those types
-    /// load. No test runs their code. Mono keeps a type that failed to load as failed, so this is
+    /// load. No test runs their code; only Application has the two members that the translation
+    /// of texts reads (see NoApplication). Mono keeps a type that failed to load as failed, so this is
     /// set up before any test runs.
     /// </summary>
     internal static class GTMonoWpf
@@ -79,12 +80,33 @@ namespace GARDENOR.Tests
                             else if (valueTypes.Contains(type))
                                 module.DefineType(type.Split('|')[1], TypeAttributes.Public | TypeAttributes.Sealed, typeof(ValueType)).CreateType();
                             else
-                                module.DefineType(type.Split('|')[1], TypeAttributes.Public).CreateType();
+                            {
+                                var empty = module.DefineType(type.Split('|')[1], TypeAttributes.Public);
+                                if (type == "PresentationFramework|System.Windows.Application")
+                                    NoApplication(empty);
+                                empty.CreateType();
+                            }
                         }
                         return Made[name.Name] = assembly;
                     }
                 };
             }
+        }
+
+        /// <summary>
+        /// GTLangUtil.GetTranslation reads Application.Current.TryFindResource: Current is null here,
+        /// as no application runs, so the lookup fails inside its try and every text is empty; the
+        /// code that asks the user (GTAskUserMessage) or translates a text then runs.
+        /// </summary>
+        private static void NoApplication(TypeBuilder application)
+        {
+            var current = application.DefineMethod("get_Current", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName,
+                application, Type.EmptyTypes).GetILGenerator();
+            current.Emit(OpCodes.Ldnull);
+            current.Emit(OpCodes.Ret);
+            var find = application.DefineMethod("TryFindResource", MethodAttributes.Public, typeof(object), new[] { typeof(object) }).GetILGenerator();
+            find.Emit(OpCodes.Ldnull);
+            find.Emit(OpCodes.Ret);
         }
 
         private static void Collect(string file, HashSet<string> names, HashSet<string> interfaces, HashSet<string> valueTypes,

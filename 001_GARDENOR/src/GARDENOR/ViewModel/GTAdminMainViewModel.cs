@@ -1,6 +1,9 @@
 using GARDENOR.Comm;
+using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
+using GARDENOR.Shared.UI;
+using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using MahApps.Metro.IconPacks;
 using NLog;
@@ -15,6 +18,7 @@ using Shared.Util;
 using Shared.ViewModel;
 using Shared.ViewModel.MenuItem;
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -97,6 +101,9 @@ namespace GARDENOR.ViewModel {
                 IsEnabled = false
             };
             cmd.SetCanExecute(() => _saveItem.IsEnabled);
+            // The menu's button follows the command, so each change of the item's state is passed on.
+            DependencyPropertyDescriptor.FromProperty(HamburgerMenuItem.IsEnabledProperty, typeof(GTMenuItem))
+                                        .AddValueChanged(_saveItem, (s, e) => cmd.RaiseCanExecuteChanged());
             OptionsMenu.Add(_saveItem);
             MenuItemList.Add(_saveItem);
 
@@ -116,6 +123,7 @@ namespace GARDENOR.ViewModel {
             WindowTitle =
                 $@"{GTAppUtil.GetAppSystemCapitalized()} GENIUS TOOLS Project Configurator {typeof(App).Assembly.GetName().Version}";
             Messenger.Default.Register<GTDbAfterSaveMessage>(this, ActivateSaveItem);
+            Messenger.Default.Register<GTChangeDatabaseMessage>(this, ChangeDatabase);
             SaveCommand = cmd;
             RefreshProjects = new GTDelegateCommand(RefreshCmd);
         }
@@ -168,7 +176,11 @@ namespace GARDENOR.ViewModel {
             }
         }
 
+        /// <summary>
+        /// Builds the application definitions and the projects again, from the edited database.
+        /// </summary>
         protected override void RefreshCmd() {
+            Messenger.Default.Send(new GTForceAppDefReloadMessage());
         }
 
         /// <summary>
@@ -203,6 +215,19 @@ namespace GARDENOR.ViewModel {
             // Database messages can arrive from a background thread. The item state is changed on
             // the UI dispatcher.
             DispatcherHelper.CheckBeginInvokeOnUI(() => _saveItem.IsEnabled = true);
+        }
+
+        /// <summary>
+        /// Opens the change-database dialog in the top flyout, its model holding the databases of
+        /// the environment and the message that opened it, or closes it.
+        /// </summary>
+        private void ChangeDatabase(GTChangeDatabaseMessage obj) {
+            if (obj.Show) {
+                GTChangeDatabaseDialogModelView model = SimpleIoc.Default.GetInstance<GTChangeDatabaseDialogModelView>();
+                model.FetchData();
+                model.SetMessage(obj);
+            }
+            Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, obj.Show, obj.Show ? new GTChangeDatabaseDialog() : null));
         }
 
         private void ChangeSaveButtonStatus(GTChangeSaveButtonStatusMessage obj) {

@@ -137,6 +137,14 @@ namespace GARDENOR.Configurator.UI
       }
 
       /// <summary>
+      /// Opens the change-database dialog; cancelling it leaves the current database open.
+      /// </summary>
+      private void ChangeDatabase(object sender, RoutedEventArgs e)
+      {
+         Messenger.Default.Send(new GTChangeDatabaseMessage(true, false));
+      }
+
+      /// <summary>
       /// Change the language selection in the ui as well.
       /// </summary>
       /// <param name="sender">Sender <see cref="MenuItem"/>.</param>
@@ -508,12 +516,11 @@ namespace GARDENOR.Configurator.UI
                                                         // Any answer other than yes keeps the unsaved
                                                         // changes.
                                                         if (ret != MessageDialogResult.Affirmative) return;
-                                                        // The current database file is selected again, which
-                                                        // reloads it and drops unsaved changes. The save
-                                                        // button is then disabled because nothing is
+                                                        // The database is copied from the main server again and
+                                                        // reloaded, which drops the changes not saved there. The
+                                                        // save button is then disabled because nothing is
                                                         // pending.
-                                                        Messenger.Default.Send(new GTDbSelectedMessage(Path.GetDirectoryName(GTDataBase.GetInstance().DatabasePath),
-                                                                                                       Path.GetFileName(GTDataBase.GetInstance().DatabasePath), 0));
+                                                        GTDataBase.GetInstance().CopyDbFromMain();
                                                         Messenger.Default.Send(new GTChangeSaveButtonStatusMessage(false));
                                                      }, GTAskUserMessage.YesNoDialogSettings));
       }

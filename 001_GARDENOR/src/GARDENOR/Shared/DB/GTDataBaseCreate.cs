@@ -536,6 +536,7 @@ namespace GARDENOR.Shared.DB
                 dbUsr.TxtSutAliasLong = newUsr.ALIASLONG;
                 dbUsr.TxtSutAliasShort = newUsr.ALIASSHORT;
                 dbUsr.TxtComment = newUsr.DESCRIPTION;
+                dbUsr.TxtEmail = newUsr.EMAIL;
 
                 // The group is only touched when the import names one, so an empty USERGROUP keeps
                 // an existing user's current group.

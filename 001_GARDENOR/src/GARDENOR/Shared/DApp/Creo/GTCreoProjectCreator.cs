@@ -54,7 +54,7 @@ namespace GARDENOR.Shared.DApp.Creo
             // and so on until CheckProjectName accepts one.
             var i1 = "New Project";
             int count = 1;
-            while (!GTDataBase.GetInstance().CheckProjectName(i1))
+            while (!GTDataBase.GetInstance().CheckProjectName(i1, true))
             {
                 i1 = $"New Project ({count})";
                 count++;
@@ -126,7 +126,7 @@ namespace GARDENOR.Shared.DApp.Creo
             var prefix = "Copy of";
             var newProjectName = $"{prefix} {template.TxtApplProiName}";
             var count = 1;
-            while (!GTDataBase.GetInstance().CheckProjectName(newProjectName))
+            while (!GTDataBase.GetInstance().CheckProjectName(newProjectName, true))
             {
                 // Example: if "Copy of X" is taken, the next candidates are "Copy (1) of X", then
                 // "Copy (2) of X".

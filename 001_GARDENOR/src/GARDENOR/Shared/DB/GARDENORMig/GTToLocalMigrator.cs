@@ -10,7 +10,7 @@ namespace GARDENOR.Shared.DB.GARDENORMig
         /// </summary>
         public static void RemoveSyncServer(string db)
         {
-            var path = $"Data Source={GTFileUtil.NormalizePath(db)};Version=3;Password=DB_PASSWORD_PLACEHOLDER;";
+            var path = $"Data Source={GTFileUtil.NormalizePath(db)};Version=3;Password={GTAbstractDataBase.Pwd};";
 
             SQLiteConnection con =
                 new SQLiteConnection(path);

@@ -31,6 +31,8 @@ namespace GARDENOR.Shared.DApp.Creo.NewLic.Server
         {
             // Selecting a database drops all known servers.
             Messenger.Default.Register<GTDbSelectedMessage>(this, ClearServer);
+            // So does a forced rebuild of the projects; the build then adds the servers again.
+            Messenger.Default.Register<GTResetPtcLicenseContext>(this, msg => { if (msg.Force) ClearServer(null); });
             _waitHandle = new AutoResetEvent(false);
             _thread = new Thread(Do);
             _thread.Start();
