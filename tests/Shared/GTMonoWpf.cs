@@ -23,7 +23,9 @@ namespace Tests.Shared
     /// each referenced assembly that Mono lacks to an in-memory one holding the types of the names
     /// that the binaries in the test's folder use, as interfaces, value types or attributes where
     /// they use them so, with the members they call; every such member throws
-    /// NotSupportedException, so no test relies on WPF and a path that really runs it still fails.
+    /// NotSupportedException, so no test relies on WPF and a path that really runs it still fails
+    /// (GARDENOR's GTLangUtil.GetTranslation catches that of Application.Current and gives an
+    /// empty text, so the code that asks the user or translates a text runs on).
     /// Mono keeps a type that failed to load as failed, so this is set up before any test runs: each
     /// test project names Framework in its own [assembly: Xunit.TestFramework].
     /// </summary>
