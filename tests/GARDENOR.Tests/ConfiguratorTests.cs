@@ -336,6 +336,28 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
+        /// D4: a group's sync area (GTSyncServerControl) switched to Daily at a time stores that
+        /// schedule in the group's settings, which the sync job reads, and leaves the group's
+        /// sync switch inherited.
+        /// </summary>
+        [Fact]
+        public void SyncSettings_DailyScheduleIsSaved_SyncSwitchStaysInherited()
+        {
+            var main = _db.GetSyncServer(1);
+            main.TxtPath = @"\\main\env";
+            _db.SaveSyncServer(main);
+            var group = (long)((IGTDataBaseCreate)_db).CreateComputerGroup("Workshop", "").IntSystemEnvId;
+            var sync = new GTSyncServerViewModel();
+            sync.FetchData(group);
+            sync.SyncType = GTSyncCronType.Daily;
+            sync.SyncTime = "6:30";
+            Reopen();
+
+            var env = _db.GetSystemEnv(group);
+            Assert.Equal((GTSyncCronType.Daily, "6", "30", GTYesNo.Inherit), (env.SyncCronType, env.SyncHour, env.SyncMinute, env.SyncActive));
+        }
+
+        /// <summary>
         /// D11: the grouping page creates a custom grouping, the add dialog puts a project into
         /// it (and no longer offers it), and the page deletes the grouping again.
         /// </summary>

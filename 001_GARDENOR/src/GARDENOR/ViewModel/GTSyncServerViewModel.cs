@@ -246,6 +246,10 @@ namespace GARDENOR.ViewModel
                 : Interval;
             TblSyncServer.CheckSumValidate = ChecksumCheck;
             TblSystemEnv.SendResult = SendResult;
+            TblSystemEnv.SyncCronType = SyncType;
+            var time = (SyncTime ?? string.Empty).Split(':');
+            TblSystemEnv.SyncHour = time[0];
+            TblSystemEnv.SyncMinute = time.Length > 1 ? time[1] : string.Empty;
         }
 
         protected static string OpenFolderDialog(string rootDir, bool folderNameOnly = true)
@@ -278,8 +282,7 @@ namespace GARDENOR.ViewModel
             TxtServerName = TblSyncServer.TxtServername;
             TxtComment = TblSyncServer.TxtComment;
             Url = TblSyncServer.TxtPathDisplay;
-            // Active and ServerActive both start from the server's Active flag.
-            Active = TblSyncServer.Active;
+            Active = TblSystemEnv.SyncActive;
             ChecksumCheck = TblSyncServer.CheckSumValidate;
             ServerActive = TblSyncServer.Active;
             Type = TblSyncServer.SyncType;

@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
 using MahApps.Metro.Controls.Dialogs;
 using Shared.DB.Enums;
@@ -49,6 +50,20 @@ namespace GARDENOR.Configurator.UI
         private void FetchData(GTDatabaseLoaded obj = null)
         {
             (DataContext as GTSyncServerViewModel)?.FetchData(_id);
+        }
+
+        /// <summary>
+        /// Shows the panel of the chosen item. The Interval item also stands for every stored type
+        /// but Daily, so only a change to or from Daily is written to SyncType.
+        /// </summary>
+        private void SyncTypeChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (!(DataContext is GTSyncServerViewModel model)) return;
+            var daily = SyncTypeBox.SelectedIndex == 1;
+            if (daily != (model.SyncType == GTSyncCronType.Daily))
+                model.SyncType = daily ? GTSyncCronType.Daily : GTSyncCronType.Interval;
+            DailySettings.Visibility = daily ? Visibility.Visible : Visibility.Collapsed;
+            IntervalSettings.Visibility = daily ? Visibility.Collapsed : Visibility.Visible;
         }
     }
 }
