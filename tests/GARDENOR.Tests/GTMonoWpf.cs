@@ -22,8 +22,11 @@ namespace GARDENOR.Tests
     /// lets that ReflectionTypeLoadException pass EF's own catch. This resolves each referenced
     /// assembly that Mono lacks to an in-memory one holding empty types of the names that
     /// GARDENOR.exe and the stubs use in base types, interfaces and fields, so that those types
-    /// load. No test runs their code. Mono keeps a type that failed to load as failed, so this is
-    /// set up before any test runs.
+    /// load; value types become enums, so view models can hold WPF enum values such as
+    /// Visibility. The one member given is System.Windows.Application.Current (null, as in a
+    /// process without a WPF application), so that GTLangUtil.GetTranslation answers with its
+    /// empty text. Mono keeps a type that failed to load as failed, so this is set up before any
+    /// test runs.
     /// </summary>
     internal static class GTMonoWpf
     {
@@ -77,7 +80,9 @@ namespace GARDENOR.Tests
                                 attribute.CreateType();
                             }
                             else if (valueTypes.Contains(type))
-                                module.DefineType(type.Split('|')[1], TypeAttributes.Public | TypeAttributes.Sealed, typeof(ValueType)).CreateType();
+                                module.DefineEnum(type.Split('|')[1], TypeAttributes.Public, typeof(int)).CreateType();
+                            else if (type == "PresentationFramework|System.Windows.Application")
+                                DefineApplication(module);
                             else
                                 module.DefineType(type.Split('|')[1], TypeAttributes.Public).CreateType();
                         }
@@ -85,6 +90,23 @@ namespace GARDENOR.Tests
                     }
                 };
             }
+        }
+
+        /// <summary>
+        /// The application class with the members GTLangUtil.GetTranslation calls: as in a WPF
+        /// process that made no Application, Current is null, so the program's own catch answers
+        /// the translation with an empty text.
+        /// </summary>
+        private static void DefineApplication(ModuleBuilder module)
+        {
+            var application = module.DefineType("System.Windows.Application", TypeAttributes.Public);
+            var current = application.DefineMethod("get_Current", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, application, Type.EmptyTypes).GetILGenerator();
+            current.Emit(OpCodes.Ldnull);
+            current.Emit(OpCodes.Ret);
+            var find = application.DefineMethod("TryFindResource", MethodAttributes.Public, typeof(object), new[] { typeof(object) }).GetILGenerator();
+            find.Emit(OpCodes.Ldnull);
+            find.Emit(OpCodes.Ret);
+            application.CreateType();
         }
 
         private static void Collect(string file, HashSet<string> names, HashSet<string> interfaces, HashSet<string> valueTypes,
@@ -148,9 +170,10 @@ namespace GARDENOR.Tests
 
             public object GetTypeFromReference(MetadataReader reader, TypeReferenceHandle handle, byte rawTypeKind)
             {
-                if (rawTypeKind == (byte)SignatureTypeKind.ValueType && Key(reader, handle) is string key)
+                var key = Key(reader, handle);
+                if (rawTypeKind == (byte)SignatureTypeKind.ValueType && key != null)
                     _valueTypes.Add(key);
-                return null;
+                return key == "mscorlib|System.Type" ? typeof(Type) : null;
             }
 
             public object GetArrayType(object elementType, ArrayShape shape) => null;

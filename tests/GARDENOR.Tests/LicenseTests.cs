@@ -40,13 +40,14 @@ namespace GARDENOR.Tests
         {
             GTGlobals.Init(null, null);
             GTGlobals.Configure();
-            // As at a fresh start, no licence mode is set yet.
-            foreach (var mode in new[] { GTAppStates.Education, GTAppStates.FullVersion, GTAppStates.FailSafe, GTAppStates.Borrow })
-                GTGlobals.AppStatus.GetAppStati().Remove(mode);
             var db = GTDataBase.GetInstance();
             db.ChangeDatabase(DataBaseTests.MakeSutDb(_dir));
             db.SaveGardenorLicServer(new GARDENORLicServerDto { Active = true, MainServers = "27000@localhost", SystemEnvId = 1 });
             db.ChangeDatabase(db.DatabasePath);
+            // As at a fresh start, no licence mode is set yet (a licence manager made by an
+            // earlier test has answered the first open, which had no server, with Education).
+            foreach (var mode in new[] { GTAppStates.Education, GTAppStates.FullVersion, GTAppStates.FailSafe, GTAppStates.Borrow })
+                GTGlobals.AppStatus.GetAppStati().Remove(mode);
             Messenger.Default.Register<GTFlexLicErrorMessage>(this, m => _flexErrors.Add(m.Reason));
         }
 

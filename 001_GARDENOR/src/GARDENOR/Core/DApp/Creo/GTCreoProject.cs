@@ -331,7 +331,7 @@ namespace GARDENOR.Core.DApp.Creo
             // ItemsPerPage or RowsCount when the system environment leaves them null.
             if (Model == null)
             {
-                Model = new GTCreoInfoViewModel(this, _wtUrl, _origLang, GTGlobals.SystemEnv.ItemsPerPage ?? 4, GTGlobals.SystemEnv.RowsCount ?? 4, app.TkNames);
+                Model = new GTCreoInfoViewModel(this, _wtUrl, _origLang, GTGlobals.SystemEnv.ItemsPerPage ?? 4, GTGlobals.SystemEnv.RowsCount ?? 4, app.TkNames) { UserUi = app.UserUiDest };
             }
 
             Model.Calc();
@@ -449,8 +449,10 @@ namespace GARDENOR.Core.DApp.Creo
             set
             {
                 App.UserUiDest = value;
-                // Model must already exist, or setting this property throws.
-                Model.UserUi = value;
+                // The first validation runs before the model exists; the model takes the value
+                // from the app when it is created.
+                if (Model != null)
+                    Model.UserUi = value;
             }
         }
 

@@ -78,6 +78,8 @@ namespace GARDENOR.Shared.DB.DTO
                 .ConvertUsing(new GTIntToGardenorStatusConverter());
                 cfg.CreateMap<GTPsfSyncType, string>()
                 .ConvertUsing(new GTPsfKeySyncToStringConverter());
+                cfg.CreateMap<string, GTPsfSyncType>()
+                .ConvertUsing(new GTStringToPsfKeySncEnumConverter());
                 cfg.CreateMap<int, GTPsfAggregationType>()
                 .ConvertUsing(new GTIntToPsfAggregationTypeConverter());
                 cfg.CreateMap<GTPsfAggregationType, int>()

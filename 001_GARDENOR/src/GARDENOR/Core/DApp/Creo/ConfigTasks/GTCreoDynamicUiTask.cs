@@ -121,8 +121,8 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
 			var userData = new DirectoryInfo(GTAppUtil.GetUserData());
 			SearchFolder(userData, files);
 
-			var configUserInfo = new DirectoryInfo(prj.SysEnv.UserConfigDir);
-			SearchFolder(configUserInfo, files);
+			if (!prj.SysEnv.UserConfigDir.IsEmpty())
+				SearchFolder(new DirectoryInfo(prj.SysEnv.UserConfigDir), files);
 		}
 
 		private static void SearchFolder(DirectoryInfo dirInfo, List<FileInfo> fileInfos)

@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Threading;
+using GARDENOR.Comm;
+using GARDENOR.Core;
+using GARDENOR.Core.DApp;
+using GARDENOR.Core.DApp.Creo.Builder;
+using GARDENOR.Shared.Config;
+using GARDENOR.Shared.DApp.Creo;
+using GARDENOR.Shared.DApp.Creo.UI;
+using GARDENOR.Shared.DApp.Generic;
+using GARDENOR.Shared.DB;
+using GARDENOR.Shared.DB.DTO;
+using GARDENOR.Shared.Import;
+using GARDENOR.Shared.Messages;
+using GARDENOR.ViewModel;
+using Microsoft.Win32;
+using Shared;
+using Shared.AppStatus;
+using Shared.DB.DTO;
+using Shared.DApp.Generic;
+using Shared.DB.Enums;
+using Api.Enums.SUT;
+using Shared.Enums.SUT;
+using Shared.Messages;
+using Shared.Util;
+using Shared.ViewModel;
+using Xunit;
+
+namespace GARDENOR.Tests
+{
+    /// <summary>
+    /// The Starter's jobs on the environment DataBaseTests lays out, a sut.db made from the shipped
+    /// schema, and a Creo 7.0.2.0 installation of the stand-in stubs/xtop, registered in Mono's
+    /// registry (a folder of this test, MONO_REGISTRY_PATH). No GARDENOR licence server is
+    /// configured, so the licence checks put GARDENOR into education mode, and the project's start
+    /// key names an education licence.
+    ///
+    /// Mono's WPF Dispatcher cannot take work from another thread, so the test thread is the UI
+    /// thread that DispatcherHelper marshals to, and the program's parallel loops run one at a time
+    /// on the thread that starts them, the UI thread, which WPF would hand their UI work to. The program's own start
+    /// (App.Init) needs WPF for its texts and its main view model; the tests take its headless
+    /// steps: the project builder that AfterGuiLoaded makes, the Init status, the load message.
+    /// </summary>
+    [Collection("sut.db")]
+    public class StarterTests : IDisposable
+    {
+        private static readonly string Registry = Path.Combine(Path.GetTempPath(), "gardenor-registry-" + Guid.NewGuid().ToString("N"));
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "gardenor-starter-" + Guid.NewGuid().ToString("N"));
+        /// <summary>The options of every Parallel loop that the program runs without options of its own.</summary>
+        private static readonly ParallelOptions LoopOptions =
+            (ParallelOptions)typeof(Parallel).GetField("s_defaultParallelOptions", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        private readonly IGTDataBase _db = GTDataBase.GetInstance();
+        private readonly List<GTAppStates> _added = new List<GTAppStates>();
+        private readonly List<string> _args = new List<string>();
+        private readonly string _creo;
+        private GTProjectBuilder _builder;
+
+        static StarterTests()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(DataBaseTests).TypeHandle);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Registry);
+        }
+
+        public StarterTests()
+        {
+            GTGlobals.Init("", "");
+            foreach (var mode in new[] { GTAppStates.Education, GTAppStates.FullVersion, GTAppStates.FailSafe, GTAppStates.Borrow })
+                GTGlobals.AppStatus.GetAppStati().Remove(mode);
+            _db.ChangeDatabase(DataBaseTests.MakeSutDb(Path.Combine(_root, "db")));
+            GTGlobals.ResetSyncServer();
+            GTGlobals.ResetGardenorStati();
+            DispatcherHelper.Reset();
+            DispatcherHelper.Initialize();
+            LoopOptions.MaxDegreeOfParallelism = 1;
+            if (!SimpleIoc.Default.IsRegistered<GTPtcLicServerViewModel>())
+                new GTViewModelLocator();
+            Status(GTAppStates.Worker);
+            Status(GTAppStates.NoGui);
+            _creo = InstallCreo(Path.Combine(_root, "PTC", "Creo 7.0.2.0"));
+        }
+
+        public void Dispose()
+        {
+            if (_builder != null)
+                Messenger.Default.Unregister(_builder);
+            foreach (var state in _added)
+                GTGlobals.AppStatus.GetAppStati().Remove(state);
+            foreach (var key in _args)
+                GTGlobals.CmdArgs.Remove(key);
+            GTGlobals.CurrentUnits.ClearUnits();
+            GTConfigDb.Instance.SaveLastUsedUnit(GTGlobals.CurrentUnits);
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\PTC", false);
+            if (Directory.Exists(Path.GetDirectoryName(GTAppUtil.GetUnitsFolder())))
+                Directory.Delete(Path.GetDirectoryName(GTAppUtil.GetUnitsFolder()), true);
+            _db.ChangeDatabase(DataBaseTests.MakeSutDb(Path.Combine(_root, "empty")));
+            GTGlobals.ResetSystemEnvs();
+            DispatcherHelper.Reset();
+            LoopOptions.MaxDegreeOfParallelism = -1;
+        }
+
+        /// <summary>
+        /// B1: the Creo 7.0.2.0 that the registry names, and the one that a project gives by path
+        /// (its release read from xtop.exe's version), carry the projects; a locked project and one
+        /// whose project group leaves the user out are not listed.
+        /// </summary>
+        [Fact]
+        public void LoadProjects_ListsPermittedProjectsOnTheInstalledCreo()
+        {
+            var byPath = NewProject("By path");
+            byPath.TxtProePathId = "0";
+            byPath.TxtProeDir = Path.Combine(_creo, "Parametric", "bin");
+            _db.SaveProject(byPath);
+            var locked = NewProject("Locked");
+            locked.BlnLocked = true;
+            _db.SaveProject(locked);
+            var restricted = NewProject("Restricted");
+            restricted.BlnUseGroups = true;
+            _db.SaveProject(restricted);
+            _db.ImportUsers(new[] { new GTImportUsr { USERNAME = "someone.else" } });
+            var projectGroup = _db.CreateProjectGroup();
+            var members = _db.CreateAccessGroup();
+            _db.AddProjectToProjectGroup(restricted.IntProjectId, GTProjectType.Creo, _db.GetProjectGroupsAsList().Single(x => x.Id == projectGroup.IntProjectGroupId));
+            _db.SaveAccessGroupForGroup(projectGroup.IntProjectGroupId, members, GTAccessGroupType.ProjectRights);
+            _db.AddNamedUserToGroup(_db.GetUserByName("someone.else").IntUserId, members.IntId);
+
+            var projects = LoadProjects();
+
+            Assert.Equal(new[] { "By path" }, projects.Select(x => x.PrjName));
+            Assert.All(projects, x => Assert.Equal("Creo Parametric 7.0.2.0", ((Core.DApp.Creo.GTCreoProject)x).Release));
+            Assert.True(GTGlobals.AppStatus.Contains(GTAppStates.Education));
+        }
+
+        /// <summary>
+        /// B2 through the headless worker (A3), the project handed over as a second start hands it
+        /// to the running instance (A2): the old config.pro in the start folder is replaced by one
+        /// that holds the standard, unit, project and user options in that order, the excluded
+        /// option commented out and the tagged file only for the chosen unit's tag; gardenor.psf is
+        /// written beside parametric.exe, and the exported batch sets the environment (the start
+        /// key's licence server) and names the start line with gardenor.psf.
+        /// </summary>
+        [Fact]
+        public void StartProject_Worker_WritesConfigProPsfAndStartBatch()
+        {
+            var start = Path.Combine(_root, "start");
+            var batch = Path.Combine(_root, "sutcfg.bat");
+            Arg("gardenor:expcfg", batch);
+            _db.MakeAdvancedExtensions();
+            GTGlobals.ResetGardenorStati();
+            var settings = _db.GetSystemEnv(1);
+            settings.ProeUserDir = start;
+            settings.CopyConfigPro = GTYesNo.Yes;
+            settings.SutSyncProekeys = GTPsfSyncType.Yes;
+            _db.SaveSystemEnv(settings);
+            var plant = RootUnit("Plant", "plant");
+            // As the unit menu item takes the unit the user picks (B13).
+            GTConfigDb.Instance.SaveLastUsedUnit(new[] { new GTUnitsViewModel().Single(x => x.Unit.IntId == plant.IntId) });
+            var project = NewProject("Demo");
+            project.TxtApplprojectdir = "demo";
+            _db.SaveProject(project);
+
+            var configuration = Path.GetDirectoryName(GTAppUtil.GetUnitsFolder());
+            Write(configuration, "standard/config.pro", "display shade\nsearch_path standard");
+            Write(configuration, "standard/config.plant.pro", "plant_option yes");
+            Write(configuration, "standard/config.other.pro", "other_option yes");
+            Write(configuration, "standard/exclude.txt", "search_path");
+            Write(configuration, "units/plant/config.pro", "display wireframe");
+            Write(configuration, "projects/demo/config.pro", "display hidden");
+            Write(configuration, "users/" + Environment.UserName + "/config.pro", "display no_hidden");
+            Write(configuration, "projects/demo/parametric.psf", "ENV=CREOPMA_FEATURE_NAME=CREOPMA_Student6 ()\nENV=PTC_D_LICENSE_FILE=7788@localhost");
+
+            LoadProjects();
+            var started = new ManualResetEventSlim();
+            var recipient = new object();
+            Messenger.Default.Register<GTCloseProgressDialogMessage>(recipient, m => started.Set());
+            try
+            {
+                new GTServiceContract().StartProject("Demo");
+                Assert.True(started.Wait(30000));
+            }
+            finally
+            {
+                Messenger.Default.Unregister(recipient);
+            }
+
+            var configPro = File.ReadAllLines(Path.Combine(start, "config.pro")).Where(x => !x.StartsWith("!---")).Where(x => x.Trim().Length > 0);
+            Assert.Equal(new[] { "plant_option yes", "display shade", "! search_path standard", "display wireframe", "display hidden", "display no_hidden" }, configPro);
+            var psf = File.ReadAllLines(Path.Combine(_creo, "Parametric", "bin", "gardenor.psf"));
+            Assert.Contains("PRODUCT=Creo Parametric", psf);
+            var lines = File.ReadAllLines(batch);
+            Assert.Contains("set PTC_D_LICENSE_FILE=7788@localhost", lines);
+            Assert.Contains(lines, x => x.StartsWith("echo \"call \"" + Path.Combine(_creo, "Parametric", "bin", "parametric.exe") + "\"  \"" + Path.Combine(_creo, "Parametric", "bin", "gardenor.psf") + "\" pro_wait"));
+        }
+
+        /// <summary>
+        /// A Creo 7.0.2.0 installation as Creo's installer leaves it: Common Files with xtop.exe,
+        /// Parametric\bin with parametric.exe, and its registry key with the values that the
+        /// Creo definition reads.
+        /// </summary>
+        private static string InstallCreo(string dir)
+        {
+            var xtop = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xtop.exe");
+            foreach (var file in new[] { Path.Combine(dir, "Common Files", "x86e_win64", "obj", "xtop.exe"), Path.Combine(dir, "Parametric", "bin", "parametric.exe") })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.Copy(xtop, file);
+            }
+            Directory.CreateDirectory(Path.Combine(dir, "Common Files", "text"));
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\PTC\Creo Parametric\7.0.2.0"))
+            {
+                key.SetValue("InstallDir", Path.Combine(dir, "Parametric"));
+                key.SetValue("CommonFilesLocation", Path.Combine(dir, "Common Files"));
+                key.SetValue("Release", "7.0.2.0");
+                key.SetValue("DisplayName", "Creo Parametric 7.0.2.0");
+            }
+            return dir;
+        }
+
+        /// <summary>
+        /// A root unit of the Configurator's unit tree (its tree entry, GTConfigGroup, lays out WPF
+        /// margins when constructed, so only its id is set), open to the user.
+        /// </summary>
+        private GTUnitDto RootUnit(string name, string folder)
+        {
+            var unit = _db.CreateUnit(name, "", folder);
+            var entry = (GTConfigGroup)FormatterServices.GetUninitializedObject(typeof(GTConfigGroup));
+            typeof(GTConfigGroup).GetField("<Id>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(entry, unit.IntId);
+            _db.AddUnitToRoot(entry);
+            if (_db.GetUserByName(Environment.UserName) == null)
+                _db.ImportUsers(new[] { new GTImportUsr { USERNAME = Environment.UserName } });
+            var members = _db.CreateAccessGroup();
+            _db.SaveAccessGroupForGroup(unit.IntId, members, GTAccessGroupType.Unit);
+            _db.AddNamedUserToGroup(_db.GetUserByName(Environment.UserName).IntUserId, members.IntId);
+            return unit;
+        }
+
+        private GTCreoProjectDto NewProject(string name) =>
+            _db.SaveProject(GTCreoProjectCreator.GenerateNewProject(new GTProjectGroup("Creo Parametric", 0, true, null, GTGroupType.Project), name));
+
+        /// <summary>
+        /// The headless load: the project builder (as App.AfterGuiLoaded makes it), the Init
+        /// status, the load message; the projects the Starter lists.
+        /// </summary>
+        private List<IGTGenericProject> LoadProjects()
+        {
+            _builder = new GTProjectBuilder();
+            Status(GTAppStates.Init);
+            Messenger.Default.Send(new GTLoadProjectsMessage());
+            return SimpleIoc.Default.GetInstance<GTProjectRegistry>().ToList();
+        }
+
+        private void Status(GTAppStates state)
+        {
+            _added.Add(state);
+            Messenger.Default.Send(new GTAddAppStatus(state));
+        }
+
+        private void Arg(string key, string value)
+        {
+            _args.Add(key);
+            GTGlobals.CmdArgs[key] = value;
+        }
+
+        private static void Write(string dir, string file, string text)
+        {
+            var path = Path.Combine(dir, file);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+        }
+    }
+}
