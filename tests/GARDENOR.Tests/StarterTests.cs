@@ -22,6 +22,7 @@ using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;
 using GARDENOR.Shared.Import;
 using GARDENOR.Shared.Messages;
+using GARDENOR.Shared.Util;
 using GARDENOR.ViewModel;
 using Microsoft.Win32;
 using Shared;
@@ -55,6 +56,11 @@ namespace GARDENOR.Tests
     public class StarterTests : IDisposable
     {
         private static readonly string Registry = Path.Combine(Path.GetTempPath(), "gardenor-registry-" + Guid.NewGuid().ToString("N"));
+        /// <summary>
+        /// One installation for the test run: the program keeps every installation it has found
+        /// for the life of the process.
+        /// </summary>
+        private static readonly string Creo = Path.Combine(Registry, "PTC", "Creo 7.0.2.0");
         private readonly string _root = Path.Combine(Path.GetTempPath(), "gardenor-starter-" + Guid.NewGuid().ToString("N"));
         /// <summary>The options of every Parallel loop that the program runs without options of its own.</summary>
         private static readonly ParallelOptions LoopOptions =
@@ -62,13 +68,13 @@ namespace GARDENOR.Tests
         private readonly IGTDataBase _db = GTDataBase.GetInstance();
         private readonly List<GTAppStates> _added = new List<GTAppStates>();
         private readonly List<string> _args = new List<string>();
-        private readonly string _creo;
         private GTProjectBuilder _builder;
 
         static StarterTests()
         {
             RuntimeHelpers.RunClassConstructor(typeof(DataBaseTests).TypeHandle);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Registry);
+            InstallCreo(Creo);
         }
 
         public StarterTests()
@@ -86,7 +92,6 @@ namespace GARDENOR.Tests
                 new GTViewModelLocator();
             Status(GTAppStates.Worker);
             Status(GTAppStates.NoGui);
-            _creo = InstallCreo(Path.Combine(_root, "PTC", "Creo 7.0.2.0"));
         }
 
         public void Dispose()
@@ -99,7 +104,6 @@ namespace GARDENOR.Tests
                 GTGlobals.CmdArgs.Remove(key);
             GTGlobals.CurrentUnits.ClearUnits();
             GTConfigDb.Instance.SaveLastUsedUnit(GTGlobals.CurrentUnits);
-            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\PTC", false);
             if (Directory.Exists(Path.GetDirectoryName(GTAppUtil.GetUnitsFolder())))
                 Directory.Delete(Path.GetDirectoryName(GTAppUtil.GetUnitsFolder()), true);
             _db.ChangeDatabase(DataBaseTests.MakeSutDb(Path.Combine(_root, "empty")));
@@ -118,7 +122,7 @@ namespace GARDENOR.Tests
         {
             var byPath = NewProject("By path");
             byPath.TxtProePathId = "0";
-            byPath.TxtProeDir = Path.Combine(_creo, "Parametric", "bin");
+            byPath.TxtProeDir = Path.Combine(Creo, "Parametric", "bin");
             _db.SaveProject(byPath);
             var locked = NewProject("Locked");
             locked.BlnLocked = true;
@@ -194,11 +198,85 @@ namespace GARDENOR.Tests
 
             var configPro = File.ReadAllLines(Path.Combine(start, "config.pro")).Where(x => !x.StartsWith("!---")).Where(x => x.Trim().Length > 0);
             Assert.Equal(new[] { "plant_option yes", "display shade", "! search_path standard", "display wireframe", "display hidden", "display no_hidden" }, configPro);
-            var psf = File.ReadAllLines(Path.Combine(_creo, "Parametric", "bin", "gardenor.psf"));
+            var psf = File.ReadAllLines(Path.Combine(Creo, "Parametric", "bin", "gardenor.psf"));
             Assert.Contains("PRODUCT=Creo Parametric", psf);
             var lines = File.ReadAllLines(batch);
             Assert.Contains("set PTC_D_LICENSE_FILE=7788@localhost", lines);
-            Assert.Contains(lines, x => x.StartsWith("echo \"call \"" + Path.Combine(_creo, "Parametric", "bin", "parametric.exe") + "\"  \"" + Path.Combine(_creo, "Parametric", "bin", "gardenor.psf") + "\" pro_wait"));
+            Assert.Contains(lines, x => x.StartsWith("echo \"call \"" + Path.Combine(Creo, "Parametric", "bin", "parametric.exe") + "\"  \"" + Path.Combine(Creo, "Parametric", "bin", "gardenor.psf") + "\" pro_wait"));
+        }
+
+        /// <summary>
+        /// B15: asked to validate its projects again (the pipe command that the Configurator's save
+        /// and the refresh item lead to), the Starter reads sut.db again and lists a project added
+        /// since the first load.
+        /// </summary>
+        [Fact]
+        public void Refresh_ListsAProjectAddedSinceTheLoad()
+        {
+            NewProject("First");
+            LoadProjects();
+            NewProject("Second");
+
+            new GTServiceContract().InvokeStartValidateProjects();
+
+            Assert.Equal(new[] { "First", "Second" }, SimpleIoc.Default.GetInstance<GTProjectRegistry>().Select(x => x.PrjName).OrderBy(x => x));
+        }
+
+        /// <summary>
+        /// B5: the Creo language the user picks in a project's customization is kept in
+        /// gardenorConf.db and applied to the project when the list is built again.
+        /// </summary>
+        [Fact]
+        public void Customization_ChosenLanguage_IsKeptForTheNextLoad()
+        {
+            var settings = _db.GetSystemEnv(1);
+            settings.DisplayLangSel = GTYesNo.Yes;
+            _db.SaveSystemEnv(settings);
+            var id = NewProject("Demo").IntProjectId;
+            try
+            {
+                var project = (Core.DApp.Creo.GTCreoProject)LoadProjects().Single();
+                project.Model.Lang = GTCreoLangId.German;
+
+                project = (Core.DApp.Creo.GTCreoProject)LoadProjects().Single();
+
+                Assert.Equal(((int)GTCreoLangId.German).ToString(), project.Prj.TxtLangId);
+                Assert.Equal(GTCreoLangId.German, project.Model.Lang);
+            }
+            finally
+            {
+                GTConfigDb.Instance.RemoveUserCustomization(id, "txtLANGID");
+            }
+        }
+
+        /// <summary>
+        /// B13: the unit picker offers the root units open to the user, a locked one left out; the
+        /// unit chosen and saved is taken up again with its own settings, and names the unit to
+        /// the programs started from here.
+        /// </summary>
+        [Fact]
+        public void Units_ChosenUnitIsRestoredWithItsSettings()
+        {
+            _db.MakeAdvancedExtensions();
+            GTGlobals.ResetGardenorStati();
+            var plant = RootUnit("Plant", "plant");
+            var office = RootUnit("Office", "office");
+            office.BlnLocked = GTYesNo.Yes;
+            _db.SaveUnitGroup(office);
+            var unitSettings = _db.GetSystemEnv(plant.IntSysEnvId ?? 0);
+            unitSettings.ProeUserDir = Path.Combine(_root, "plant");
+            _db.SaveSystemEnv(unitSettings);
+
+            var units = new GTUnitsViewModel();
+            Assert.Equal(new[] { "Plant" }, units.Select(x => x.Unit.TxtUnitName));
+            // As the unit's menu entry saves the choice.
+            GTConfigDb.Instance.SaveLastUsedUnit(new[] { units.CurrentUnit });
+            GTGlobals.ResetSystemEnvs();
+            GTEnvironmentUtil.SetUnitEnvironmentVariables();
+
+            Assert.Equal(new[] { "Plant" }, GTGlobals.CurrentUnits.Select(x => x.Unit.TxtUnitName));
+            Assert.Equal(Path.Combine(_root, "plant"), GTGlobals.SystemEnv.ProeUserDir);
+            Assert.Equal("Plant", Environment.GetEnvironmentVariable("GARDENOR_UNIT_NAME"));
         }
 
         /// <summary>
@@ -206,7 +284,7 @@ namespace GARDENOR.Tests
         /// Parametric\bin with parametric.exe, and its registry key with the values that the
         /// Creo definition reads.
         /// </summary>
-        private static string InstallCreo(string dir)
+        private static void InstallCreo(string dir)
         {
             var xtop = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xtop.exe");
             foreach (var file in new[] { Path.Combine(dir, "Common Files", "x86e_win64", "obj", "xtop.exe"), Path.Combine(dir, "Parametric", "bin", "parametric.exe") })
@@ -222,7 +300,6 @@ namespace GARDENOR.Tests
                 key.SetValue("Release", "7.0.2.0");
                 key.SetValue("DisplayName", "Creo Parametric 7.0.2.0");
             }
-            return dir;
         }
 
         /// <summary>
@@ -252,7 +329,8 @@ namespace GARDENOR.Tests
         /// </summary>
         private List<IGTGenericProject> LoadProjects()
         {
-            _builder = new GTProjectBuilder();
+            if (_builder == null)
+                _builder = new GTProjectBuilder();
             Status(GTAppStates.Init);
             Messenger.Default.Send(new GTLoadProjectsMessage());
             return SimpleIoc.Default.GetInstance<GTProjectRegistry>().ToList();
