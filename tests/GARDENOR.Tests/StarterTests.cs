@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,9 +23,11 @@ using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;
 using GARDENOR.Shared.Import;
 using GARDENOR.Shared.Messages;
+using GARDENOR.Shared.Quartz;
 using GARDENOR.Shared.Util;
 using GARDENOR.ViewModel;
 using Microsoft.Win32;
+using Quartz;
 using Shared;
 using Shared.AppStatus;
 using Shared.DB.DTO;
@@ -80,6 +83,7 @@ namespace GARDENOR.Tests
         public StarterTests()
         {
             GTGlobals.Init("", "");
+            GTGlobals.GardenorConfigInit();
             foreach (var mode in new[] { GTAppStates.Education, GTAppStates.FullVersion, GTAppStates.FailSafe, GTAppStates.Borrow })
                 GTGlobals.AppStatus.GetAppStati().Remove(mode);
             _db.ChangeDatabase(DataBaseTests.MakeSutDb(Path.Combine(_root, "db")));
@@ -104,8 +108,8 @@ namespace GARDENOR.Tests
                 GTGlobals.CmdArgs.Remove(key);
             GTGlobals.CurrentUnits.ClearUnits();
             GTConfigDb.Instance.SaveLastUsedUnit(GTGlobals.CurrentUnits);
-            if (Directory.Exists(Path.GetDirectoryName(GTAppUtil.GetUnitsFolder())))
-                Directory.Delete(Path.GetDirectoryName(GTAppUtil.GetUnitsFolder()), true);
+            foreach (var dir in new[] { Path.GetDirectoryName(GTAppUtil.GetUnitsFolder()), GTAppUtil.GetRootInformationDir() }.Where(Directory.Exists))
+                Directory.Delete(dir, true);
             _db.ChangeDatabase(DataBaseTests.MakeSutDb(Path.Combine(_root, "empty")));
             GTGlobals.ResetSystemEnvs();
             DispatcherHelper.Reset();
@@ -277,6 +281,74 @@ namespace GARDENOR.Tests
             Assert.Equal(new[] { "Plant" }, GTGlobals.CurrentUnits.Select(x => x.Unit.TxtUnitName));
             Assert.Equal(Path.Combine(_root, "plant"), GTGlobals.SystemEnv.ProeUserDir);
             Assert.Equal("Plant", Environment.GetEnvironmentVariable("GARDENOR_UNIT_NAME"));
+        }
+
+        /// <summary>
+        /// B14: after a sync the administrator's unread messages (alert* in the environment's
+        /// _Information) are opened through the shell, and the user-messages item counts them all,
+        /// none unread. A message here is a script, which Mono's shell runs, leaving a mark.
+        /// </summary>
+        [Fact]
+        public void AdminMessages_UnreadOnesOpenAfterASync_AndAreCountedRead()
+        {
+            var information = GTAppUtil.GetRootInformationDir();
+            var marks = Path.Combine(_root, "opened.txt");
+            foreach (var name in new[] { "alert1.sh", "alert2.sh", "readme.sh" })
+            {
+                Write(information, name, "#!/bin/sh\necho " + name + " >> " + marks + "\n");
+                Process.Start("chmod", "+x " + Path.Combine(information, name)).WaitForExit();
+            }
+            var seen = new FileInfo(Path.Combine(information, "alert2.sh"));
+            GTConfigDb.Instance.MessageRead("UserGlobal", seen.FullName, seen.Length, seen.LastWriteTimeUtc);
+
+            Messenger.Default.Send(new GTStartMessengerMsg());
+            Messenger.Default.Send(new GTSyncFinishedMessage(1));
+            var count = new GTRequestAlertMessageCount();
+            Messenger.Default.Send(count);
+
+            Assert.Equal(new[] { "alert1.sh" }, File.ReadAllLines(marks));
+            Assert.Equal((2, 0), (count.Count, count.UnreadCount));
+        }
+
+        /// <summary>
+        /// B17: "under construction" pauses the sync and keeps the pause in gardenorConf.db for the
+        /// next start; leaving it resumes the sync and drops the mark. "Start synchronization"
+        /// runs the scheduled sync jobs at once (here a job of the test in the sync job's place).
+        /// </summary>
+        [Fact]
+        public void Sync_PauseIsKept_ResumeDropsIt_ForceRunsTheJobs()
+        {
+            _added.AddRange(new[] { GTAppStates.UnderConstruction, GTAppStates.SyncPaused, GTAppStates.SyncEnabled });
+            ForcedJob.Ran.Reset();
+            var job = JobBuilder.Create<ForcedJob>().WithIdentity("forced", "sync").Build();
+            GTQuartzScheduler.GetInstance().StartJobAsync(job, TriggerBuilder.Create().StartAt(DateTimeOffset.Now.AddDays(1)).Build(), false).Wait();
+
+            Messenger.Default.Send(new GTAddAppStatus(GTAppStates.UnderConstruction));
+            Assert.True(GTGlobals.AppStatus.Contains(GTAppStates.SyncPaused));
+            Assert.True(GTConfigDb.Instance.ContainsSynFlag());
+
+            // As the menu sends it once the user agrees to leave construction.
+            var remove = typeof(GTAddAppStatus).Assembly.GetType("Shared.Messages.GTRemoveAppStatus");
+            typeof(IMessenger).GetMethods().Single(m => m.Name == "Send" && m.GetParameters().Length == 1 && m.GetGenericArguments().Length == 1)
+                .MakeGenericMethod(remove).Invoke(Messenger.Default, new[] { Activator.CreateInstance(remove, GTAppStates.UnderConstruction, null) });
+            Assert.False(GTGlobals.AppStatus.Contains(GTAppStates.SyncPaused));
+            Assert.True(GTGlobals.AppStatus.Contains(GTAppStates.SyncEnabled));
+            Assert.False(GTConfigDb.Instance.ContainsSynFlag());
+
+            Messenger.Default.Send(new GTForceSynchronizationMessage());
+            Assert.True(ForcedJob.Ran.Wait(10000));
+            GTQuartzScheduler.GetInstance().StopJob(job.Key);
+        }
+
+        public sealed class ForcedJob : IJob
+        {
+            public static readonly ManualResetEventSlim Ran = new ManualResetEventSlim();
+
+            public Task Execute(IJobExecutionContext context)
+            {
+                Ran.Set();
+                return Task.CompletedTask;
+            }
         }
 
         /// <summary>
