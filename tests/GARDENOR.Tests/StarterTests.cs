@@ -23,6 +23,7 @@ using GARDENOR.Shared.DB;
 using GARDENOR.Shared.DB.DTO;
 using GARDENOR.Shared.Import;
 using GARDENOR.Shared.Messages;
+using GARDENOR.Shared.Msg;
 using GARDENOR.Shared.Quartz;
 using GARDENOR.Shared.Util;
 using GARDENOR.ViewModel;
@@ -301,11 +302,21 @@ namespace GARDENOR.Tests
             var seen = new FileInfo(Path.Combine(information, "alert2.sh"));
             GTConfigDb.Instance.MessageRead("UserGlobal", seen.FullName, seen.Length, seen.LastWriteTimeUtc);
 
+            // The service the program makes at its start (GTGlobals.UserMsgService) registers from
+            // a task of its own, which may have run while another test had swapped the messenger:
+            // this test makes the service anew, once registered, as the program's one.
+            Messenger.Default.Unregister(GTGlobals.UserMsgService);
+            var service = new GTUserMessageService();
+            var count = new GTRequestAlertMessageCount();
+            Assert.True(SpinWait.SpinUntil(() => { Messenger.Default.Send(count); return count.Count > 0; }, 10000));
             Messenger.Default.Send(new GTStartMessengerMsg());
             Messenger.Default.Send(new GTSyncFinishedMessage(1));
-            var count = new GTRequestAlertMessageCount();
+            count = new GTRequestAlertMessageCount();
             Messenger.Default.Send(count);
+            Messenger.Default.Unregister(service);
 
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(marks), 10000));
+            Thread.Sleep(500);
             Assert.Equal(new[] { "alert1.sh" }, File.ReadAllLines(marks));
             Assert.Equal((2, 0), (count.Count, count.UnreadCount));
         }
