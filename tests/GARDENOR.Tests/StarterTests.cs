@@ -11,12 +11,14 @@ using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
+using GARDENOR.AnalyzeMain.Utils;
 using GARDENOR.Comm;
 using GARDENOR.Core;
 using GARDENOR.Core.DApp;
 using GARDENOR.Core.DApp.Creo.Builder;
 using GARDENOR.Shared.Config;
 using GARDENOR.Shared.DApp.Creo;
+using GARDENOR.Shared.DApp.Creo.Definitions.ConfigValidation.ViewModel;
 using GARDENOR.Shared.DApp.Creo.UI;
 using GARDENOR.Shared.DApp.Generic;
 using GARDENOR.Shared.DB;
@@ -26,6 +28,7 @@ using GARDENOR.Shared.Messages;
 using GARDENOR.Shared.Msg;
 using GARDENOR.Shared.Quartz;
 using GARDENOR.Shared.Util;
+using GARDENOR.Sync;
 using GARDENOR.ViewModel;
 using Microsoft.Win32;
 using Quartz;
@@ -168,14 +171,11 @@ namespace GARDENOR.Tests
             var settings = _db.GetSystemEnv(1);
             settings.ProeUserDir = start;
             settings.CopyConfigPro = GTYesNo.Yes;
-            settings.SutSyncProekeys = GTPsfSyncType.Yes;
             _db.SaveSystemEnv(settings);
             var plant = RootUnit("Plant", "plant");
             // As the unit menu item takes the unit the user picks (B13).
             GTConfigDb.Instance.SaveLastUsedUnit(new[] { new GTUnitsViewModel().Single(x => x.Unit.IntId == plant.IntId) });
-            var project = NewProject("Demo");
-            project.TxtApplprojectdir = "demo";
-            _db.SaveProject(project);
+            DemoProject();
 
             var configuration = Path.GetDirectoryName(GTAppUtil.GetUnitsFolder());
             Write(configuration, "standard/config.pro", "display shade\nsearch_path standard");
@@ -185,7 +185,6 @@ namespace GARDENOR.Tests
             Write(configuration, "units/plant/config.pro", "display wireframe");
             Write(configuration, "projects/demo/config.pro", "display hidden");
             Write(configuration, "users/" + Environment.UserName + "/config.pro", "display no_hidden");
-            Write(configuration, "projects/demo/parametric.psf", "ENV=CREOPMA_FEATURE_NAME=CREOPMA_Student6 ()\nENV=PTC_D_LICENSE_FILE=7788@localhost");
 
             LoadProjects();
             var started = new ManualResetEventSlim();
@@ -208,6 +207,61 @@ namespace GARDENOR.Tests
             var lines = File.ReadAllLines(batch);
             Assert.Contains("set PTC_D_LICENSE_FILE=7788@localhost", lines);
             Assert.Contains(lines, x => x.StartsWith("echo \"call \"" + Path.Combine(Creo, "Parametric", "bin", "parametric.exe") + "\"  \"" + Path.Combine(Creo, "Parametric", "bin", "gardenor.psf") + "\" pro_wait"));
+        }
+
+        /// <summary>
+        /// B10: the project's information names the user's Creo UI customization file in the start
+        /// folder, with its backup beside it (file.ui.old), as the backup and restore page shows
+        /// them; that page's copy and delete handlers run inside its WPF control.
+        /// </summary>
+        [Fact]
+        public void UiCustomization_FileAndBackupAreShownForBackupAndRestore()
+        {
+            var start = Path.Combine(_root, "start");
+            var settings = _db.GetSystemEnv(1);
+            settings.ProeUserDir = start;
+            settings.UiFileLocation = RenneLioFileLocation.Start;
+            _db.SaveSystemEnv(settings);
+            Write(start, "creo_parametric_customization.ui", "<ui/>");
+            Write(start, "creo_parametric_customization.ui.old", "<ui>old</ui>");
+            DemoProject();
+
+            var model = ((Core.DApp.Creo.GTCreoProject)LoadProjects().Single()).Model;
+
+            Assert.Equal(Path.Combine(start, "creo_parametric_customization.ui"), model.UserUi);
+            Assert.Equal(start, model.UserUiDestination);
+            Assert.Equal((GTSyncFileUtil.GetSizeWithUnit(5), GTSyncFileUtil.GetSizeWithUnit(12)), (model.UserUiLength, model.UserUiOldLength));
+        }
+
+        /// <summary>
+        /// B12: the analysis puts a project's config options beside another project's, key by key
+        /// (equal, different, or on one side only), and the environment the program runs with
+        /// beside the one the project starts Creo with.
+        /// </summary>
+        [Fact]
+        public void Analyze_ComparesOptionsAndEnvironmentOfProjects()
+        {
+            DemoProject();
+            DemoProject("Other", "other");
+            var configuration = Path.GetDirectoryName(GTAppUtil.GetUnitsFolder());
+            Write(configuration, "standard/config.pro", "display shade");
+            Write(configuration, "projects/demo/config.pro", "search_path demo\nallow_anatomic_features yes");
+            Write(configuration, "projects/other/config.pro", "search_path other");
+            var projects = LoadProjects().Cast<Core.DApp.Creo.GTCreoProject>().ToList();
+            var registry = SimpleIoc.Default.GetInstance<GTProjectRegistry>();
+
+            var compare = new GTCompareViewModel(registry, projects.Single(x => x.PrjName == "Demo"))
+            {
+                SelectedProject = projects.Single(x => x.PrjName == "Other")
+            };
+            var environment = new GTEnvSettingsAnalyzeViewModel(registry, projects.Single(x => x.PrjName == "Demo"));
+
+            Assert.Equal(new[] { ("allow_anatomic_features", "yes", ""), ("display", "shade", "shade"), ("search_path", "demo", "other") },
+                compare.Left.Zip(compare.Right, (l, r) => (l.Key, l.Value, r.Value)));
+            Assert.Equal(new[] { false, true, false }, compare.Left.Select(x => x.IsEquals));
+            var name = environment.Right.Single(x => x.Key.Equals("GARDENOR_PROJECT_NAME", StringComparison.OrdinalIgnoreCase));
+            Assert.Equal(("Demo", false), (name.Value, name.IsEquals));
+            Assert.True(environment.Left.Single(x => x.Key.Equals("PATH", StringComparison.OrdinalIgnoreCase)).IsEquals);
         }
 
         /// <summary>
@@ -401,6 +455,23 @@ namespace GARDENOR.Tests
             _db.SaveAccessGroupForGroup(unit.IntId, members, GTAccessGroupType.Unit);
             _db.AddNamedUserToGroup(_db.GetUserByName(Environment.UserName).IntUserId, members.IntId);
             return unit;
+        }
+
+        /// <summary>
+        /// A project (Demo in configuration/projects/demo) with its start key there: the licence of an
+        /// education edition, from a licence server on this machine; the start keys are taken
+        /// from the environment (SutSyncProekeys).
+        /// </summary>
+        private void DemoProject(string name = "Demo", string folder = "demo")
+        {
+            var settings = _db.GetSystemEnv(1);
+            settings.SutSyncProekeys = GTPsfSyncType.Yes;
+            _db.SaveSystemEnv(settings);
+            var project = NewProject(name);
+            project.TxtApplprojectdir = folder;
+            _db.SaveProject(project);
+            Write(Path.GetDirectoryName(GTAppUtil.GetUnitsFolder()), "projects/" + folder + "/parametric.psf",
+                "ENV=CREOPMA_FEATURE_NAME=CREOPMA_Student6 ()\nENV=PTC_D_LICENSE_FILE=7788@localhost");
         }
 
         private GTCreoProjectDto NewProject(string name) =>

@@ -92,7 +92,7 @@ namespace GARDENOR {
         
         private void NavigateStartPage(object sender, RoutedEventArgs e)
         {
-            GTCompareNavigation.Navigate(new Uri("DApp/Creo/Definitions/ConfigValidation/UI/GTProjectInformation.xaml", UriKind.RelativeOrAbsolute), null);
+            GTCompareNavigation.Navigate(new Uri("Shared/DApp/Creo/Definitions/ConfigValidation/UI/GTProjectInformation.xaml", UriKind.RelativeOrAbsolute), null);
             // The handler unsubscribes itself so the start page is navigated only on the first
             // Loaded, not each time the window is shown again.
             Loaded -= NavigateStartPage;

@@ -18,7 +18,7 @@ namespace GARDENOR.ViewModel
         #region ---------- Properties ----------
 
         /// <summary>
-        /// Static, so all instances share these lists. Each constructor run appends its two items
+        /// Static, so all instances share these lists. Each constructor run appends its four items
         /// again.
         /// </summary>
         private static readonly ObservableCollection<GTMenuItem> AppMenu = new ObservableCollection<GTMenuItem>();
@@ -41,14 +41,26 @@ namespace GARDENOR.ViewModel
                 {
                     Icon = new PackIconFontAwesome { Kind = PackIconFontAwesomeKind.InfoSolid },
                     Label =  GTLangUtil.GetTranslation("Project_Information"),
-                    NavigationDestination = new Uri("DApp/Creo/Definitions/ConfigValidation/UI/GTProjectInformation.xaml", UriKind.RelativeOrAbsolute)
+                    NavigationDestination = new Uri("Shared/DApp/Creo/Definitions/ConfigValidation/UI/GTProjectInformation.xaml", UriKind.RelativeOrAbsolute)
                 };
                 AppMenu.Add(treeMenu);
                 AppMenu.Add(new GTMenuItem
                 {
                     Icon = new PackIconMaterial { Kind = PackIconMaterialKind.ContentDuplicate },
                     Label = GTLangUtil.GetTranslation("Compare_Projects"),
-                    NavigationDestination = new Uri("DApp/Creo/Definitions/ConfigValidation/UI/GTProjectCompare.xaml", UriKind.RelativeOrAbsolute)
+                    NavigationDestination = new Uri("Shared/DApp/Creo/Definitions/ConfigValidation/UI/GTProjectCompare.xaml", UriKind.RelativeOrAbsolute)
+                });
+                AppMenu.Add(new GTMenuItem
+                {
+                    Icon = new PackIconMaterial { Kind = PackIconMaterialKind.File },
+                    Label = GTLangUtil.GetTranslation("Duplicate_Options"),
+                    NavigationDestination = new Uri("Shared/DApp/Creo/Definitions/ConfigValidation/UI/GTConfigDuplication.xaml", UriKind.RelativeOrAbsolute)
+                });
+                AppMenu.Add(new GTMenuItem
+                {
+                    Icon = new PackIconOcticons { Kind = PackIconOcticonsKind.Globe },
+                    Label = GTLangUtil.GetTranslation("Creo_Info_All_Env_Variables"),
+                    NavigationDestination = new Uri("Shared/DApp/Creo/Definitions/ConfigValidation/UI/GTEnvSettingsAnalyze.xaml", UriKind.RelativeOrAbsolute)
                 });
 
                 WindowTitle = GTAppUtil.GetAppSystemCapitalized() + " GENIUS TOOLS Starter App Config Analyzer";
