@@ -187,18 +187,7 @@ namespace GARDENOR.Tests
             Write(configuration, "users/" + Environment.UserName + "/config.pro", "display no_hidden");
 
             LoadProjects();
-            var started = new ManualResetEventSlim();
-            var recipient = new object();
-            Messenger.Default.Register<GTCloseProgressDialogMessage>(recipient, m => started.Set());
-            try
-            {
-                new GTServiceContract().StartProject("Demo");
-                Assert.True(started.Wait(30000));
-            }
-            finally
-            {
-                Messenger.Default.Unregister(recipient);
-            }
+            StartAndWait("Demo");
 
             var configPro = File.ReadAllLines(Path.Combine(start, "config.pro")).Where(x => !x.StartsWith("!---")).Where(x => x.Trim().Length > 0);
             Assert.Equal(new[] { "plant_option yes", "display shade", "! search_path standard", "display wireframe", "display hidden", "display no_hidden" }, configPro);
@@ -488,6 +477,26 @@ namespace GARDENOR.Tests
             Status(GTAppStates.Init);
             Messenger.Default.Send(new GTLoadProjectsMessage());
             return SimpleIoc.Default.GetInstance<GTProjectRegistry>().ToList();
+        }
+
+        /// <summary>
+        /// Hands the project to the Starter as a second start does (the pipe's StartProject) and
+        /// waits until its start has ended.
+        /// </summary>
+        private static void StartAndWait(string name)
+        {
+            var started = new ManualResetEventSlim();
+            var recipient = new object();
+            Messenger.Default.Register<GTCloseProgressDialogMessage>(recipient, m => started.Set());
+            try
+            {
+                new GTServiceContract().StartProject(name);
+                Assert.True(started.Wait(30000));
+            }
+            finally
+            {
+                Messenger.Default.Unregister(recipient);
+            }
         }
 
         private void Status(GTAppStates state)
