@@ -49,15 +49,19 @@ namespace GARDENOR.Tests
     /// <summary>
     /// The Starter's jobs on the environment DataBaseTests lays out, a sut.db made from the shipped
     /// schema, and a Creo 7.0.2.0 installation of the stand-in stubs/xtop, registered in Mono's
-    /// registry (a folder of this test, MONO_REGISTRY_PATH). No GARDENOR licence server is
-    /// configured, so the licence checks put GARDENOR into education mode, and the project's start
+    /// registry (a folder of this test run, MONO_REGISTRY_PATH). No GARDENOR licence server is
+    /// configured, so the licence checks put GARDENOR into education mode, and the projects' start
     /// key names an education licence.
     ///
-    /// Mono's WPF Dispatcher cannot take work from another thread, so the test thread is the UI
-    /// thread that DispatcherHelper marshals to, and the program's parallel loops run one at a time
-    /// on the thread that starts them, the UI thread, which WPF would hand their UI work to. The program's own start
-    /// (App.Init) needs WPF for its texts and its main view model; the tests take its headless
+    /// The Starter runs as the headless worker (A3), which builds its projects on the calling
+    /// thread; without it, building and starting go through the progress dialog of the main view
+    /// model, which needs WPF. Of the program's own start (App.Init) the tests take the headless
     /// steps: the project builder that AfterGuiLoaded makes, the Init status, the load message.
+    /// Mono's WPF Dispatcher cannot take work from another thread, so the test thread is the UI
+    /// thread that DispatcherHelper marshals to, and the program's parallel loops run one at a
+    /// time on the thread that starts them. Windows' access checks on files and folders answer
+    /// "no access" under Mono, so the start uses the user's home as working folder and copies no
+    /// start keys, and no file whose access the start checks exists beforehand.
     /// </summary>
     [Collection("sut.db")]
     public class StarterTests : IDisposable
@@ -121,9 +125,9 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B1: the Creo 7.0.2.0 that the registry names, and the one that a project gives by path
-        /// (its release read from xtop.exe's version), carry the projects; a locked project and one
-        /// whose project group leaves the user out are not listed.
+        /// B1: a project whose Creo is given by path is listed on that installation, its release
+        /// read from xtop.exe's version; a locked project and one whose project group leaves the
+        /// user out are not listed. (The other tests use the Creo that the registry names.)
         /// </summary>
         [Fact]
         public void LoadProjects_ListsPermittedProjectsOnTheInstalledCreo()

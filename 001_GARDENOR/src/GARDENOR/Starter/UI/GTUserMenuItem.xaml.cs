@@ -4,6 +4,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
+using GARDENOR.Configurator.UI.Controls.Dialogs;
 using GARDENOR.Shared.Config;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.Util;
@@ -44,6 +45,13 @@ namespace GARDENOR.Starter.UI {
             GardenorShort.Text = model[1];
             GardenorAlias.Text = model[2];
             GardenorLong.Text = model[3];
+        }
+
+        /// <summary>
+        /// The user's menu opens the personal settings (the unit to work in) in the top flyout.
+        /// </summary>
+        private void OpenPersonalSettings(object sender, RoutedEventArgs e) {
+            Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, true, new GTModifyPersonalSettings()));
         }
     }
 
