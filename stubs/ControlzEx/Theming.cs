@@ -26,11 +26,8 @@ namespace ControlzEx.Theming
         public LibraryTheme(Uri resourceAddress, LibraryThemeProvider libraryThemeProvider)
         {
             Resources = new ResourceDictionary { Source = resourceAddress };
-            LibraryThemeProvider = libraryThemeProvider;
             Name = Resources["Theme.Name"] as string ?? Path.GetFileNameWithoutExtension(resourceAddress.OriginalString);
         }
-
-        public LibraryThemeProvider LibraryThemeProvider { get; }
 
         public string Name { get; }
 

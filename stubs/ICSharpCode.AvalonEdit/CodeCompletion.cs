@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Editing;
 
@@ -16,14 +15,6 @@ namespace ICSharpCode.AvalonEdit.CodeCompletion
 {
     public interface ICompletionData
     {
-        object Content { get; }
-
-        object Description { get; }
-
-        ImageSource Image { get; }
-
-        double Priority { get; }
-
         string Text { get; }
 
         void Complete(TextArea textArea, ISegment completionSegment, EventArgs insertionRequestEventArgs);

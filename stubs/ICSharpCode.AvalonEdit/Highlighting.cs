@@ -43,8 +43,6 @@ namespace ICSharpCode.AvalonEdit.Highlighting
     public interface IHighlightingDefinition
     {
         HighlightingRuleSet MainRuleSet { get; }
-
-        string Name { get; }
     }
 
     public interface IHighlightingDefinitionReferenceResolver
@@ -62,15 +60,14 @@ namespace ICSharpCode.AvalonEdit.Highlighting.Xshd
     public static class HighlightingLoader
     {
         /// <summary>
-        /// Reads a highlighting definition (.xshd). The definition is named by its root's name
-        /// attribute, and each Rule element (its text is the pattern) becomes a rule of the main
-        /// rule set.
+        /// Reads a highlighting definition (.xshd): each Rule element (its text is the pattern)
+        /// becomes a rule of the main rule set.
         /// </summary>
         public static IHighlightingDefinition Load(XmlReader reader, IHighlightingDefinitionReferenceResolver resolver)
         {
             var document = new XmlDocument();
             document.Load(reader);
-            var definition = new Definition(document.DocumentElement?.GetAttribute("name"));
+            var definition = new Definition();
             foreach (XmlElement rule in document.GetElementsByTagName("Rule"))
                 definition.MainRuleSet.Rules.Add(new HighlightingRule { Regex = new Regex(rule.InnerText.Trim()) });
             return definition;
@@ -78,14 +75,7 @@ namespace ICSharpCode.AvalonEdit.Highlighting.Xshd
 
         private sealed class Definition : IHighlightingDefinition
         {
-            public Definition(string name)
-            {
-                Name = name;
-            }
-
             public HighlightingRuleSet MainRuleSet { get; } = new HighlightingRuleSet();
-
-            public string Name { get; }
         }
     }
 }

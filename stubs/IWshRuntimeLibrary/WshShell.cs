@@ -17,8 +17,6 @@ namespace IWshRuntimeLibrary
 
         string Description { get; set; }
 
-        string FullName { get; }
-
         string Hotkey { get; set; }
 
         string IconLocation { get; set; }

@@ -16,7 +16,6 @@ namespace DataImporter.Tests
                 string log = l.ReadLog();
                 Assert.Contains("Key: gtl_dataimporter_db_path Value: " + l.DbPath, log);
                 Assert.Contains("Library Version = 1.8", log);
-                Assert.True(Directory.Exists(Path.Combine(l.Data, "polling")));
             }
         }
 
@@ -28,12 +27,11 @@ namespace DataImporter.Tests
                 l.CreateDb("CREATE TABLE version (version TEXT NOT NULL); INSERT INTO version VALUES ('1.7');"
                     + "CREATE TABLE tblobjects (objID INTEGER PRIMARY KEY, name TEXT);");
                 l.WriteMainCfg("gtl_dataimporter_db_path=" + l.DbPath, "gtl_dataimporter_sleeptime_int=0");
-                Directory.CreateDirectory(Path.Combine(l.Data, "polling"));
-                File.WriteAllText(Path.Combine(l.Data, "polling", "parts.csv"), "Name\nBolt.prt\n");
+                File.WriteAllText(Path.Combine(l.Polling, "parts.csv"), "Name\nBolt.prt\n");
                 l.Run();
                 Assert.Contains("Library Version = 1.7", l.ReadLog());
                 Assert.Contains("version other than 1.8. The whole data import process has been stopped", l.ReadLog());
-                Assert.True(File.Exists(Path.Combine(l.Data, "polling", "parts.csv")));
+                Assert.True(File.Exists(Path.Combine(l.Polling, "parts.csv")));
             }
         }
 

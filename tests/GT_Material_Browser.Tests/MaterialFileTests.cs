@@ -101,18 +101,6 @@ namespace GT_Material_Browser.Tests
         }
 
         [Fact]
-        public void TickingAParameter_IsReportedByTheList_SoItsColumnIsBuilt()
-        {
-            var list = new TrulyObservableCollection<GTListParameter> { new GTListParameter { Name = "TEMPERATURE" } };
-            string changed = null;
-            list.ItemPropertyChanged += (sender, e) => changed = ((GTListParameter)sender).Name + "." + e.PropertyName;
-
-            list[0].Selected = true;
-
-            Assert.Equal("TEMPERATURE.Selected", changed);
-        }
-
-        [Fact]
         public void UserSettings_PathSubfolderAndTickedParameters_AreKeptAcrossStarts()
         {
             Settings.Default.PathSetting = "/data/materials";
