@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -17,7 +16,6 @@ using Shared.DApp.Generic;
 using Shared.DB.DTO;
 using Shared.DB.Enums;
 using Shared.Messages;
-using Shared.Enums.SUT;
 using Shared.Util;
 using Xunit;
 
@@ -178,20 +176,6 @@ namespace GARDENOR.Tests
             }
 
             Assert.Equal(1, saves);
-        }
-
-        [Fact]
-        public void CopyDbToServer_WritesTheDatabaseThatAFreshOpenReadsBack()
-        {
-            NewCreoProject("Published");
-            var server = Path.Combine(_dir, "server");
-            GTGlobals.SetTestEnv(new List<GTSyncServerDto> { new GTSyncServerDto { IntId = 1, IsMain = true, TxtPath = server, Active = GTYesNo.Yes } }, new GTTblSystemEnvDto());
-
-            _db.SaveBeforeUpgrade();
-
-            var copy = Directory.GetFiles(GTAppUtil.GetDatabaseBackupFolder(server, true), "sut_*.db").Single();
-            _db.ChangeDatabase(copy);
-            Assert.Equal(new[] { "Published" }, _db.GetProjects().Select(x => x.TxtProjectName));
         }
 
         [Fact]

@@ -18,6 +18,7 @@ using GARDENOR.Core.DApp;
 using GARDENOR.Core.DApp.Creo.Builder;
 using GARDENOR.Shared.Config;
 using GARDENOR.Shared.DApp.Creo;
+using GARDENOR.Shared.DApp.Creo.Definitions.ConfigValidation;
 using GARDENOR.Shared.DApp.Creo.Definitions.ConfigValidation.ViewModel;
 using GARDENOR.Shared.DApp.Creo.UI;
 using GARDENOR.Shared.DApp.Generic;
@@ -228,8 +229,8 @@ namespace GARDENOR.Tests
 
         /// <summary>
         /// B12: the analysis puts a project's config options beside another project's, key by key
-        /// (equal, different, or on one side only), and the environment the program runs with
-        /// beside the one the project starts Creo with.
+        /// (equal, different, or on one side only), lists the options set more than once, and puts
+        /// the environment the program runs with beside the one the project starts Creo with.
         /// </summary>
         [Fact]
         public void Analyze_ComparesOptionsAndEnvironmentOfProjects()
@@ -238,7 +239,7 @@ namespace GARDENOR.Tests
             DemoProject("Other", "other");
             var configuration = Path.GetDirectoryName(GTAppUtil.GetUnitsFolder());
             Write(configuration, "standard/config.pro", "display shade");
-            Write(configuration, "projects/demo/config.pro", "search_path demo\nallow_anatomic_features yes");
+            Write(configuration, "projects/demo/config.pro", "search_path demo\nallow_anatomic_features yes\ndisplay hidden");
             Write(configuration, "projects/other/config.pro", "search_path other");
             var projects = LoadProjects().Cast<Core.DApp.Creo.GTCreoProject>().ToList();
             var registry = SimpleIoc.Default.GetInstance<GTProjectRegistry>();
@@ -247,11 +248,13 @@ namespace GARDENOR.Tests
             {
                 SelectedProject = projects.Single(x => x.PrjName == "Other")
             };
+            var duplicates = new GTDuplicationViewModel(projects.Single(x => x.PrjName == "Demo").Model.GetConfigData());
             var environment = new GTEnvSettingsAnalyzeViewModel(registry, projects.Single(x => x.PrjName == "Demo"));
 
-            Assert.Equal(new[] { ("allow_anatomic_features", "yes", ""), ("display", "shade", "shade"), ("search_path", "demo", "other") },
+            Assert.Equal(new[] { ("allow_anatomic_features", "yes", ""), ("display", "shade", "shade"), ("display", "hidden", ""), ("search_path", "demo", "other") },
                 compare.Left.Zip(compare.Right, (l, r) => (l.Key, l.Value, r.Value)));
-            Assert.Equal(new[] { false, true, false }, compare.Left.Select(x => x.IsEquals));
+            Assert.Equal(new[] { false, true, false, false }, compare.Left.Select(x => x.IsEquals));
+            Assert.Equal(new[] { "shade", "hidden" }, duplicates.Select(x => x.Value));
             var name = environment.Right.Single(x => x.Key.Equals("GARDENOR_PROJECT_NAME", StringComparison.OrdinalIgnoreCase));
             Assert.Equal(("Demo", false), (name.Value, name.IsEquals));
             Assert.True(environment.Left.Single(x => x.Key.Equals("PATH", StringComparison.OrdinalIgnoreCase)).IsEquals);

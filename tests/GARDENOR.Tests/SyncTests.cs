@@ -25,11 +25,8 @@ namespace GARDENOR.Tests
     /// <summary>
     /// The sync jobs on a server share and a local copy that each test makes in a temp folder, with
     /// the sync server and the global settings saved in a sut.db made from the shipped schema.
-    /// Under Mono GTFileSyncer.Execute does not run: its progress texts come from
-    /// GTLangUtil.GetTranslation, which needs WPF's Application.Current. So Sync runs the syncers
-    /// that GTFileSyncer selects through their three phases, as GTFileSyncer does, and the same
-    /// missing method ends a syncer's copy loop after its first copied file: each folder here holds
-    /// one change.
+    /// Sync runs the syncers that GTFileSyncer selects through their three phases, as GTFileSyncer
+    /// does, without its Quartz job context and its server check.
     /// </summary>
     [Collection("sut.db")]
     public class SyncTests : IDisposable
