@@ -19,6 +19,7 @@ using GARDENOR.Core.DApp.Creo.Builder;
 using GARDENOR.Shared.Config;
 using GARDENOR.Shared.DApp.Creo;
 using GARDENOR.Shared.DApp.Creo.Definitions.ConfigValidation;
+using GARDENOR.Shared.DApp.Creo.License;
 using GARDENOR.Shared.DApp.Creo.Definitions.ConfigValidation.ViewModel;
 using GARDENOR.Shared.DApp.Creo.UI;
 using GARDENOR.Shared.DApp.Generic;
@@ -120,6 +121,8 @@ namespace GARDENOR.Tests
             foreach (var dir in new[] { Path.GetDirectoryName(GTAppUtil.GetUnitsFolder()), GTAppUtil.GetRootInformationDir() }.Where(Directory.Exists))
                 Directory.Delete(dir, true);
             _db.ChangeDatabase(DataBaseTests.MakeSutDb(Path.Combine(_root, "empty")));
+            // As the licence server holder does when another database is selected.
+            SimpleIoc.Default.GetInstance<GTPtcLicServerViewModel>().Clear();
             GTGlobals.ResetSystemEnvs();
             DispatcherHelper.Reset();
             LoopOptions.MaxDegreeOfParallelism = -1;
@@ -201,6 +204,41 @@ namespace GARDENOR.Tests
             var lines = File.ReadAllLines(batch);
             Assert.Contains("set PTC_D_LICENSE_FILE=7788@localhost", lines);
             Assert.Contains(lines, x => x.StartsWith("echo \"call \"" + Path.Combine(Creo, "Parametric", "bin", "parametric.exe") + "\"  \"" + Path.Combine(Creo, "Parametric", "bin", "gardenor.psf") + "\" pro_wait"));
+        }
+
+        /// <summary>
+        /// B7: the licence analysis of a listed project asks the licence server its PSF names
+        /// through plpf_status (the stand-in, where the Creo installation keeps it), finds no free
+        /// licence and marks the project with the licence error ("8", an error where invalid
+        /// projects are shown). The analyse button's handler (GTLicenseContent.LicAnalyze) is a WPF
+        /// control's, so its steps are taken here in its order, and the server is made on the UI
+        /// thread, as the licence server holder's own thread would hand it there.
+        /// </summary>
+        [Fact]
+        public void LicenceAnalysis_NoFreeLicenceOnThePsfServer_MarksTheProject()
+        {
+            var settings = _db.GetSystemEnv(1);
+            settings.DisplayInvalidProjects = GTDisplayProjects.Yes;
+            _db.SaveSystemEnv(settings);
+            DemoProject();
+            var project = (Core.DApp.Creo.GTCreoProject)LoadProjects().Single();
+            var plpfStatus = project.App.AppDefinition.Strategy.GetPfPlStatus();
+            Directory.CreateDirectory(Path.GetDirectoryName(plpfStatus));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plpf_status.exe"), plpfStatus, true);
+            Directory.CreateDirectory(Path.GetDirectoryName(project.App.GetLicResFile()));
+            File.WriteAllLines(project.App.GetLicResFile(), new[] { "FEATURE CREOPMA_Student6", "  NAME =      Creo Parametric" });
+            var server = new GTPtcLicServer(project.App.LicServers);
+            var licences = project.Model.LicenseViewModel;
+            Assert.False(project.HasErrors);
+
+            licences.ClearLics();
+            project.App.EvaluateLicenseSettings();
+            server.RequestLicense(project.App.BaseLics, project.App.Features, plpfStatus, project.App.GetLicResFile(), 10000);
+            licences.CalcLics(server, project.App.Features, false, false, false, project.Model.IsBorrowed);
+            licences.LicMightChanged();
+
+            Assert.Equal("7788@localhost", server.Name);
+            Assert.True(project.HasErrors);
         }
 
         /// <summary>
