@@ -94,7 +94,7 @@ namespace DataImporter
                                             cmd.Parameters.AddWithValue("@name", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_reverse_lookup_parameter"));
                                         }
                                         cmd.Parameters.AddWithValue("@value", dicList[i][key]);
-                                        SQLiteDataReader rdr = cmd.ExecuteReader();
+                                        using SQLiteDataReader rdr = cmd.ExecuteReader();
                                         int id = -1;
                                         if (rdr.HasRows)
                                         {
@@ -108,7 +108,7 @@ namespace DataImporter
                                                     using (SQLiteCommand cmd2 = new SQLiteCommand(con))
                                                     {
                                                         cmd2.CommandText = "SELECT name FROM tblobjects WHERE objID = " + id;
-                                                        SQLiteDataReader rdr2 = cmd2.ExecuteReader();
+                                                        using SQLiteDataReader rdr2 = cmd2.ExecuteReader();
                                                         if (rdr2.HasRows)
                                                         {
                                                             rdr2.Read();

@@ -41,6 +41,24 @@ namespace DataImporter.Tests
         }
 
         [Fact]
+        public void Csv_ReverseLookup_FindsObjectByParameter_UpdatesItsRow()
+        {
+            using (var l = new ImporterLayout())
+            {
+                l.CreateLibrary();
+                l.CreateDb("INSERT INTO tblobjects (objID, name) VALUES (1, 'Bolt.prt'); INSERT INTO tblparamvalues VALUES (1, 'material', 'Steel');");
+                File.WriteAllLines(Path.Combine(l.Conf, "csv_rule.txt"), new[] { "p:material=Material", "d:weight=Weight" });
+                l.WriteMainCfg(l.Cfg("gtl_dataimporter_reverse_lookup_parameter=p:material"));
+                File.WriteAllLines(Path.Combine(l.Polling, "parts.csv"), new[] { "Material;Weight", "Steel;13.5" });
+                // A record with a name of its own: the lookup finds Bolt.prt, adding the name fails.
+                File.WriteAllText(Path.Combine(l.Polling, "parts.xml"), "<parts><part><name>Nut.prt</name><material>Steel</material><weight>4.1</weight></part></parts>");
+                l.Run();
+                Assert.Equal(new[] { "1 Bolt.prt 13.5", "2 Nut.prt 4.1" }, l.Query("SELECT o.objID || ' ' || o.name || ' ' || d.value FROM tblobjects o JOIN tbldimvalues d ON d.objID = o.objID ORDER BY o.objID"));
+                Assert.Equal(new[] { "parts.csv", "parts.xml" }, l.Moved("success"));
+            }
+        }
+
+        [Fact]
         public void Thumbnails_FromBase64_WrittenInThreeSizes_BrokenImageWritesNone()
         {
             using (var l = new ImporterLayout())
