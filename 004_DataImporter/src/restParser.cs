@@ -100,15 +100,16 @@ namespace DataImporter
                         DateTime lastDate = dates[dates.Count - 1].Date;
 
                         // The batch keeps growing while the last item of the response is still
-                        // inside the look-back window; with a zero batch size it stops at once
-                        // because the whole set was already fetched.
-                        if (DateTime.Compare(lastDate, DateTime.Now.Date.AddDays(-queryDays)) >= 0 && objectCounter != 0)
+                        // inside the look-back window and the server returned as many items as
+                        // were asked for; with a zero batch size, or fewer items than asked for,
+                        // it stops at once because the whole set was already fetched.
+                        if (DateTime.Compare(lastDate, DateTime.Now.Date.AddDays(-queryDays)) >= 0 && objectCounter != 0 && attributeList.Count() >= objectCounter)
                         {
                             try
                             {
                                 // The count appended to the query URL grows by one batch per
                                 // round, e.g. batch 50 gives 50, 100, 150 until the last item
-                                // falls before the window.
+                                // falls before the window or fewer items come back.
                                 objectCounter += CfgParser.getInstance().GetConfigoptionAsInt("gtl_dataimporter_rest_query_int");
                                 // The next response holds the earlier items again, so dates from
                                 // the previous round are dropped to avoid counting them twice.

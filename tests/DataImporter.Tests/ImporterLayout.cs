@@ -123,7 +123,7 @@ namespace DataImporter.Tests
             using (Process p = Process.Start(psi))
             {
                 p.StandardInput.Close();
-                p.StandardOutput.ReadToEnd();
+                p.BeginOutputReadLine();
                 if (!p.WaitForExit(120000)) { p.Kill(); throw new TimeoutException("DataImporter did not end"); }
                 return p.ExitCode;
             }

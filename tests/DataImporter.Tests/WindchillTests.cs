@@ -69,6 +69,10 @@ namespace DataImporter.Tests
                 l.Run();
                 Assert.Equal(new[] { "Today.prt", "TwoDaysAgo.prt", "Yesterday.prt" }, Names(l));
                 Assert.Equal(new[] { "_wcRest.json", "_wcRest.xml" }, l.Moved("success"));
+
+                // Every item inside the window: the batches end when fewer come back than were asked for.
+                l.Run("-c", "gtl_dataimporter_rest_query_days", "60");
+                Assert.Equal(new[] { "LastMonth.prt", "LastWeek.prt", "Today.prt", "TwoDaysAgo.prt", "Yesterday.prt" }, Names(l));
             }
         }
 
