@@ -2,13 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data.SQLite;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using GT_DBC;
-using RENNELIO.Config;
+using RENNELIO;
+using RENNELIO.i18n;
 using RENNELIO.Messages;
 using RENNELIO.UI;
 using Xunit;
@@ -16,15 +19,18 @@ using Xunit;
 namespace GT_DBC.Tests
 {
     /// <summary>
-    /// Listing and updating the databases of a folder against a catalogue, both made here. The page
-    /// lists through readDb, which reads the catalogue beside the entry assembly, and updates the
-    /// ticked rows in UpdateTables. Its tablebuilder reads the folder from the Address text box and
-    /// fills the grid, so it runs only inside WPF: the test lists the folder's files itself.
+    /// Listing and updating the databases of a folder against a catalogue, both made here, through
+    /// the page's own code. The page is a WPF Page: its fields are set, then Page() stops its
+    /// constructor. Its tablebuilder first reads the folder from the Address text box, a WPF
+    /// control, so under Mono the listing runs the page's GetFiles and readDb, which tablebuilder
+    /// calls on each file; which rows it ticks and shows stays in WPF. The update runs the page's
+    /// UpdateTables on the ticked rows.
     /// </summary>
     public class UpdaterTests : IDisposable
     {
         private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _folder = Path.Combine(Bin, "dbs");
+        private readonly GTStartPage _page = (GTStartPage)FormatterServices.GetUninitializedObject(typeof(GTStartPage));
 
         static UpdaterTests()
         {
@@ -36,15 +42,19 @@ namespace GT_DBC.Tests
                 "<root><example_db u_vers='1.2'>"
                 + "<step no='1.1'><sql>CREATE TABLE notes (id INTEGER)</sql><sql>ALTER TABLE missing ADD x</sql><sql>UPDATE version SET version = '1.1'</sql></step>"
                 + "<step no='1.2'><sql>ALTER TABLE notes ADD created TEXT</sql><sql>UPDATE version SET version = '1.2'</sql></step>"
-                + "</example_db></root>");
+                + "</example_db><example_db_lib u_vers='2.0'><step no='2.0'><sql>UPDATE version SET version = '2.0'</sql></step></example_db_lib></root>");
         }
 
         public UpdaterTests()
         {
+            Assert.IsType<NotSupportedException>(Assert.Throws<TargetInvocationException>(
+                () => typeof(GTStartPage).GetConstructor(Type.EmptyTypes).Invoke(_page, null)).InnerException);
             Directory.CreateDirectory(Path.Combine(_folder, "sub"));
+            Directory.CreateDirectory(Path.Combine(_folder, "backup$"));
             Database("old.sqlite", "CREATE TABLE version (version TEXT, type TEXT); INSERT INTO version VALUES ('1.0', 'example_db')");
             Database(Path.Combine("sub", "new.db"), "CREATE TABLE version (version TEXT, type TEXT); INSERT INTO version VALUES ('1.2', 'example_db')");
             Database("plain.sqlite", "CREATE TABLE notes (id INTEGER)");
+            Database(Path.Combine("backup$", "copy.db"), "CREATE TABLE version (version TEXT, type TEXT); INSERT INTO version VALUES ('1.0', 'example_db')");
         }
 
         public void Dispose() => Directory.Delete(_folder, true);
@@ -59,42 +69,44 @@ namespace GT_DBC.Tests
             }
         }
 
+        private object Call(string method, params object[] args) =>
+            typeof(GTStartPage).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_page, args);
+
         /// <summary>
-        /// The rows as tablebuilder makes them: every *.sqlite and *.db below the folder, read by
-        /// readDb; a row without a type is not listed.
+        /// What tablebuilder reads below the folder: the page's GetFiles gathers the *.sqlite, then
+        /// the *.db files, and readDb reads each.
         /// </summary>
-        private List<GTStartPage.Tables> List() =>
-            Directory.GetFiles(_folder, "*.sqlite", SearchOption.AllDirectories).Concat(Directory.GetFiles(_folder, "*.db", SearchOption.AllDirectories))
-                .Select(x => GT_DBC_SQLiteReader.readDb(new GTStartPage.Tables { path = x, name = Path.GetFileName(x) }))
-                .Where(x => !string.IsNullOrEmpty(x.typ)).OrderBy(x => x.name).ToList();
+        private List<GTStartPage.Tables> List()
+        {
+            var all = new List<string>();
+            Call("GetFiles", all, _folder, "*.sqlite");
+            Call("GetFiles", all, _folder, "*.db");
+            return all.Select(x => GT_DBC_SQLiteReader.readDb(new GTStartPage.Tables { path = x, name = Path.GetFileName(x) })).OrderBy(x => x.name).ToList();
+        }
 
         [Fact]
-        public void List_TwoDatabasesOfOneType_ShowTheirAndTheCataloguesVersion_OneWithoutVersionTableIsLeftOut()
+        public void List_TwoDatabasesOfOneType_ShowTheirAndTheCataloguesVersion_OneWithoutVersionTableHasNoType_DollarFolderSkipped()
         {
-            Assert.Equal(new[] { ("new.db", "example_db", "1.2", "1.2"), ("old.sqlite", "example_db", "1.0", "1.2") },
+            Assert.Equal(new[] { ("new.db", "example_db", "1.2", "1.2"), ("old.sqlite", "example_db", "1.0", "1.2"), ("plain.sqlite", "", "", null) },
                 List().Select(x => (x.name, x.typ, x.currentVersion, x.newVersion)));
         }
 
         [Fact]
-        public void UpdateTables_TickedRows_BringThe10DatabaseTo12ByBothSteps_SkipAFailingStatement_LeaveThe12One()
+        public void UpdateTables_TickedRows_BringThe10DatabaseTo12ByItsTypesSteps_SkipAFailingStatement_LeaveThe12One()
         {
-            // The page is a WPF Page: its fields are set, then Page() stops the constructor. After
-            // the updates UpdateTables lists again through the Address text box, which WPF makes.
-            var page = FormatterServices.GetUninitializedObject(typeof(GTStartPage));
-            Assert.IsType<NotSupportedException>(Assert.Throws<TargetInvocationException>(
-                () => typeof(GTStartPage).GetConstructor(Type.EmptyTypes).Invoke(page, null)).InnerException);
-            var rows = (ObservableCollection<GTStartPage.Tables>)typeof(GTStartPage).GetField("tableView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
-            // Both ticked: the steps are chosen by the row's version.
+            // Every row ticked, as the user does in the grid: the steps are those of the row's
+            // type newer than its version; a row without a version is passed over.
+            var rows = (ObservableCollection<GTStartPage.Tables>)typeof(GTStartPage).GetField("tableView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_page);
             foreach (var row in List())
             {
                 row.replace = row.IsEnabled = true;
                 rows.Add(row);
             }
 
-            Assert.IsType<NullReferenceException>(Assert.Throws<TargetInvocationException>(
-                () => typeof(GTStartPage).GetMethod("UpdateTables", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, null)).InnerException);
+            // After the updates UpdateTables lists again through the Address text box, which WPF makes.
+            Assert.IsType<NullReferenceException>(Assert.Throws<TargetInvocationException>(() => Call("UpdateTables")).InnerException);
 
-            Assert.Equal(new[] { "1.2", "1.2" }, List().Select(x => x.currentVersion));
+            Assert.Equal(new[] { "1.2", "1.2", "" }, List().Select(x => x.currentVersion));
             Assert.Equal(1L, Scalar(Path.Combine(_folder, "old.sqlite"), "SELECT count(*) FROM pragma_table_info('notes') WHERE name = 'created'"));
             Assert.Equal(0L, Scalar(Path.Combine(_folder, "sub", "new.db"), "SELECT count(*) FROM sqlite_master WHERE name = 'notes'"));
         }
@@ -110,26 +122,31 @@ namespace GT_DBC.Tests
         }
 
         [Fact]
-        public void LanguageAndTheme_SetThenShutdown_AreReadAtNextStart()
+        public void Language_OfTheFirstStart_IsSavedAtShutdown_AndKeptAtTheNextStart()
         {
             // Under Mono the roaming application data folder is XDG_CONFIG_HOME.
             string home = Path.Combine(Path.GetTempPath(), "gtdbc_" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            var config = typeof(GTGlobals).GetField("_config", BindingFlags.Static | BindingFlags.NonPublic);
+            var culture = Thread.CurrentThread.CurrentUICulture;
             try
             {
-                var config = new GTConfig();
-                config.Set("lang", "En");
-                config.Set("theme", "LightTheme");
-
+                // App.OnStartup: SetDefaultLanguage keeps the culture's language in the settings,
+                // then loads its dictionary through WPF.
+                config.SetValue(null, null);
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+                Assert.Throws<NotSupportedException>(() => GTLangUtil.SetDefaultLanguage());
+                // As App.CloseApplication before the process ends.
                 Messenger.Default.Send(new GTPreShutdownMessage());
 
-                Assert.True(File.Exists(Path.Combine(home, GTConfig.Galrora, GTConfig.GT, "GT_DBC", GTConfig.ConfigFile)));
-                var next = new GTConfig();
-                Assert.Equal("En", next.Get("lang"));
-                Assert.Equal("LightTheme", next.Get("theme"));
+                config.SetValue(null, null);
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
+                Assert.Equal("en-US", GTLangUtil.GetCurrentCultureName());
             }
             finally
             {
+                config.SetValue(null, null);
+                Thread.CurrentThread.CurrentUICulture = culture;
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
                 if (Directory.Exists(home))
                     Directory.Delete(home, true);

@@ -338,9 +338,7 @@ namespace RENNELIO.UI
                         // "/root/" + obj.typ > correct node to take xml code to sqlite update
                         foreach (XElement node in xmlUpdate.Descendants())
                         {
-                            // The match is a substring of the element's whole markup, not a
-                            // comparison with its name.
-                            if (node.ToString().Contains(obj.typ))
+                            if (node.Name.LocalName == obj.typ)
                             {
                                 // "magic" -> Query for attribute "no" for exact update to version
                                 // current version < XML version -> update
