@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -7,6 +6,7 @@ using System.Runtime.Serialization;
 using GT_Material_Browser.Daten;
 using GT_Material_Browser.Properties;
 using MahApps.Metro.Controls.Dialogs;
+using RENNELIO.UI;
 using RENNELIO.ViewModel;
 using Xunit;
 
@@ -14,10 +14,11 @@ namespace GT_Material_Browser.Tests
 {
     /// <summary>
     /// Loading, checking and saving material files through GTStartPageViewModel, on a folder made
-    /// here, and keeping the user's choices. The view model holds WPF dialogs and
-    /// Application.Current in its fields: its lists are set, then the first dialog stops its
-    /// constructor, and the tests call the methods that the page's commands and grid call. What it
-    /// tells the user it reads from the application's resources, so a refusal ends there under Mono.
+    /// here, and keeping the chosen folder through GTStartPage's save at exit. The view model holds
+    /// WPF dialogs and Application.Current in its fields: its lists are set, then the first dialog
+    /// stops its constructor, and the tests call the methods that the page's commands and grid
+    /// call. What it tells the user it reads from the application's resources, so a refusal ends
+    /// there under Mono.
     /// </summary>
     public class MaterialFileTests : IDisposable
     {
@@ -40,6 +41,7 @@ namespace GT_Material_Browser.Tests
             File.WriteAllText(Path.Combine(_folder, "brass.mtl"), Mtl("BRASS", "{ Name = PTC_YOUNG_MODULUS\n Type = Real\n Default = 1.000000e+05 MPa },\n"
                 + "{ Name = LAYERS\n Type = Integer\n Default = 2 }"));
             File.WriteAllText(Path.Combine(_folder, "steel.mat"), "old");
+            File.WriteAllText(Path.Combine(_folder, "eel.mat"), "old");
             Assert.IsType<NotSupportedException>(Assert.Throws<TargetInvocationException>(
                 () => typeof(GTStartPageViewModel).GetConstructor(Type.EmptyTypes).Invoke(_vm, null)).InnerException);
             var app = typeof(GTStartPageViewModel).GetField("app", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -59,7 +61,7 @@ namespace GT_Material_Browser.Tests
             typeof(GTStartPageViewModel).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_vm, args);
 
         [Fact]
-        public void GetAllFiles_FolderOfTwoMtlFiles_LoadsTheirParametersIntoEveryFile_AndMovesTheMatFileToOld()
+        public void GetAllFiles_FolderOfTwoMtlFiles_LoadsTheirParametersIntoEveryFile_AndMovesTheMatFileOfTheSameNameToOld()
         {
             Assert.Equal(new[] { "BRASS", "STEEL" }, _vm.mtl_files.Select(x => x.MaterialName).OrderBy(x => x));
             Assert.Equal(new[] { "LAYERS", "PTC_YOUNG_MODULUS", "SUPPLIER" }, _vm.OBS_parameter.Select(x => x.Name).OrderBy(x => x));
@@ -68,6 +70,7 @@ namespace GT_Material_Browser.Tests
             Assert.Equal((null, "Red"), (Material("STEEL").Parameter["LAYERS"].Value, Material("STEEL").Parameter["LAYERS"].Unset));
             Assert.True(File.Exists(Path.Combine(_folder, "old", "steel._mat")));
             Assert.False(File.Exists(Path.Combine(_folder, "steel.mat")));
+            Assert.True(File.Exists(Path.Combine(_folder, "eel.mat")));
         }
 
         [Fact]
@@ -101,24 +104,19 @@ namespace GT_Material_Browser.Tests
         }
 
         [Fact]
-        public void UserSettings_PathSubfolderAndTickedParameters_AreKeptAcrossStarts()
+        public void Save_AtExit_KeepsTheFolderAndTheSubfolderSwitch_ForTheNextStart()
         {
-            Settings.Default.PathSetting = "/data/materials";
-            Settings.Default.SubfolderSetting = true;
-            Settings.Default.ParameterSetting = new List<GTListParameter>
-            {
-                new GTListParameter { Name = "PTC_MASS_DENSITY", Type = "Real", Selected = true, Index = 2 }
-            };
-            Settings.Default.Save();
+            // GTStartPage registers its Save for GTPreShutdownMessage once WPF has built it, and its
+            // fields already hold WPF dialogs: Save runs on a page that holds the loaded view model.
+            // With a parameter ticked it first orders the grid's columns, which WPF makes.
+            var page = FormatterServices.GetUninitializedObject(typeof(GTStartPage));
+            typeof(GTStartPage).GetField("sp", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, _vm);
+            _vm.Check = true;
+            typeof(GTStartPage).GetMethod("Save", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { null });
 
+            // As the next start reads them.
             Settings.Default.Reload();
-
-            Assert.Equal("/data/materials", Settings.Default.PathSetting);
-            Assert.True(Settings.Default.SubfolderSetting);
-            var kept = Assert.Single(Settings.Default.ParameterSetting);
-            Assert.Equal("PTC_MASS_DENSITY", kept.Name);
-            Assert.True(kept.Selected);
-            Assert.Equal(2, kept.Index);
+            Assert.Equal((_folder, true), (Settings.Default.PathSetting, Settings.Default.SubfolderSetting));
             Assert.Single(Directory.GetFiles(Home, "user.config", SearchOption.AllDirectories));
             Directory.Delete(Home, true);
         }

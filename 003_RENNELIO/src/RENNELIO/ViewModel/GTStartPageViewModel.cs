@@ -368,7 +368,7 @@ namespace RENNELIO.ViewModel
             {
                 string name = file.Name.Replace(file.Extension, "").ToLower();
                 string path = file.FullName.Replace(file.Name, "");
-                if (mtl_files.Any(x => x.FileName.ToLower().Contains(name)))
+                if (mtl_files.Any(x => System.IO.Path.GetFileNameWithoutExtension(x.FileName).ToLower() == name))
                 {
                     DirectoryInfo folder = Directory.CreateDirectory(System.IO.Path.Combine(path, "old"));
                     string matFilePath = System.IO.Path.Combine(path, "old", file.Name.Replace(".mat", "._mat"));
