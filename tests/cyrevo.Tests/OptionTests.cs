@@ -13,18 +13,19 @@ using static RENNELIO.UI.GTStartPage;
 namespace cyrevo.Tests
 {
     /// <summary>
-    /// The layered options through the pieces that GTStartPage joins, on a database, a language file
-    /// and an app and a user layer made here. The page's own loading stops under Mono in
-    /// GTConfigHandler.StdPathGen, which builds a GTSettingsMenu (a WPF UserControl) to read its De
-    /// box, so the tests run the other pieces in the page's order and the database names the app
-    /// layer. GTConfEditor reads and colours its fields through WPF controls and runs only inside WPF.
+    /// The layered options, loaded through GTStartPage's ReFresh and LoadLayers, on a database and a
+    /// user layer made here. LoadLayers begins with GTConfigHandler.StdPathGen, which builds a
+    /// GTSettingsMenu (a WPF UserControl) to read its De box: under Mono the loading ends there,
+    /// after the database and the program's folders and version, before the language texts, the
+    /// environment variables and the cfg files of the layers, so the database names the user
+    /// layer. GTConfEditor reads and colours its fields through WPF controls and runs only inside
+    /// WPF.
     /// </summary>
     public class OptionTests : IDisposable
     {
         private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _root = Path.Combine(Bin, "gtcu");
-        // Windows paths, as the layer options hold them; MONO_IOMAP maps them for the disk.
-        private string App => _root + @"\app";
+        // A Windows path, as the layer options hold them; MONO_IOMAP maps it for the disk.
         private string User => _root + @"\user";
 
         static OptionTests()
@@ -36,63 +37,47 @@ namespace cyrevo.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Bin, "appdata"));
             GTGlobals.Config.Set("lang", "en-US");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+            Directory.CreateDirectory(Path.Combine(Bin, "..", "text"));
+            File.WriteAllText(Path.Combine(Bin, "..", "text", "version.txt"), "gt_version_string=2.5\r\n");
         }
 
         public OptionTests()
         {
-            Directory.CreateDirectory(App);
             Directory.CreateDirectory(User);
             File.Delete(Path.Combine(Bin, "gt_cfg_optionen.sqlite"));
             using (var con = new SQLiteConnection("URI=file:" + Path.Combine(Bin, "gt_cfg_optionen.sqlite")))
             {
                 con.Open();
                 using (var cmd = new SQLiteCommand(File.ReadAllText(Path.Combine(Bin, "gt_cfg_optionen.sql"))
-                    + "UPDATE gtdaoptionen SET Default_Values = @app WHERE GtfCoption = 'gt_confpath';"
-                    + "INSERT INTO gtdaoptionen (GtfCoption, Default_Values) VALUES ('gtm_db_lang', 'german');", con))
+                    + "UPDATE gtdaoptionen SET Default_Values = @user WHERE GtfCoption = 'gt_conf_user';", con))
                 {
-                    cmd.Parameters.AddWithValue("@app", App);
+                    cmd.Parameters.AddWithValue("@user", User);
                     cmd.ExecuteNonQuery();
                 }
             }
-            File.WriteAllText(Path.Combine(App, "gt_main.cfg"), "gt_conf_user=" + User + "\r\n");
             ConfigOptions.Collection.Clear();
             GTLog.LogCreate();
         }
 
         public void Dispose() => Directory.Delete(_root, true);
 
-        /// <summary>
-        /// GTStartPage's loading without StdPathGen: database, language texts, environment, cfg
-        /// files of every layer, then each history ordered by layer with its last entry in effect.
-        /// </summary>
-        private static void Load(string langDir = null)
-        {
-            new GT_CU_SQLiteReader();
-            if (langDir != null)
-                new GTTxtInterpreter().TxtReader(langDir);
-            new GTEnvVarReader().EnvVarConf();
-            new GTCfgFiler().CfgPather();
-            GTConfigHandler.SortByHistory();
-        }
-
         private static GTConfigOption Option(string name) => ConfigOptions.Collection.Single(x => x.Name == name);
 
         [Fact]
-        public void Load_DatabaseLanguageFileAndTwoLayers_EachHistoryEndsWithTheLayerThatWins()
+        public void ReFresh_ReadsTheOptionsAgainFromTheDatabase_AndSetsTheProgramsFoldersAndVersion()
         {
-            // gt_main.cfg is read on every layer before gt_library.cfg, so the app value comes last.
-            File.AppendAllText(Path.Combine(User, "gt_main.cfg"), "gt_show_license_dialog=false\r\n");
-            File.WriteAllText(Path.Combine(App, "gt_library.cfg"), "gt_show_license_dialog=true\r\n");
-            Directory.CreateDirectory(Path.Combine(_root, "usascii"));
-            File.WriteAllText(Path.Combine(_root, "usascii", "gtm_message.txt"), "gtm_LANG\r\nenglish\r\n");
+            GT_CU_SQLiteReader.ReadDb();
+            GTConfigHandler.FillConfig("gt_show_license_dialog", "false", "gt_main.cfg", "user");
 
-            Load(Path.Combine(_root, "usascii"));
+            Assert.Throws<NotSupportedException>(() => ReFresh(true));
 
             var licence = Option("gt_show_license_dialog");
-            Assert.Equal(new[] { "default", "app", "user" }, licence.HistoryVal.Select(x => x.Item3));
-            Assert.Equal(("false", "USER"), (licence.Value, licence.Change));
-            Assert.Equal(("english", "LANG"), (Option("gtm_db_lang").Value, Option("gtm_db_lang").Change));
-            Assert.Equal((User, "APP"), (Option("gt_conf_user").Value, Option("gt_conf_user").Change));
+            Assert.Equal(("true", "default"), (licence.Value, Assert.Single(licence.HistoryVal).Item3));
+            string bin = Path.GetDirectoryName(Path.Combine(Bin, "cyrevo.exe"));
+            Assert.Equal(bin, Option("gt_binpath").Value);
+            Assert.Equal(Path.GetFullPath(Path.Combine(bin, "..", "text")), Option("gt_textpath").Value);
+            Assert.Equal(Path.GetFullPath(Path.Combine(bin, "..", "conf")), Option("gt_conf_app").Value);
+            Assert.Equal("2.5", Option("gt_version_string").Value);
         }
 
         [Fact]
@@ -100,7 +85,7 @@ namespace cyrevo.Tests
         {
             File.WriteAllText(Path.Combine(User, "gt_main.cfg"), "gt_show_license_dialog=true\r\n");
             File.WriteAllText(Path.Combine(User, "gt_library.cfg"), "gtl_use_lib=true\r\n");
-            Load();
+            Assert.Throws<NotSupportedException>(() => ReFresh(true));
             // GTConfEditor's ConfSaver: the history with the editor's entry, then the value in effect.
             var history = GTConfigHandler.CfgHistReader("gt_show_license_dialog");
             history.Add(Tuple.Create("false", "ConfEditor", "user"));

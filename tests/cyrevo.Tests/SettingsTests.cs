@@ -1,7 +1,11 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
-using RENNELIO.Config;
+using RENNELIO;
+using RENNELIO.i18n;
 using RENNELIO.Messages;
 using RENNELIO.ViewModel;
 using Xunit;
@@ -9,33 +13,39 @@ using Xunit;
 namespace cyrevo.Tests
 {
     /// <summary>
-    /// The program's own settings (language, theme) in config.cfg.
+    /// The program's own settings in config.cfg, saved at shutdown and read at the next start.
     /// </summary>
     public class SettingsTests
     {
         [Fact]
-        public void Settings_SetThenShutdown_AreReadAtNextStart()
+        public void Language_OfTheFirstStart_IsSavedAtShutdown_AndKeptAtTheNextStart()
         {
             // Under Mono the roaming application data folder is XDG_CONFIG_HOME.
             string home = Path.Combine(Path.GetTempPath(), "gtcu_" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            var config = typeof(GTGlobals).GetField("_config", BindingFlags.Static | BindingFlags.NonPublic);
+            var kept = config.GetValue(null);
+            var culture = Thread.CurrentThread.CurrentUICulture;
             try
             {
+                // App.OnStartup: SetDefaultLanguage keeps the culture's language in the settings,
+                // then loads its dictionary through WPF. App.xaml's locator serves the shutdown
+                // message.
+                config.SetValue(null, null);
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
+                Assert.Throws<NotSupportedException>(() => GTLangUtil.SetDefaultLanguage());
                 new GTViewModelLocator();
-                var config = new GTConfig();
-                Assert.Equal("BlueTheme", config.Get("theme"));
-                config.Set("lang", "de-DE");
-                config.Set("theme", "DarkTheme");
-
+                // As App.CloseApplication before the process ends.
                 Messenger.Default.Send(new GTPreShutdownMessage());
 
-                Assert.True(File.Exists(Path.Combine(home, GTConfig.Galrora, GTConfig.GT, "GTCU", GTConfig.ConfigFile)));
-                var next = new GTConfig();
-                Assert.Equal("de-DE", next.Get("lang"));
-                Assert.Equal("DarkTheme", next.Get("theme"));
+                config.SetValue(null, null);
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+                Assert.Equal("de-DE", GTLangUtil.GetCurrentCultureName());
             }
             finally
             {
+                config.SetValue(null, kept);
+                Thread.CurrentThread.CurrentUICulture = culture;
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
                 if (Directory.Exists(home))
                     Directory.Delete(home, true);
