@@ -320,8 +320,7 @@ namespace GARDENOR
 
         private async Task ShowLoginAsync()
         {
-            // Canceling still returns to the check below, which handles a null result as a failed
-            // login.
+            // Canceling returns a null result, which the check below handles as a failed login.
             LoginDialogData login = await DialogManager.ShowLoginAsync(this, "Login", "Data to login",
                                                                        new LoginDialogSettings()
                                                                        {
@@ -334,7 +333,7 @@ namespace GARDENOR
                                                                            DefaultButtonFocus = MessageDialogResult.Affirmative,
                                                                            UsernameCharacterCasing = CharacterCasing.Normal
                                                                        });
-            if (login.Username == "Hotline" && login.Password == "<hotline-password>")
+            if (login != null && login.Username == "Hotline" && login.Password == "<hotline-password>")
             {
                 PrepareHotlineMode();
                 LoadProjects();
