@@ -65,12 +65,12 @@ namespace GARDENOR.Tests
 
         /// <summary>
         /// The Configurator, the Starter and the headless worker get their run-mode statuses from
-        /// App's configuration (ConfigureAdmin, ConfigureStarter) after GTGlobals' start, and from
-        /// the run-mode check without a sync server (GTRunModeHelper.CheckRunMode), the voters
-        /// deciding. Gui or NoGui is chosen inside App.ConfigureApplication, beside language and
-        /// theme, which need WPF: that choice is repeated here as it is written there. The statuses
-        /// go through a messenger of this test to a status handler of its own, so that the
-        /// program's own handler keeps its states.
+        /// App's configuration (ConfigureAdmin, ConfigureStarter, and the Gui or NoGui status that
+        /// App.ConfigureApplication sends, beside language and theme, which need WPF) after
+        /// GTGlobals' start, and from the run-mode check without a sync server
+        /// (GTRunModeHelper.CheckRunMode), the voters deciding. The statuses go through a messenger
+        /// of this test to a status handler of its own, so that the program's own handler keeps
+        /// its states.
         /// </summary>
         [Theory]
         [InlineData("-gardenor:admin", "Admin Gui Local")]
@@ -92,10 +92,7 @@ namespace GARDENOR.Tests
                 args.CreateCommandLineArgs(("GARDENOR.exe " + commandLine).Split(' '));
                 var app = FormatterServices.GetUninitializedObject(typeof(App));
                 typeof(App).GetMethod(args.ContainsKey("gardenor:admin") ? "ConfigureAdmin" : "ConfigureStarter", Private).Invoke(app, null);
-                Messenger.Default.Send((args.ContainsKey("p") || args.ContainsKey("gardenor:p"))
-                                       && (args.ContainsKey("gardenor:worker") || args.ContainsKey("gardenor:noGui"))
-                    ? new GTAddAppStatus(GTAppStates.NoGui)
-                    : new GTAddAppStatus(GTAppStates.Gui));
+                Messenger.Default.Send((GTAddAppStatus)typeof(App).GetMethod("UiStatus", Private).Invoke(null, null));
                 GTRunModeHelper.CheckRunMode("", GTYesNo.No);
 
                 Assert.Equal(statuses, string.Join(" ", handler.GetAppStati().Select(x => x.ToString()).OrderBy(x => x)));

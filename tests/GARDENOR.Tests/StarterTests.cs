@@ -32,6 +32,7 @@ using GARDENOR.Shared.Quartz;
 using GARDENOR.Shared.Util;
 using GARDENOR.Sync;
 using GARDENOR.ViewModel;
+using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Win32;
 using Quartz;
 using Shared;
@@ -130,8 +131,9 @@ namespace GARDENOR.Tests
 
         /// <summary>
         /// B1: a project whose Creo is given by path is listed on that installation, its release
-        /// read from xtop.exe's version; a locked project and one whose project group leaves the
-        /// user out are not listed. (The other tests use the Creo that the registry names.)
+        /// read from xtop.exe's version, under its grouping in the groupings the Starter's page
+        /// shows; a locked project and one whose project group leaves the user out are not listed.
+        /// (The other tests use the Creo that the registry names.)
         /// </summary>
         [Fact]
         public void LoadProjects_ListsPermittedProjectsOnTheInstalledCreo()
@@ -157,6 +159,10 @@ namespace GARDENOR.Tests
 
             Assert.Equal(new[] { "By path" }, projects.Select(x => x.PrjName));
             Assert.All(projects, x => Assert.Equal("Creo Parametric 7.0.2.0", ((Core.DApp.Creo.GTCreoProject)x).Release));
+            var groupings = SimpleIoc.Default.GetInstance<GTGroupingViewModel>();
+            var shown = groupings.ProjectGrouping.Where(x => x.ShowInApp).ToList();
+            Assert.Equal(new[] { "Creo Parametric" }, shown.Select(x => x.Name));
+            Assert.True(groupings.CheckProjectBelongsToGroup(shown[0].IntId, projects[0].Id, projects[0].ProjectType));
             Assert.True(GTGlobals.AppStatus.Contains(GTAppStates.Education));
         }
 
@@ -207,12 +213,12 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B7: the licence analysis of a listed project asks the licence server its PSF names
-        /// through plpf_status (the stand-in, where the Creo installation keeps it), finds no free
-        /// licence and marks the project with the licence error ("8", an error where invalid
-        /// projects are shown). The analyse button's handler (GTLicenseContent.LicAnalyze) is a WPF
-        /// control's, so its steps are taken here in its order, and the server is made on the UI
-        /// thread, as the licence server holder's own thread would hand it there.
+        /// B7: the licence analysis of a listed project (the analyse button's work,
+        /// GTLicenseContextViewModel.Analyze) asks the licence server its PSF names through
+        /// plpf_status (the stand-in, where the Creo installation keeps it), finds no free licence,
+        /// lists it among the base licences, and marks the project with the licence error ("8", an
+        /// error where invalid projects are shown), which its error tab shows. The server is made on
+        /// the UI thread, as the licence server holder's own thread would hand it there.
         /// </summary>
         [Fact]
         public void LicenceAnalysis_NoFreeLicenceOnThePsfServer_MarksTheProject()
@@ -227,27 +233,27 @@ namespace GARDENOR.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plpf_status.exe"), plpfStatus, true);
             Directory.CreateDirectory(Path.GetDirectoryName(project.App.GetLicResFile()));
             File.WriteAllLines(project.App.GetLicResFile(), new[] { "FEATURE CREOPMA_Student6", "  NAME =      Creo Parametric" });
-            var server = new GTPtcLicServer(project.App.LicServers);
+            new GTPtcLicServer(project.App.LicServers);
             var licences = project.Model.LicenseViewModel;
+            var counted = new List<string>();
             Assert.False(project.HasErrors);
 
-            licences.ClearLics();
-            project.App.EvaluateLicenseSettings();
-            server.RequestLicense(project.App.BaseLics, project.App.Features, plpfStatus, project.App.GetLicResFile(), 10000);
-            licences.CalcLics(server, project.App.Features, false, false, false, project.Model.IsBorrowed);
-            licences.LicMightChanged();
+            licences.Analyze(project, project.Model, (server, watch) => counted.Add(server.Name));
 
-            Assert.Equal("7788@localhost", server.Name);
+            Assert.Equal(new[] { "7788@localhost" }, counted);
+            Assert.Equal(new[] { ("Creo Parametric", 0) }, licences.BaseLic.Select(x => (x.TranslatedFeatureName, x.Free)));
             Assert.True(project.HasErrors);
+            Assert.Equal("No free PTC Creo license available", project.Model.ErrorMsg);
         }
 
         /// <summary>
-        /// B10: the project's information names the user's Creo UI customization file in the start
-        /// folder, with its backup beside it (file.ui.old), as the backup and restore page shows
-        /// them; that page's copy and delete handlers run inside its WPF control.
+        /// B10: the user's Creo UI customization file, found in the start folder, is backed up
+        /// beside it (file.ui.old) over the old backup and deleted, as the user agrees, and
+        /// restored from the backup, which the user keeps; the page's buttons are set again after
+        /// each answer.
         /// </summary>
         [Fact]
-        public void UiCustomization_FileAndBackupAreShownForBackupAndRestore()
+        public void UiCustomization_BackedUpAndRestored()
         {
             var start = Path.Combine(_root, "start");
             var settings = _db.GetSystemEnv(1);
@@ -257,12 +263,29 @@ namespace GARDENOR.Tests
             Write(start, "creo_parametric_customization.ui", "<ui/>");
             Write(start, "creo_parametric_customization.ui.old", "<ui>old</ui>");
             DemoProject();
+            var ui = ((Core.DApp.Creo.GTCreoProject)LoadProjects().Single()).Model.UserUi;
+            Assert.Equal(Path.Combine(start, "creo_parametric_customization.ui"), ui);
+            // The user's answers to the page's questions, in turn; the last keeps the backup.
+            var answers = new Queue<MessageDialogResult>(new[] { MessageDialogResult.Affirmative, MessageDialogResult.Affirmative, MessageDialogResult.Negative });
+            var user = new object();
+            Messenger.Default.Register<GTAskUserMessage>(user, m => m.Callback(answers.Dequeue()));
+            var shown = 0;
+            try
+            {
+                GTCreoInfoViewModel.BackupUserUi(ui, () => shown++);
+                Assert.False(File.Exists(ui));
+                Assert.Equal("<ui/>", File.ReadAllText(ui + ".old"));
 
-            var model = ((Core.DApp.Creo.GTCreoProject)LoadProjects().Single()).Model;
+                GTCreoInfoViewModel.RestoreUserUi(ui, () => shown++);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(user);
+            }
 
-            Assert.Equal(Path.Combine(start, "creo_parametric_customization.ui"), model.UserUi);
-            Assert.Equal(start, model.UserUiDestination);
-            Assert.Equal((GTSyncFileUtil.GetSizeWithUnit(5), GTSyncFileUtil.GetSizeWithUnit(12)), (model.UserUiLength, model.UserUiOldLength));
+            Assert.Equal("<ui/>", File.ReadAllText(ui));
+            Assert.True(File.Exists(ui + ".old"));
+            Assert.Equal((0, 3), (answers.Count, shown));
         }
 
         /// <summary>
@@ -329,7 +352,8 @@ namespace GARDENOR.Tests
             try
             {
                 var project = (Core.DApp.Creo.GTCreoProject)LoadProjects().Single();
-                project.Model.Lang = GTCreoLangId.German;
+                // As the language box offers the installed languages.
+                project.Model.Lang = project.Model.InstalledLang.Single(x => x == GTCreoLangId.German);
 
                 project = (Core.DApp.Creo.GTCreoProject)LoadProjects().Single();
 
@@ -343,9 +367,9 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B13: the unit picker offers the root units open to the user, a locked one left out; the
-        /// unit chosen and saved is taken up again with its own settings, and names the unit to
-        /// the programs started from here.
+        /// B13: the unit picker (its view model, GTUnitsViewModel) offers the root units open to
+        /// the user, a locked one left out; the unit chosen there is saved and taken up with its
+        /// own settings, and named to the programs started from here.
         /// </summary>
         [Fact]
         public void Units_ChosenUnitIsRestoredWithItsSettings()
@@ -362,9 +386,8 @@ namespace GARDENOR.Tests
 
             var units = new GTUnitsViewModel();
             Assert.Equal(new[] { "Plant" }, units.Select(x => x.Unit.TxtUnitName));
-            // As the unit's menu entry saves the choice.
-            GTConfigDb.Instance.SaveLastUsedUnit(new[] { units.CurrentUnit });
-            GTGlobals.ResetSystemEnvs();
+            units.Apply(new[] { units.CurrentUnit });
+            // As the next start sets them (App.SetEnvironmentVariables).
             GTEnvironmentUtil.SetUnitEnvironmentVariables();
 
             Assert.Equal(new[] { "Plant" }, GTGlobals.CurrentUnits.Select(x => x.Unit.TxtUnitName));

@@ -529,13 +529,20 @@ namespace GARDENOR
             // Wait holds startup until the job is scheduled.
             GTQuartzScheduler.GetInstance().StartJobAsync(processWatcher.Job, processWatcher.Trigger, true).Wait();
 
-            // Headless only when a project is given together with gardenor:worker or gardenor:noGui; every
-            // other start gets the GUI.
-            Messenger.Default.Send((GTGlobals.CmdArgs.ContainsKey("p") || GTGlobals.CmdArgs.ContainsKey("gardenor:p"))
+            Messenger.Default.Send(UiStatus());
+        }
+
+        /// <summary>
+        /// Headless only when a project is given together with gardenor:worker or gardenor:noGui; every
+        /// other start gets the GUI.
+        /// </summary>
+        private static GTAddAppStatus UiStatus()
+        {
+            return (GTGlobals.CmdArgs.ContainsKey("p") || GTGlobals.CmdArgs.ContainsKey("gardenor:p"))
                           && (GTGlobals.CmdArgs.ContainsKey("gardenor:worker")
                           || GTGlobals.CmdArgs.ContainsKey("gardenor:noGui"))
                 ? new GTAddAppStatus(GTAppStates.NoGui)
-                : new GTAddAppStatus(GTAppStates.Gui));
+                : new GTAddAppStatus(GTAppStates.Gui);
         }
         #region Configuration
 

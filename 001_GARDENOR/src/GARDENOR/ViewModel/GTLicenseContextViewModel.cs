@@ -1,17 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using GARDENOR.Core.DApp.Creo;
 using GARDENOR.Shared.DApp.Creo.License;
 using GARDENOR.Shared.DApp.Creo.License.impl;
 using GARDENOR.Shared.DApp.Creo.UI;
+using GARDENOR.Shared.Messages;
 using Shared.AppStatus;
+using Shared.Const;
+using Shared.Enums.SUT;
 using Shared.Extensions;
 using Shared.i18n;
 using Shared.ViewModel;
@@ -100,6 +105,70 @@ namespace GARDENOR.ViewModel
 
             // free managed resources
             ReleaseUnmanagedResources();
+        }
+
+        /// <summary>
+        /// The analyse button's work, run inside its progress dialog: every licence server of the
+        /// project in turn is asked for the project's licences and counted. Changes to this view
+        /// model go through DispatcherHelper; after each count, counted runs there with the server
+        /// and its stopwatch.
+        /// </summary>
+        public void Analyze(GTCreoProject prj, GTCreoInfoViewModel model, Action<GTPtcLicServer, Stopwatch> counted)
+        {
+            // Posted before any CalcLics, so the results of an earlier run are cleared before new
+            // ones arrive.
+            DispatcherHelper.CheckBeginInvokeOnUI(ClearLics);
+
+            prj.App.EvaluateLicenseSettings();
+            // Read after EvaluateLicenseSettings so CalcLics gets the refreshed features.
+            model.Features = prj.App.Features;
+
+            GTPtcLicServerViewModel svm = SimpleIoc.Default.GetInstance<GTPtcLicServerViewModel>();
+            // RemoveEmptyEntries keeps the count and step to real names. For example, "a;;b;" gives
+            // 2 servers.
+            string[] servers = prj.App.LicServers.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            Messenger.Default.Send(new GTShowProgressDialogMessage(GTShowMessageConst.CreoLicAnalyze,
+                GTLangUtil.GetTranslation("PTC_Lic_Analyze_Detail_Number", servers.Length), 0d));
+            // The counter is 1-based and progress is reported before each request. With 4 servers,
+            // step is 0.25, and the reports are 0.25, 0.5, 0.75 and 1.0.
+            int currentServer = 1;
+            double step = 1d/servers.Length;
+
+            foreach (var srv in servers)
+            {
+                Stopwatch srvWatch = Stopwatch.StartNew();
+                try
+                {
+                    // First throws if the server is not registered in the view model. The catch
+                    // below then skips that server.
+                    GTPtcLicServer svr = svm.First(x => string.Equals(x.Name, srv, StringComparison.OrdinalIgnoreCase));
+                    Messenger.Default.Send(new GTShowProgressDialogMessage(GTShowMessageConst.CreoLicAnalyze,
+                        GTLangUtil.GetTranslation("PTC_Lic_Analyze_Detail_Progress", currentServer, servers.Length,
+                            svr.Name), currentServer*step));
+                    svr.RequestLicense(prj.App.BaseLics, prj.App.Features, prj.App.AppDefinition.Strategy.GetPfPlStatus(), prj.App.GetLicResFile(), GTGlobals.SystemEnv.TimeoutFlexserverInMilliseconds);
+                    currentServer++;
+
+                    // The stopwatch stops only when this UI callback runs, so the shown time
+                    // includes the wait for the dispatcher.
+                    DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                    {
+                        bool getLicPlusFeature = prj.SysEnv.GetLicExtensions == GTYesNo.Yes;
+                        bool calcLicPlusFeatures = prj.SysEnv.CalLicExtensions == GTYesNo.Yes;
+                        CalcLics(svr, model.Features,
+                            getLicPlusFeature,
+                            calcLicPlusFeatures, GTGlobals.SystemEnv.SutDupGroup == GTYesNo.Yes, model.IsBorrowed);
+                        counted(svr, srvWatch);
+                    });
+                }
+                catch
+                {
+                    // ignored
+                }
+            }
+
+            // Queued after all CalcLics posts, so it runs after them.
+            DispatcherHelper.CheckBeginInvokeOnUI(LicMightChanged);
+            Messenger.Default.Send(new GTCloseProgressDialogMessage(GTShowMessageConst.CreoLicAnalyze, null));
         }
 
         /// <summary>

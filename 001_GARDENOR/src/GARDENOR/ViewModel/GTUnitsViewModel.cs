@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using GARDENOR.Shared.Config;
@@ -17,6 +18,18 @@ namespace GARDENOR.ViewModel
         public GTUnitsViewModel()
         {
             Fetch();
+        }
+
+        /// <summary>
+        /// The unit dialog's choice, root first, becomes the current units and is saved; the list
+        /// and the merged settings are then read again.
+        /// </summary>
+        public void Apply(IEnumerable<GTTreeViewUnitItemDto> choices)
+        {
+            GTGlobals.CurrentUnits.AddOrReplace(choices);
+            GTConfigDb.Instance.SaveLastUsedUnit(GTGlobals.CurrentUnits);
+            Fetch(); // refresh current unit structure
+            GTGlobals.ResetSystemEnvs();
         }
 
         internal void Fetch()

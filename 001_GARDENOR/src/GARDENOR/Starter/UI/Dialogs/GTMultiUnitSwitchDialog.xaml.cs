@@ -107,10 +107,7 @@ namespace GARDENOR.Starter.UI.Dialogs
         {
             Close(sender, e);
             // The choices are stored and saved before the project list is reloaded.
-            GTGlobals.CurrentUnits.AddOrReplace(_choices);
-            GTConfigDb.Instance.SaveLastUsedUnit(GTGlobals.CurrentUnits);
-            (DataContext as GTUnitsViewModel)?.Fetch(); // refresh current unit structure
-            GTGlobals.ResetSystemEnvs();
+            (DataContext as GTUnitsViewModel)?.Apply(_choices);
             try
             {
                 // Uses the level-0 unit; if there is none, First throws and the failure is only

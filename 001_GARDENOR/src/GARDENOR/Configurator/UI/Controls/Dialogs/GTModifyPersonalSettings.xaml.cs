@@ -48,12 +48,9 @@ namespace GARDENOR.Configurator.UI.Controls.Dialogs {
 
         private void Save(object sender, RoutedEventArgs e) {
             DispatcherHelper.CheckBeginInvokeOnUI(() => {
-                // A missing view model or unit stores a new empty unit rather than skipping, so
-                // CurrentUnits always gets an entry.
-                GTAbstractGlobals.CurrentUnits.AddOrReplace((DataContext as GTUnitsViewModel)?.CurrentUnit ?? new GTTreeViewUnitItemDto());
-                // System environment values are reset after the unit is stored and before
+                // The unit is stored and saved, and the system environment values reset, before
                 // listeners hear of the change, so they see the new unit.
-                GTGlobals.ResetSystemEnvs();
+                if (DataContext is GTUnitsViewModel units) units.Apply(new[] { units.CurrentUnit });
                 Messenger.Default.Send(new GTPersonalSettingsChanged((DataContext as GTUnitsViewModel)?.CurrentUnit ?? new GTTreeViewUnitItemDto()));
                 Messenger.Default.Send(new GTShowFlyout(GTShowFlyout.GTFlyoutPosition.Top, false, null));
                 // Queued as its own UI step so the flyout's close message is handled before the

@@ -7,6 +7,7 @@ using System.Linq;
 using Api.Enums.SUT;
 using CreoApp.DApp.Creo.UI.Starter.Helper;
 using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using GARDENOR.Core;
 using GARDENOR.Core.DApp.Creo;
@@ -21,7 +22,9 @@ using Shared.DB.Enums;
 using Shared.Enums;
 using Shared.Enums.SUT;
 using Shared.Extensions;
+using Shared.Messages;
 using Shared.Util;
+using MahApps.Metro.Controls.Dialogs;
 
 namespace GARDENOR.Shared.DApp.Creo.UI
   {
@@ -429,6 +432,31 @@ namespace GARDENOR.Shared.DApp.Creo.UI
       set => SetProperty(ref _workingDir, value);
       }
 
+    /// <summary>
+    /// The backup page's Backup, from userCui to userCui.old: an existing backup is overwritten
+    /// only after the user agrees, and only then is deletion offered. Without a backup, it copies
+    /// straight away. done runs after the answer to the delete question.
+    /// </summary>
+    public static void BackupUserUi(string userCui, Action done)
+      {
+      if (File.Exists(userCui + ".old"))
+        {
+        Messenger.Default.Send(new GTAskUserMessage("Dialog_Ui_Backup_Exists", "Dialog_Overwrite_Ui_Backup",
+                                                    MessageDialogStyle.AffirmativeAndNegative,
+                                                    ret =>
+                                                      {
+                                                      if (ret != MessageDialogResult.Affirmative)
+                                                        return;
+                                                      File.Copy(userCui, userCui + ".old", true);
+                                                      AskDeleteUserUi(userCui, done);
+                                                      }, GTAskUserMessage.YesNoDialogSettings));
+        return;
+        }
+
+      File.Copy(userCui, userCui + ".old", true);
+      AskDeleteUserUi(userCui, done);
+      }
+
     public void Calc()
       {
       // CheckBeginInvokeOnUI runs the body at once on the UI thread and queues it from any other
@@ -552,6 +580,26 @@ namespace GARDENOR.Shared.DApp.Creo.UI
 
       return list;
       }    
+
+    /// <summary>
+    /// The backup page's Restore: asks before replacing an existing userCui with its backup; if
+    /// there is none, it copies directly. Then deletion of the backup is offered.
+    /// </summary>
+    public static void RestoreUserUi(string userCui, Action done)
+      {
+      if (File.Exists(userCui))
+        Messenger.Default.Send(new GTAskUserMessage("Dialog_User_Ui_Exsists", "Dialog_User_Ui_Overwrite_With_Backup",
+                                                    MessageDialogStyle.AffirmativeAndNegative,
+                                                    ret =>
+                                                      {
+                                                      if (ret == MessageDialogResult.Affirmative)
+                                                        File.Copy(userCui + ".old", userCui, true);
+                                                      }, GTAskUserMessage.YesNoDialogSettings));
+      else
+        File.Copy(userCui + ".old", userCui, true);
+      AskDeleteUserUiBackup(userCui, done);
+      done();
+      }
 
     public void ResolveTkNames()
       {
@@ -723,6 +771,33 @@ namespace GARDENOR.Shared.DApp.Creo.UI
       // Of its members, only the licence view model is disposed here.
       if (disposing) LicenseViewModel?.Dispose();
 
+      }
+
+    /// <summary>
+    /// After a backup, offers to delete the original; done runs whatever the answer.
+    /// </summary>
+    private static void AskDeleteUserUi(string userCui, Action done)
+      {
+      Messenger.Default.Send(new GTAskUserMessage("Dialog_Delete_User_Ui", "Dialog_Delete_User_Ui_Ask",
+                                                  null, userCui, MessageDialogStyle.AffirmativeAndNegative,
+                                                  ret =>
+                                                    {
+                                                    if (ret == MessageDialogResult.Affirmative)
+                                                      File.Delete(userCui);
+                                                    done();
+                                                    }, GTAskUserMessage.YesNoDialogSettings));
+      }
+
+    private static void AskDeleteUserUiBackup(string userCui, Action done)
+      {
+      Messenger.Default.Send(new GTAskUserMessage("Dialog_Delete_User_Ui_Bak", "Dialog_Delete_User_Ui_Bak_Ask",
+                                                  null, userCui, MessageDialogStyle.AffirmativeAndNegative,
+                                                  ret =>
+                                                    {
+                                                    if (ret == MessageDialogResult.Affirmative)
+                                                      File.Delete(userCui + ".old");
+                                                    done();
+                                                    }, GTAskUserMessage.YesNoDialogSettings));
       }
 
     private void AddGlobal(List<GTPtcConfigOption> list)

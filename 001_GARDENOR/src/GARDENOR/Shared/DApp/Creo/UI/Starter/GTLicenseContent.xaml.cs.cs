@@ -112,98 +112,39 @@ namespace GARDENOR.Shared.DApp.Creo.UI.Starter
         }
 
         /// <summary>
-        /// Checks every project license server in turn inside a progress dialog. Control and
-        /// view-model changes in the callback go through DispatcherHelper.
+        /// Checks every project license server in turn inside a progress dialog (the view model's
+        /// Analyze); after each server's count the panels and its response time are set here.
         /// </summary>
         private void LicAnalyze(object sender, RoutedEventArgs e)
         {
             _model.Prj.TryGetTarget(out GTCreoProject prj);
             if (prj == null) return;
             if (prj.App.LicServers.IsEmpty()) return;
+            var licenses = DataContext as GTLicenseContextViewModel;
 
             Messenger.Default.Send(new GTOpenProgressDialogMessage(GTShowMessageConst.CreoLicAnalyze,
                 GTLangUtil.GetTranslation("PTC_Lic_Analyze_Title"),
                 GTLangUtil.GetTranslation("PTC_Lic_Analyze_Detail"),
-                () =>
+                () => licenses?.Analyze(prj, _model, (svr, srvWatch) =>
                 {
-                    // Posted before any CalcLics, so the results of an earlier run are cleared
-                    // before new ones arrive.
-                    DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                    // The panel with tooltips now also needs at least one user entry.
+                    if (GTGlobals.SystemEnv.GetUsedBy == GTYesNo.Yes && _model.LicenseViewModel.HasAnyUsers())
                     {
-                        (DataContext as GTLicenseContextViewModel)?.ClearLics();
-                    });
-
-                    prj.App.EvaluateLicenseSettings();
-                    // Read after EvaluateLicenseSettings so CalcLics gets the refreshed features.
-                    _model.Features = prj.App.Features;
-
-                    GTPtcLicServerViewModel svm = SimpleIoc.Default.GetInstance<GTPtcLicServerViewModel>();
-                    // RemoveEmptyEntries keeps the count and step to real names. For example,
-                    // "a;;b;" gives 2 servers.
-                    string[] servers = prj.App.LicServers.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-                    Messenger.Default.Send(new GTShowProgressDialogMessage(GTShowMessageConst.CreoLicAnalyze,
-                        GTLangUtil.GetTranslation("PTC_Lic_Analyze_Detail_Number", servers.Length), 0d));
-                    // The counter is 1-based and progress is reported before each request. With 4
-                    // servers, step is 0.25, and the reports are 0.25, 0.5, 0.75 and 1.0.
-                    int currentServer = 1;
-                    double step = 1d/servers.Length;
-
-                    foreach (var srv in servers)
+                        LicPanel.Visibility = Visibility.Visible;
+                        LicPanelWithoutTooltip.Visibility = Visibility.Collapsed;
+                    }
+                    else
                     {
-                        Stopwatch srvWatch = Stopwatch.StartNew();
-                        try
-                        {
-                            // First throws if the server is not registered in the view model. The
-                            // catch below then skips that server.
-                            GTPtcLicServer svr = svm.First(x => string.Equals(x.Name, srv, StringComparison.OrdinalIgnoreCase));
-                            Messenger.Default.Send(new GTShowProgressDialogMessage(GTShowMessageConst.CreoLicAnalyze,
-                                GTLangUtil.GetTranslation("PTC_Lic_Analyze_Detail_Progress", currentServer, servers.Length,
-                                    svr.Name), currentServer*step));
-                            svr.RequestLicense(prj.App.BaseLics, prj.App.Features, prj.App.AppDefinition.Strategy.GetPfPlStatus(), prj.App.GetLicResFile(), GTGlobals.SystemEnv.TimeoutFlexserverInMilliseconds);
-                            currentServer++;
-
-                            // The stopwatch stops only when this UI callback runs, so the shown
-                            // time includes the wait for the dispatcher.
-                            DispatcherHelper.CheckBeginInvokeOnUI(() =>
-                            {
-                                bool getLicPlusFeature = prj.SysEnv.GetLicExtensions == GTYesNo.Yes;
-                                bool calcLicPlusFeatures = prj.SysEnv.CalLicExtensions == GTYesNo.Yes;
-                                (DataContext as GTLicenseContextViewModel)?.CalcLics(svr, _model.Features,
-                                    getLicPlusFeature,
-                                    calcLicPlusFeatures, GTGlobals.SystemEnv.SutDupGroup == GTYesNo.Yes, _model.IsBorrowed);
-
-                                // The panel with tooltips now also needs at least one user entry.
-                                if (GTGlobals.SystemEnv.GetUsedBy == GTYesNo.Yes && _model.LicenseViewModel.HasAnyUsers())
-                                {
-                                    LicPanel.Visibility = Visibility.Visible;
-                                    LicPanelWithoutTooltip.Visibility = Visibility.Collapsed;
-                                }
-                                else
-                                {
-                                    LicPanel.Visibility = Visibility.Collapsed;
-                                    LicPanelWithoutTooltip.Visibility = Visibility.Visible;
-                                }
-
-                                srvWatch.Stop();
-                                // Response times are filled only when started with the
-                                // gardenor:debug argument, and cleared otherwise.
-                                bool arg = GTAbstractGlobals.CmdArgs.ContainsKey("gardenor:debug");
-                                svr.ResponseTime = arg ? OptimalTimeFormat(srvWatch.Elapsed) : string.Empty;
-                            });
-                        }
-                        catch
-                        {
-                            // ignored
-                        }
+                        LicPanel.Visibility = Visibility.Collapsed;
+                        LicPanelWithoutTooltip.Visibility = Visibility.Visible;
                     }
 
-                    // Queued after all CalcLics posts, so it runs after them.
-                    DispatcherHelper.CheckBeginInvokeOnUI(() =>
-                    {
-                        (DataContext as GTLicenseContextViewModel)?.LicMightChanged();
-                    });
-                    Messenger.Default.Send(new GTCloseProgressDialogMessage(GTShowMessageConst.CreoLicAnalyze, null));
-                }));
+                    srvWatch.Stop();
+                    // Response times are filled only when started with the
+                    // gardenor:debug argument, and cleared otherwise.
+                    bool arg = GTAbstractGlobals.CmdArgs.ContainsKey("gardenor:debug");
+                    svr.ResponseTime = arg ? OptimalTimeFormat(srvWatch.Elapsed) : string.Empty;
+                })));
         }
 
         /// <summary>

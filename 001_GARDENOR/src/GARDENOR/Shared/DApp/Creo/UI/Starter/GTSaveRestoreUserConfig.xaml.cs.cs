@@ -31,76 +31,14 @@ namespace GARDENOR.Shared.DApp.Creo.UI.Starter
             SetButtonVisibility();
         }
 
-        /// <summary>
-        /// After a backup, offers to delete the original. Button visibility is refreshed whatever
-        /// the answer.
-        /// </summary>
-        private void DoAskDelete()
-        {
-            Messenger.Default.Send(new GTAskUserMessage("Dialog_Delete_User_Ui", "Dialog_Delete_User_Ui_Ask",
-                null, _userCui, MessageDialogStyle.AffirmativeAndNegative,
-                ret =>
-                {
-                    if (ret == MessageDialogResult.Affirmative)
-                        File.Delete(_userCui);
-                    SetButtonVisibility();
-                }, GTAskUserMessage.YesNoDialogSettings));
-        }
-
-        private void DoAskDeleteBackup()
-        {
-            Messenger.Default.Send(new GTAskUserMessage("Dialog_Delete_User_Ui_Bak", "Dialog_Delete_User_Ui_Bak_Ask",
-                null, _userCui, MessageDialogStyle.AffirmativeAndNegative,
-                ret =>
-                {
-                    if (ret == MessageDialogResult.Affirmative)
-                        File.Delete(_userCuiBak);
-                    SetButtonVisibility();
-                }, GTAskUserMessage.YesNoDialogSettings));
-        }
-
-        /// <summary>
-        /// An existing backup is overwritten only after the user agrees, and only then is deletion
-        /// offered. Without a backup, it copies straight away.
-        /// </summary>
         private void DoBackup(object sender, RoutedEventArgs e)
         {
-            if (File.Exists(_userCuiBak))
-            {
-                Messenger.Default.Send(new GTAskUserMessage("Dialog_Ui_Backup_Exists", "Dialog_Overwrite_Ui_Backup",
-                        MessageDialogStyle.AffirmativeAndNegative,
-                        ret =>
-                        {
-                            if (ret != MessageDialogResult.Affirmative)
-                                return;
-                            File.Copy(_userCui, _userCuiBak, true);
-                            DoAskDelete();
-                        }, GTAskUserMessage.YesNoDialogSettings));
-                return;
-            }
-
-            File.Copy(_userCui, _userCuiBak, true);
-            DoAskDelete();
+            GTCreoInfoViewModel.BackupUserUi(_userCui, SetButtonVisibility);
         }
 
-        /// <summary>
-        /// Asks before replacing an existing configuration with the backup. If there is none, it
-        /// copies directly.
-        /// </summary>
         private void DoRestore(object sender, RoutedEventArgs e)
         {
-            if (File.Exists(_userCui))
-                Messenger.Default.Send(new GTAskUserMessage("Dialog_User_Ui_Exsists", "Dialog_User_Ui_Overwrite_With_Backup",
-                    MessageDialogStyle.AffirmativeAndNegative,
-                    ret =>
-                    {
-                        if (ret == MessageDialogResult.Affirmative)
-                           File.Copy(_userCuiBak, _userCui, true);
-                    }, GTAskUserMessage.YesNoDialogSettings));
-            else
-                File.Copy(_userCuiBak, _userCui, true);
-            DoAskDeleteBackup();
-            SetButtonVisibility();
+            GTCreoInfoViewModel.RestoreUserUi(_userCui, SetButtonVisibility);
         }
 
         /// <summary>
