@@ -253,7 +253,7 @@ namespace GARDENOR.Tests
         /// each answer.
         /// </summary>
         [Fact]
-        public void UiCustomization_BackedUpAndRestored()
+        public void UiCustomization_BackupReplacesTheOldOne_RestoreBringsItBack()
         {
             var start = Path.Combine(_root, "start");
             var settings = _db.GetSystemEnv(1);
