@@ -1,5 +1,5 @@
 // Stand-in for GongSolutions.WPF.DragDrop (not served here): the drop target contract of the view
-// models. No view attaches a drop handler, so this stand-in carries no drag and drop engine.
+// models, which DragDrop.cs calls with the drop info it fills.
 using System;
 using System.Collections;
 using System.Windows;
