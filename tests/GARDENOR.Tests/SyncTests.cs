@@ -1,16 +1,25 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Threading;
+using GARDENOR.Core;
 using GARDENOR.Shared.DB;
 using GARDENOR.Shared.Sync.Impl.FileTree;
 using GARDENOR.Sync;
+using GARDENOR.ViewModel;
 using Newtonsoft.Json;
 using Quartz;
+using Quartz.Impl;
+using Quartz.Spi;
 using Shared.AppStatus;
 using Shared.DB.DTO;
 using Shared.Enums.SUT;
@@ -25,8 +34,8 @@ namespace GARDENOR.Tests
     /// <summary>
     /// The sync jobs on a server share and a local copy that each test makes in a temp folder, with
     /// the sync server and the global settings saved in a sut.db made from the shipped schema.
-    /// Sync runs the syncers that GTFileSyncer selects through their three phases, as GTFileSyncer
-    /// does, without its Quartz job context and its server check.
+    /// RunSync runs the sync job (GTFileSyncer) as Quartz does, on the job that the program's
+    /// StartSynchronization makes from those settings.
     /// </summary>
     [Collection("sut.db")]
     public class SyncTests : IDisposable
@@ -36,6 +45,7 @@ namespace GARDENOR.Tests
         private readonly string _server;
         private readonly string _serverEnv;
         private readonly string _localEnv;
+        private readonly List<GTAppStates> _states = GTGlobals.AppStatus.GetAppStati().ToList();
 
         public SyncTests()
         {
@@ -48,9 +58,14 @@ namespace GARDENOR.Tests
             var settings = _db.GetSystemEnv(1);
             settings.SyncDestination = Path.GetDirectoryName(_localEnv);
             settings.SendResult = GTYesNo.Yes;
+            settings.CreateDesktopLink = GTYesNo.No;
             _db.SaveSystemEnv(settings);
             GTGlobals.ResetSyncServer();
             GTGlobals.ResetSystemEnvs();
+            if (!SimpleIoc.Default.IsRegistered<GTProjectRegistry>())
+                new GTViewModelLocator();
+            // The run mode in which the program syncs.
+            GTGlobals.AppStatus.GetAppStati().Add(GTAppStates.SyncMode);
 
             // The environment on the server, and its local copy as an earlier sync left it.
             Write(_serverEnv, "software/GARDENOR.exe", "GARDENOR 1");
@@ -62,6 +77,8 @@ namespace GARDENOR.Tests
 
         public void Dispose()
         {
+            foreach (var state in GTGlobals.AppStatus.GetAppStati().Except(_states).ToList())
+                GTGlobals.AppStatus.GetAppStati().Remove(state);
             _db.ChangeDatabase(DataBaseTests.MakeSutDb(Path.Combine(_root, "empty")));
             GTGlobals.ResetSyncServer();
             GTGlobals.ResetSystemEnvs();
@@ -69,11 +86,13 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// C1: new, changed and deleted server files reach the local copy; the server-only folder
-        /// does not.
+        /// C1: a .lock on the server less than 5 minutes old pauses the sync, which then sends no
+        /// report; a sync of the project syncers alone (C3's sync before a project start) brings
+        /// only their folders; then new, changed and deleted server files reach the local copy, the
+        /// server-only folder does not, and the run's report lands on the main server (C6).
         /// </summary>
         [Fact]
-        public void Sync_BringsNewChangedAndDeletedFiles()
+        public void Sync_LockPauses_ProjectSyncBringsProjects_ThenNewChangedAndDeletedFilesArrive()
         {
             Write(_serverEnv, "configuration/standard/config.pro", "new");
             Write(_serverEnv, "configuration/projects/project.txt", "project 2");
@@ -81,15 +100,30 @@ namespace GARDENOR.Tests
             Write(_serverEnv, "configuration/units/unit1/config.pro", "unit");
             SameAsServer("configuration/units/unit1/config.pro");
             Write(_localEnv, "configuration/units/deleted on server.txt", "old");
+            Write(_serverEnv, ".lock", "");
+            var report = Path.Combine(_serverEnv, "serveronly", "_SyncResults", Environment.MachineName + ".log");
 
-            Sync<GTFileSystemHandler>(_localEnv);
+            RunSync();
+            Assert.True(GTGlobals.AppStatus.Contains(GTAppStates.SyncAlertServerUpdate));
+            Assert.False(File.Exists(report));
+            Assert.Equal("project 1", Read(_localEnv, "configuration/projects/project.txt"));
 
+            File.Delete(Path.Combine(_serverEnv, ".lock"));
+            Messenger.Default.Send(new GTAddAppStatus(GTAppStates.ProjectSyncerOnly));
+            RunSync();
+            Assert.Equal("project 2", Read(_localEnv, "configuration/projects/project.txt"));
+            Assert.False(File.Exists(Path.Combine(_localEnv, "configuration", "database", "sut.db")));
+
+            RunSync();
+
+            Assert.False(GTGlobals.AppStatus.Contains(GTAppStates.SyncAlertServerUpdate));
             Assert.Equal("new", Read(_localEnv, "configuration/standard/config.pro"));
             Assert.Equal("project 2", Read(_localEnv, "configuration/projects/project.txt"));
             Assert.Equal("sut.db", Read(_localEnv, "configuration/database/sut.db"));
             Assert.False(File.Exists(Path.Combine(_localEnv, "configuration", "units", "deleted on server.txt")));
             Assert.Equal("unit", Read(_localEnv, "configuration/units/unit1/config.pro"));
             Assert.False(Directory.Exists(Path.Combine(_localEnv, "serveronly")));
+            Assert.True(File.Exists(report));
         }
 
         /// <summary>
@@ -113,11 +147,14 @@ namespace GARDENOR.Tests
             WriteFileTreeIndex();
             var treeEnv = Path.Combine(_root, "tree", Path.GetFileName(_localEnv));
             CopyFolder(_localEnv, treeEnv);
+            Directory.CreateDirectory(Path.Combine(treeEnv, "configuration", "database"));
 
-            Sync<GTFileSystemHandler>(_localEnv);
-            GTFileTreeHelper.ReadMetaFile(_serverEnv, treeEnv);
-            GTFileTreeHelper.ReadDataLibMetaFile(Path.Combine(_server, "datalib"), Path.Combine(_root, "tree", "datalib"));
-            Sync<GTFileTreeGeneratorHandler>(treeEnv);
+            RunSync();
+            var settings = _db.GetSystemEnv(1);
+            settings.SyncDestination = Path.GetDirectoryName(treeEnv);
+            _db.SaveSystemEnv(settings);
+            _db.SaveSyncServer(new GTSyncServerDto { IntId = 1, IsMain = true, Active = GTYesNo.Yes, SyncType = GTSyncType.FileListGenerator, TxtPath = _server });
+            RunSync();
 
             Assert.Equal(new[]
             {
@@ -125,20 +162,6 @@ namespace GARDENOR.Tests
                 "/userdata/" + Environment.UserName + "/kept.txt=kept"
             }, Tree(_localEnv));
             Assert.Equal(Tree(_localEnv), Tree(treeEnv));
-        }
-
-        /// <summary>C1: a .lock on the server less than 5 minutes old stops every syncer.</summary>
-        [Fact]
-        public void Sync_LockedServer_IsNotSynced()
-        {
-            Write(_serverEnv, "configuration/standard/config.pro", "new");
-            Write(_serverEnv, ".lock", "");
-
-            Sync<GTFileSystemHandler>(_localEnv);
-
-            Assert.False(File.Exists(Path.Combine(_localEnv, "configuration", "standard", "config.pro")));
-            Assert.False(File.Exists(Path.Combine(_localEnv, "configuration", "database", "sut.db")));
-            Assert.True(GTGlobals.AppStatus.Contains(GTAppStates.SyncAlertServerUpdate));
         }
 
         /// <summary>
@@ -156,9 +179,8 @@ namespace GARDENOR.Tests
                 try
                 {
                     watcher.Execute(null);
-                    Sync<GTFileSystemHandler>(_localEnv);
-
                     Assert.True(GTGlobals.AppStatus.Contains(GTAppStates.XtopFound));
+                    RunSync();
                     Assert.False(File.Exists(Path.Combine(_localEnv, "apps", "toolkit.dll")));
                 }
                 finally
@@ -169,9 +191,8 @@ namespace GARDENOR.Tests
             }
 
             watcher.Execute(null);
-            Sync<GTFileSystemHandler>(_localEnv);
-
             Assert.False(GTGlobals.AppStatus.Contains(GTAppStates.XtopFound));
+            RunSync();
             Assert.Equal("toolkit", Read(_localEnv, "apps/toolkit.dll"));
         }
 
@@ -216,25 +237,38 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// Runs the syncers that GTFileSyncer selects for this read handler through its phases:
-        /// requirements, compare, copy; each phase on one thread per syncer, all waited for.
+        /// Runs GTFileSyncer on the job that GTGlobals.StartSynchronization makes from the saved
+        /// sync server and settings, with the context Quartz gives it, until its worker is done.
+        /// Mono's WPF Dispatcher cannot take work from another thread, so the worker's thread is
+        /// made the UI thread that DispatcherHelper marshals to. The run that meets a .lock leaves
+        /// its handler on the shared worker, which is taken off here.
         /// </summary>
-        private void Sync<TRead>(string localEnv) where TRead : IGTSyncFileReadHandler
+        private static void RunSync()
         {
-            var fileSyncer = new GTFileSyncer();
-            var synchers = GTClassUtil.GetClassesOfType(typeof(GTGenericFileSyncher<TRead, GTFileSystemHandler>))
-                .Select(type => (GTAbstractFileSyncer)Activator.CreateInstance(type)).ToList();
-            RunPhase(synchers, (syncher, done) => syncher.DoCheckRequirements(_serverEnv, localEnv, fileSyncer, done));
-            RunPhase(synchers, (syncher, done) => syncher.DoPrepareWork(done));
-            RunPhase(synchers, (syncher, done) => syncher.DoWork(done));
-        }
-
-        private static void RunPhase(List<GTAbstractFileSyncer> synchers, Action<GTAbstractFileSyncer, CountdownEvent> phase)
-        {
-            var done = new CountdownEvent(synchers.Count);
-            foreach (var syncher in synchers)
-                new Thread(() => phase(syncher, done)).Start();
-            done.Wait();
+            GTGlobals.ResetSyncServer();
+            GTGlobals.ResetSystemEnvs();
+            var job = new GTFileSyncerJob(GTGlobals.GetSyncServer, GTGlobals.SystemEnv);
+            var syncer = new GTFileSyncer();
+            var progress = typeof(GTFileSyncer).Assembly.GetType("GARDENOR.Shared.UI.GTProgressBarHandler");
+            var worker = (BackgroundWorker)progress.GetMethod("GetWorker", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(progress.GetMethod("GetInstance").Invoke(null, null), null);
+            DoWorkEventHandler uiThread = (sender, e) =>
+            {
+                DispatcherHelper.Reset();
+                DispatcherHelper.Initialize();
+            };
+            worker.DoWork += uiThread;
+            try
+            {
+                var context = new JobExecutionContextImpl(null, new TriggerFiredBundle(job.Job, (IOperableTrigger)job.Trigger, null, false, DateTimeOffset.Now, null, null, null), syncer);
+                Task.Run(() => syncer.Execute(context)).Wait();
+                Assert.True(SpinWait.SpinUntil(() => !worker.IsBusy, 120000));
+            }
+            finally
+            {
+                worker.DoWork -= uiThread;
+                worker.DoWork -= (DoWorkEventHandler)Delegate.CreateDelegate(typeof(DoWorkEventHandler), syncer, typeof(GTFileSyncer).GetMethod("DoWork", BindingFlags.NonPublic | BindingFlags.Instance));
+                DispatcherHelper.Reset();
+            }
         }
 
         /// <summary>
