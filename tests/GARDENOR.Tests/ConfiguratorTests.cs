@@ -139,11 +139,12 @@ namespace GARDENOR.Tests
         /// <summary>
         /// D2: the project page's creators name new projects and copies after the ones there
         /// are and copy a project's settings; an app (FreeStyle project) is made after the
-        /// Advanced Extension question. (Building the project object needs an installed Creo;
-        /// delete and re-sort are the database's, see DataBaseTests, and the page's sorted view.)
+        /// Advanced Extension question. The page deletes a project, and a drop on its list writes
+        /// the new place through the project's sortable view model (GTFilteredProjects.Drop; the
+        /// project objects it sorts need an installed Creo).
         /// </summary>
         [Fact]
-        public void Projects_CreatorsNameCreateAndCopy()
+        public void Projects_CreatorsNameCreateAndCopy_DeleteAndResort()
         {
             var creo = Group(GTCreoAppId.Direct);
             creo.Creator.CreateNew(creo);
@@ -162,16 +163,25 @@ namespace GARDENOR.Tests
             var copied = _db.GetProjects().Single(x => x.TxtProjectName == "Copy of New Project");
             Assert.Equal(("template", ((int)GTCreoAppId.Direct).ToString()), (copied.TxtComment, copied.TxtCreoappid));
             Assert.Equal(new[] { "Copy of New Project", "New Project" }, _db.GetFreeStyleProjects().Select(x => x.ProjectName).OrderBy(x => x));
+
+            _db.DeleteProjectById(_db.GetProjectByProjectName("New Project (1)").IntProjectId);
+            var sortable = new GTCreoProjectViewModel();
+            sortable.FetchData(copied.IntProjectId);
+            sortable.SortPos = 2;
+            Reopen();
+            Assert.Equal(new[] { "Copy of New Project", "New Project" }, _db.GetProjects().Select(x => x.TxtProjectName).OrderBy(x => x));
+            Assert.Equal(2, _db.GetProjectById(copied.IntProjectId).SortPos);
         }
 
         /// <summary>
         /// D5: the create dialog's groups (a computer group and a user group, each with settings of
-        /// its own, and a unit put under the root of the unit tree) and the global page's delete.
+        /// its own, and a unit put under the root of the unit tree), a user added to the user group
+        /// (GTAddUserControl) and the global page's delete.
         /// The page lists them as GTConfigGroup, whose icons need WPF: the database's lists stand
         /// in for it.
         /// </summary>
         [Fact]
-        public void ConfigGroups_CreatedWithTheirSettings_AndDeleted()
+        public void ConfigGroups_CreatedWithTheirSettings_UserJoins_AndDeleted()
         {
             var create = (IGTDataBaseCreate)_db;
             var computers = create.CreateComputerGroup("Workshop", "");
@@ -180,8 +190,11 @@ namespace GARDENOR.Tests
             var root = (GTConfigGroup)FormatterServices.GetUninitializedObject(typeof(GTConfigGroup));
             typeof(GTConfigGroup).GetField("<Id>k__BackingField", Private).SetValue(root, unit.IntId);
             _db.AddUnitToRoot(root);
+            _db.ImportUsers(new[] { new GTImportUsr { USERNAME = "anna" } });
+            GTUserGroupEntryViewModel.OnAddUserToGroup(_db.GetUserByName("anna").IntUserId, _db.GetUserGroupsAsList().Single(x => x.Id == users.IntUserGroupId));
             Reopen();
 
+            Assert.Equal(users.IntUserGroupId, _db.GetUserByName("anna").IntUserGroupId);
             Assert.Equal(new[] { "Workshop" }, _db.GetAllComputerGroups().Select(x => x.TxtComputerGroupName));
             Assert.Equal(new[] { "Designers" }, _db.GetAllUserGroup().Select(x => x.TxtUserGroupName));
             Assert.Equal(new[] { "Plant" }, _db.GetAllUnits().Select(x => x.TxtUnitName));

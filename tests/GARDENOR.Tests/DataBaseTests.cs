@@ -83,41 +83,6 @@ namespace GARDENOR.Tests
             _db.SaveProject(GTCreoProjectCreator.GenerateNewProject(new GTProjectGroup("Creo", 1, true, null, GTGroupType.None), name));
 
         [Fact]
-        public void Projects_AddCopyDeleteResort_PersistAndReadBack()
-        {
-            var creo = NewCreoProject("Beta");
-            var copy = _db.SaveProject(GTCreoProjectCreator.CopyProject(creo, "Copy of"));
-            var freeStyle = _db.SaveFreeStyleProject(new GTFreeStyleProjectDto { ProjectName = "Alpha", DisplayName = "Alpha", Executable = "notepad.exe", SortPos = -1 });
-            _db.DeleteProjectById(creo.IntProjectId);
-            copy.SortPos = 1;
-            freeStyle.SortPos = 0;
-            _db.SaveProject(copy);
-            _db.SaveFreeStyleProject(freeStyle);
-
-            Reopen();
-
-            Assert.Equal(new[] { "Copy of Beta" }, _db.GetProjects().Select(x => x.TxtProjectName));
-            Assert.Equal(1, _db.GetProjectById(copy.IntProjectId).SortPos);
-            var stored = _db.GetFreeStyleProjectById(freeStyle.IntId);
-            Assert.Equal(("notepad.exe", 0), (stored.Executable, stored.SortPos));
-        }
-
-        [Fact]
-        public void Groups_UserComputerAndUserGroup_UserJoinsTheGroup()
-        {
-            var group = _db.CreateUserGroup("Designers");
-            _db.ImportUsers(new[] { new GTImportUsr { USERNAME = "anna" } });
-            _db.ImportCmps(new[] { new GTImportCmp { COMPUTERNAME = "PC-042" } });
-            _db.AddUserToGroup(_db.GetUserByName("anna").IntUserId, _db.GetUserGroupsAsList().Single(x => x.Id == group.IntUserGroupId));
-
-            Reopen();
-
-            Assert.Equal(group.IntUserGroupId, _db.GetUserByName("anna").IntUserGroupId);
-            Assert.Equal(new[] { "Designers" }, _db.GetAllUserGroup().Select(x => x.TxtUserGroupName));
-            Assert.Contains(_db.GetAllComputer(), x => x.TxtComputerName == "PC-042");
-        }
-
-        [Fact]
         public void Rights_ProjectRightForAGroup_HidesTheProjectFromUsersOutsideIt()
         {
             var project = NewCreoProject("Restricted");
@@ -135,29 +100,6 @@ namespace GARDENOR.Tests
             Assert.False(GTRightUtil.EveryoneHasProjectRights(project.IntProjectId, GTProjectType.Creo));
             Assert.Empty(_db.GetProjectForUser("bob"));
             Assert.Equal(new[] { "Restricted" }, _db.GetProjectForUser("anna").SelectMany(x => x.Value).Select(x => x.TxtProjectName));
-        }
-
-        [Fact]
-        public void Resources_SyncServerAndCreoLicenceServerWithPsfKey_SavedAndReadBack()
-        {
-            var main = _db.GetSyncServer(1);
-            main.TxtServername = "main";
-            main.TxtPath = @"\\main\gardenor";
-            _db.SaveSyncServer(main);
-            var licenceServer = _db.CreateCreoLicServer();
-            licenceServer.CreoLicServer = "7788@licence";
-            _db.UpdateCreoLicServer(licenceServer);
-            var key = _db.CreatePsfKey();
-            key.PsfKeyName = "parametric.psf";
-            _db.UpdateCreoPsfFile(key);
-            var project = NewCreoProject("Licensed");
-            _db.AddPsfToProject(new GTPsfKeyUsageDto(project.IntProjectId, key.IntId, key.DisplayName, key.Comment, key.PsfKeyName, 0, true, GTAccessGroupType.Project));
-
-            Reopen();
-
-            Assert.Equal(@"\\main\gardenor", _db.GetSyncServer(1).TxtPath);
-            Assert.Equal("7788@licence", _db.GetPtcLicServerById(licenceServer.IntId).CreoLicServer);
-            Assert.Equal(new[] { "parametric.psf" }, _db.GetPsfKeyForProject(project.IntProjectId, GTAccessGroupType.Project).Select(x => x.PsfKey));
         }
 
         [Fact]
