@@ -1028,7 +1028,7 @@ namespace GARDENOR
 					? Environment.CurrentDirectory
 					: Path.Combine(GTGlobals.SystemEnv.SyncDestinationResolved, GTAppUtil.GetAppSystem());
 
-			using (TextWriter wrt = new StreamWriter(batchFile, false, System.Text.Encoding.ASCII, 65536))
+			using (TextWriter wrt = new StreamWriter(batchFile, false, new System.Text.UTF8Encoding(false), 65536))
 			{
 				wrt.WriteLine("@echo off");
 				wrt.WriteLine("CHCP 65001");
