@@ -71,9 +71,10 @@ namespace GARDENOR.Comm
                 // Retry try it in 300ms
                 try
                 {
-                    // This call has its own catch that calls again, so attempts repeat every 300
-                    // ms until a send succeeds.
-                    SendDatabaseSelected();
+                    // A single retry after 300 ms; if it also fails, give up.
+                    Thread.Sleep(300);
+                    Messenger.Default.Send(new GTDbSelectedMessage(System.IO.Path.GetDirectoryName(GTDataBase.GetInstance().DatabasePath),
+                        System.IO.Path.GetFileName(GTDataBase.GetInstance().DatabasePath), 0));
                 }
                 catch
                 {
