@@ -11,7 +11,7 @@ namespace GARDENOR.Configurator.Converter {
     /// </summary>
     public class GTSortingTreeViewConverter : IValueConverter {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
-            var src = value as IList;
+            var src = value as IList ?? new ArrayList();
             // A new view is built on every conversion, so sorting follows rebinding, not later
             // edits to a plain list.
             var src1 = new ListCollectionView(src);
