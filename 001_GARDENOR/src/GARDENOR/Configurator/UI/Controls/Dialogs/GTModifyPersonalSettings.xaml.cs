@@ -73,7 +73,10 @@ namespace GARDENOR.Configurator.UI.Controls.Dialogs {
                     Path.GetFileName(GTDataBase.GetInstance().DatabasePath)));
             } catch {
                 try {
-                    SendDatabaseSelected();
+                    Thread.Sleep(300);
+                    Messenger.Default.Send(new GTDbSelectedMessage(
+                        Path.GetDirectoryName(GTDataBase.GetInstance().DatabasePath),
+                        Path.GetFileName(GTDataBase.GetInstance().DatabasePath)));
                 } catch { }
             }
         }
