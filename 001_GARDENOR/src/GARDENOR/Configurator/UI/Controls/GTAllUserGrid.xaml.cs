@@ -57,7 +57,7 @@ namespace GARDENOR.Configurator.UI.Controls
         private void AddUser(object sender, RoutedEventArgs e)
         {
             // The entry with id 0 serves as the template for a new user; without it nothing opens.
-            var all = (UserCards?.ItemsSource as GTUserGroupEntryViewModel)?.First(x => x.Id == 0);
+            var all = (UserCards?.ItemsSource as GTUserGroupEntryViewModel)?.FirstOrDefault(x => x.Id == 0);
             if (all == null) return;
             Messenger.Default.Send(new GTShowFlyout(GTFlyoutPosition.Top, true, new GTEditUserFlyOut(all)));
         }
