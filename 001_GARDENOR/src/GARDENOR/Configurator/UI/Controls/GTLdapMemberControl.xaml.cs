@@ -188,8 +188,16 @@ namespace GARDENOR.Configurator.UI.Controls
                             ret =>
                             {
                                 if (ret != MessageDialogResult.Affirmative) return;
-                                System.IO.File.Copy(chosenFile, destFileName, overwrite: true);
-                                chosenFile = destFileName;
+                                try
+                                {
+                                    System.IO.File.Copy(chosenFile, destFileName, overwrite: true);
+                                    chosenFile = destFileName;
+                                }
+                                catch (Exception copyEx)
+                                {
+                                    Logger.Error("Can not upload user image {0}", destFileName);
+                                    Logger.Debug(copyEx);
+                                }
                             }, GTAskUserMessage.YesNoDialogSettings));
                 else
                     System.IO.File.Copy(chosenFile, destFileName, overwrite: true);
