@@ -28,10 +28,10 @@ namespace GARDENOR.Core.DApp.CoCreate
                 {
                     var baseKey   = pref + RegVersion;
                     var key       = GTRegistryReaderUtil.ReadLocalMachine(baseKey);
-                    // This is break, not continue. If the first prefix has no key, the WOW6432Node
-                    // prefix is never tried.
+                    // If the first prefix has no key, the WOW6432Node
+                    // prefix is tried next.
                     if (key == null)
-                        break;
+                        continue;
                     // A missing value makes ToString throw. The catch then drops this prefix
                     // silently.
                     var path      = key.GetValue("Path").ToString();
