@@ -37,7 +37,7 @@ namespace GARDENOR.Core.DApp.CoCreate
 					string key = l+RegVersion;
 					RegistryKey result = GTRegistryReaderUtil.ReadLocalMachine(key);
 					if (result == null)
-						break;
+						continue;
 					// CurrentVersion names a sibling subkey under the same root, and that subkey
 					// holds the install details read below.
 					string currentVersion = result.GetValue("CurrentVersion").ToString();
