@@ -89,9 +89,10 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
 						         .Select(unitFolder => new DirectoryInfo(unitFolder)))
 						SearchFolder(dirInfo, files);
 
-					var standardSearchUnitDir =
-						new DirectoryInfo(Path.Combine(GTAppUtil.GetStandardFolder(), Searchmode));
-					SearchFolder(standardSearchUnitDir, files);
+					foreach (var standardSearchUnitDir in
+					         GTAppUtil.GetCurrentUnitFolders().Reverse()
+						         .Select(unitFolder => new DirectoryInfo(Path.Combine(unitFolder, Searchmode))))
+						SearchFolder(standardSearchUnitDir, files);
 				}
 				catch (Exception e)
 				{
