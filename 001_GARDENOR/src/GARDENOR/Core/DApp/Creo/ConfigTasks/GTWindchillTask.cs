@@ -71,8 +71,8 @@ namespace GARDENOR.Core.DApp.Creo.ConfigTasks
                 {
                     Logger.Info("Auto registry is No. Checking activation only");
                     // With auto registry off, the file is only rewritten when the configured
-                    // server cannot be activated here.
-                    if(SetAutoActive(prj, context)) return;
+                    // server can be activated here.
+                    if(!SetAutoActive(prj, context)) return;
                 }
 
                 // Lookup is by configured name first, then by URL; an empty dictionary means "not
