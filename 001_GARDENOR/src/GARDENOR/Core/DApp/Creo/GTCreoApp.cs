@@ -493,8 +493,7 @@ namespace GARDENOR.Core.DApp.Creo
             // stay unresolved.
             var uuid = 0;
             // Each pass takes the next pair of '%' marks starting after startIndex. A lone
-            // trailing '%' makes the closing IndexOf return -1, which breaks the Substring length
-            // below.
+            // trailing '%' makes the closing IndexOf return -1, which ends the loop.
             while( startIndex + 1 <= ret.Length
                    && ret.IndexOf( "%", startIndex + 1, StringComparison.Ordinal ) > -1
                    && uuid <= 20 )
@@ -502,6 +501,7 @@ namespace GARDENOR.Core.DApp.Creo
                 uuid++;
                 var sutStartIndex = ret.IndexOf( "%", startIndex + 1, StringComparison.Ordinal );
                 startIndex = ret.IndexOf( "%", sutStartIndex + 1, StringComparison.Ordinal );
+                if( startIndex < 0 ) break;
 
                 var keySearchDirty = ret.Substring( sutStartIndex, startIndex - sutStartIndex + 1 );
                 var keySearchTrimmed = keySearchDirty.Trim().Trim( sutChar );
@@ -526,8 +526,9 @@ namespace GARDENOR.Core.DApp.Creo
 
                 // Stops when the replacement still contains the token itself, for example when a
                 // key maps to "%X%". Otherwise Replace would leave the string unchanged and the
-                // loop would make no progress. An unknown key also ends here, because finalVal is
-                // then the token itself.
+                // loop would make no progress. An unknown key is left as is and the search goes on
+                // after it.
+                if( startIndex > -1 ) continue;
                 if( finalVal.ToLower().Contains( keySearchDirty.ToLower() ) )
                 {
                     break;
