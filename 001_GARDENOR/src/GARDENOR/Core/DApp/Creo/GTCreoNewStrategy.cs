@@ -18,7 +18,7 @@ namespace GARDENOR.Core.DApp.Creo
             // Expects four dot parts; any other shape compares as 0. A non-numeric part throws.
             if(releaseParts.Length != 4) 
                 return 0;
-            var comPar = (int.Parse(releaseParts[0]) * 100000000) + (int.Parse(releaseParts[1]) * 10000000) + (int.Parse(releaseParts[2]) * 1000000);
+            var comPar = (int.Parse(releaseParts[0]) * 100000000000000L) + (int.Parse(releaseParts[1]) * 100000000000L) + (int.Parse(releaseParts[2]) * 100000000L);
 
             var releaseMvo = releaseParts[3].Split('_');
             comPar += int.Parse(releaseMvo[0]) * 100000;
