@@ -19,14 +19,21 @@ internal class GTGenericKeyShotAppDefinition : GTGenericLuxeonAppDefinition
 
     public string GetRelease()
     {
-        // Takes the first three characters, so "9.1.2" gives "9.1". Shorter text throws.
-        return CurrentVersion.Substring(0, 3);
+        // Takes the text before the second dot, so "9.1.2" gives "9.1" and "10.0.1" gives "10.0".
+        return CurrentVersion.Substring(0, ReleaseEnd());
+    }
+
+    private int ReleaseEnd()
+    {
+        var dot = CurrentVersion.IndexOf('.');
+        var end = dot < 0 ? -1 : CurrentVersion.IndexOf('.', dot + 1);
+        return end < 0 ? CurrentVersion.Length : end;
     }
 
     public string GetVersion()
     {
-        // Takes the rest after those three characters, so "9.1.2" gives ".2".
-        return CurrentVersion.Substring(3);
+        // Takes the rest from the second dot, so "9.1.2" gives ".2".
+        return CurrentVersion.Substring(ReleaseEnd());
     }
 
     public override bool IsHigherThan(string lowest)
