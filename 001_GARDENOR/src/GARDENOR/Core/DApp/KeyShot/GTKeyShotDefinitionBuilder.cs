@@ -47,7 +47,8 @@ internal class GTKeyShotDefinitionBuilder : IGTDefinitionBuilder
 
             // Get version of keyshot, try user then fallback localmachine
             var keyshotVersion =
-                GTRegistryReaderUtil.ReadCurrentUser(Key)?.GetValue(KeyShotVersion)?.ToString();
+                GTRegistryReaderUtil.ReadCurrentUser(Key)?.GetValue(KeyShotVersion)?.ToString() ??
+                GTRegistryReaderUtil.ReadLocalMachine(Key)?.GetValue(KeyShotVersion)?.ToString();
             // Nothing is built when the version value is missing.
             if (keyshotVersion is null) return appDefinitions;
 
