@@ -39,9 +39,10 @@ namespace GARDENOR.Core.DApp.Schematics
             var schematicsAppDefinition = new GTSchematicsAppDefinition();
             var installDirObj = registryKey.GetValue(InstallDir);
             var releaseObj = registryKey.GetValue(Release);
-            var shipcodeObj = registryKey.GetValue(Release);
-            // A definition is added only when all three values exist; otherwise the list stays
-            // empty.
+            // Without a Shipcode value the release stands in, which GetComparableVersion parses.
+            var shipcodeObj = registryKey.GetValue(Shipcode) ?? releaseObj;
+            // A definition is added only when the install dir and release exist; otherwise the
+            // list stays empty.
             if (installDirObj == null || releaseObj == null || shipcodeObj == null) return;
             schematicsAppDefinition.InstallPath = installDirObj.ToString();
             schematicsAppDefinition.Shipcode = shipcodeObj.ToString();
