@@ -214,6 +214,8 @@ namespace GARDENOR
                 }
             }
 
+            AfterAppStatusChanged(null);
+
             LogUserRights();
         }
     }
