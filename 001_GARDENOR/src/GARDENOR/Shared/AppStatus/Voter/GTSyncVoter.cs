@@ -29,10 +29,9 @@ namespace GARDENOR.Shared.AppStatus.Voter
                 return false;
             }
 
-            // SyncEnabled is refused unless SyncAlertServerUpdate is active, so it is set from the
-            // server-update path; the case in CheckSyncState below only runs once that state is
-            // present.
-            if (!currentStates.Contains(GTAppStates.SyncAlertServerUpdate) && newState == GTAppStates.SyncEnabled) return false;
+            // SyncEnabled is refused while SyncAlertServerUpdate is active; it is set again when
+            // that state is removed.
+            if (currentStates.Contains(GTAppStates.SyncAlertServerUpdate) && newState == GTAppStates.SyncEnabled) return false;
 
             if (newState == GTAppStates.UnderConstruction)
             {
