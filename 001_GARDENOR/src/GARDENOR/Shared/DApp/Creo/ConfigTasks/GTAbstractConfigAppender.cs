@@ -616,8 +616,6 @@ namespace GARDENOR.Shared.DApp.Creo.ConfigTasks
                         // A command such as a mapkey can span several lines. The number of its
                         // first line is kept, and the block is closed by a line ending in ';'.
                         lineCount = lineCount == 0 ? foundLines : lineCount;
-                        if (sb.Length == 0)
-                            sb.Append(s).Append("\n");
 
                         if (s.Trim().EndsWith(";"))
                         {
