@@ -138,7 +138,7 @@ namespace GARDENOR.Shared.DApp.Creo.Definitions.ConfigValidation.UI
                 var completeDb = Path.Combine(GTAppUtil.GetRootDir(), "software", "creoConfig.db");
                 var connectionString = "Data Source=" + GTFileUtil.NormalizePath(completeDb) +
                                        ";Version=3;Password=DB_PASSWORD_PLACEHOLDER;";
-                var dbConnection = new SQLiteConnection(connectionString);
+                using var dbConnection = new SQLiteConnection(connectionString);
                 // open DB
                 dbConnection.Open();
                 // check if the version is available in the caching-db. If not, use the table registered
@@ -303,6 +303,7 @@ namespace GARDENOR.Shared.DApp.Creo.Definitions.ConfigValidation.UI
                 _completionWindow.CloseAutomatically = true;
                 _completionWindow.Title = "Creo Parametric";
                 var data = _completionWindow.CompletionList.CompletionData;
+                data.Clear();
                 // A space or tab after an option lists that option's values; any other character
                 // lists options whose names start with the current text.
                 if (e.Text == " " || e.Text == "\t")
