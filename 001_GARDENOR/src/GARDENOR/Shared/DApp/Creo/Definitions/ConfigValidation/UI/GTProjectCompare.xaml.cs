@@ -42,6 +42,7 @@ public partial class GTProjectCompare
     {
         var srcL = CollectionViewSource.GetDefaultView(LeftProject.ItemsSource);
         var srcR = CollectionViewSource.GetDefaultView(RightProject.ItemsSource);
+        if (srcL == null || srcR == null) return;
         // Fewer than three characters clears the text filter, so typing one or two letters shows
         // every option again.
         if (FilterBox.Text.Length < 3)
