@@ -35,10 +35,10 @@ namespace GARDENOR.Shared.DApp.Creo.UI
 
         public GTCproInfo Add(GTCreoProject prj, string file, GTFileInfo fileInfo, GTCreoConfigFileCustomizationContext customizationContext)
         {
-            // The entity is built before the duplicate check. Its constructor already sets
-            // IsActive on matching toolkits, even when an existing entry is returned.
-            var entity = new GTCproInfo(prj, file, fileInfo, _tkNames, customizationContext);
+            // The duplicate check comes before the entity is built, because its constructor sets
+            // IsActive on matching toolkits.
             if (this.Contains(file)) return Get(file);
+            var entity = new GTCproInfo(prj, file, fileInfo, _tkNames, customizationContext);
             
             // Off the UI thread the insert is only queued, so the caller can get the entity before
             // it is in the list.
@@ -58,7 +58,7 @@ namespace GARDENOR.Shared.DApp.Creo.UI
         {
             lock (_lock)
             {
-                return this.FirstOrDefault(x => x.Cpro == file);
+                return this.FirstOrDefault(x => string.Equals(x.Cpro, file, StringComparison.OrdinalIgnoreCase));
             }
         }
 
