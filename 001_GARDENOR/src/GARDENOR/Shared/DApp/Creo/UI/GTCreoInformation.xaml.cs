@@ -32,37 +32,37 @@ namespace GARDENOR.Shared.DApp.Creo.UI
             DataContext = _model;
             // Runs before the configuration panels are built.
             GTAppUtil.CheckNewUserOrEnvImages();
-            using  var supContentControlGlobal = new GTConfigProUc(_model.GlobalCsupViewModel,GTLangUtil.GetTranslation("Creo_Information_GlobalConfigSups"),GTGlobals.UserRights.CanDisableConfigs);
+            var supContentControlGlobal = new GTConfigProUc(_model.GlobalCsupViewModel,GTLangUtil.GetTranslation("Creo_Information_GlobalConfigSups"),GTGlobals.UserRights.CanDisableConfigs);
             GlobalCsups.Content = supContentControlGlobal;
-            using var supContentControlSearchmode = new GTConfigProUc(_model.SearchModeCsupViewModel, GTLangUtil.GetTranslation("Creo_Information_SearchModeConfigSups"), GTGlobals.UserRights.CanDisableConfigs);
+            var supContentControlSearchmode = new GTConfigProUc(_model.SearchModeCsupViewModel, GTLangUtil.GetTranslation("Creo_Information_SearchModeConfigSups"), GTGlobals.UserRights.CanDisableConfigs);
             SearchModeCsups.Content = supContentControlSearchmode;
-            using var supContentControlProj = new GTConfigProUc(_model.ProjectCsupViewModel,GTLangUtil.GetTranslation("Creo_Information_ProjectConfigSups"),GTGlobals.UserRights.CanDisableConfigs);
+            var supContentControlProj = new GTConfigProUc(_model.ProjectCsupViewModel,GTLangUtil.GetTranslation("Creo_Information_ProjectConfigSups"),GTGlobals.UserRights.CanDisableConfigs);
             ProjectConfigSups.Content = supContentControlProj;
-            using var supContentControlSearchmodeProj = new GTConfigProUc(_model.PrjSearchModeCsupViewModel, GTLangUtil.GetTranslation("Creo_Information_ProjectSearchModeConfigSups"), GTGlobals.UserRights.CanDisableConfigs);
+            var supContentControlSearchmodeProj = new GTConfigProUc(_model.PrjSearchModeCsupViewModel, GTLangUtil.GetTranslation("Creo_Information_ProjectSearchModeConfigSups"), GTGlobals.UserRights.CanDisableConfigs);
             ProjectSearchModeCsups.Content = supContentControlSearchmodeProj;
-            using var proContentControlGlobal = new GTConfigProUc(_model.GlobalCproViewModel,GTLangUtil.GetTranslation("Creo_Information_GlobalConfigs"),GTGlobals.UserRights.CanDisableConfigs);
+            var proContentControlGlobal = new GTConfigProUc(_model.GlobalCproViewModel,GTLangUtil.GetTranslation("Creo_Information_GlobalConfigs"),GTGlobals.UserRights.CanDisableConfigs);
             GlobalCpros.Content = proContentControlGlobal;
-            using var proContentControlSearchmode = new GTConfigProUc(_model.SearchModeCproViewModel, GTLangUtil.GetTranslation("Creo_Information_SearchModeConfig"), GTGlobals.UserRights.CanDisableConfigs);
+            var proContentControlSearchmode = new GTConfigProUc(_model.SearchModeCproViewModel, GTLangUtil.GetTranslation("Creo_Information_SearchModeConfig"), GTGlobals.UserRights.CanDisableConfigs);
             SearchModeCpros.Content = proContentControlSearchmode;
             // Unit panels are first filled here; later changes to the unit collection rebuild them
             // through the handler attached below.
             AddUnitsCPros();
-            using var proContentControl = new GTConfigProUc(_model.ProjectCproViewModel,GTLangUtil.GetTranslation("Creo_Information_ProjectConfigs"),GTGlobals.UserRights.CanDisableConfigs);
+            var proContentControl = new GTConfigProUc(_model.ProjectCproViewModel,GTLangUtil.GetTranslation("Creo_Information_ProjectConfigs"),GTGlobals.UserRights.CanDisableConfigs);
             ProjectConfigs.Content = proContentControl;
-            using var proContentControlSearchmodePrj = new GTConfigProUc(_model.PrjSearchModeCproViewModel, GTLangUtil.GetTranslation("Creo_Information_ProjectSearchModeConfig"), GTGlobals.UserRights.CanDisableConfigs);
+            var proContentControlSearchmodePrj = new GTConfigProUc(_model.PrjSearchModeCproViewModel, GTLangUtil.GetTranslation("Creo_Information_ProjectSearchModeConfig"), GTGlobals.UserRights.CanDisableConfigs);
             ProjectSearchModeCpros.Content = proContentControlSearchmodePrj;
 
             // User folder and user search-mode panels exist only when units are in use; otherwise
             // those slots stay empty.
             if (GTGlobals.UseUnits())
             {
-                using var proContentControlUser = new GTConfigProUc(_model.UserFolderCproViewModel,GTLangUtil.GetTranslation("Creo_Information_UserServerConfigs"),GTGlobals.UserRights.CanDisableConfigs);
+                var proContentControlUser = new GTConfigProUc(_model.UserFolderCproViewModel,GTLangUtil.GetTranslation("Creo_Information_UserServerConfigs"),GTGlobals.UserRights.CanDisableConfigs);
                 UserFolderCpros.Content = proContentControlUser;
-                using var proContentControlSearchmodeUser = new GTConfigProUc(_model.UserSearchmodeCproViewModel, GTLangUtil.GetTranslation("Creo_Information_SearchModeConfig"), GTGlobals.UserRights.CanDisableConfigs);
+                var proContentControlSearchmodeUser = new GTConfigProUc(_model.UserSearchmodeCproViewModel, GTLangUtil.GetTranslation("Creo_Information_SearchModeConfig"), GTGlobals.UserRights.CanDisableConfigs);
                 UserSearchModeCpros.Content = proContentControlSearchmodeUser;
             }
             
-            using var proContentControlUserC = new GTConfigProUc(_model.UserCproViewModel, GTLangUtil.GetTranslation("Creo_Information_UserConfigs"),GTGlobals.UserRights.CanDisableConfigs);
+            var proContentControlUserC = new GTConfigProUc(_model.UserCproViewModel, GTLangUtil.GetTranslation("Creo_Information_UserConfigs"),GTGlobals.UserRights.CanDisableConfigs);
             UserCpros.Content = proContentControlUserC;
             UsedTkNames.Content = new GTConfigTkName(_model.TkNames, _model.TkTextNames,_model.TkAppDataNames);
             LicenseContent.Content = new GTLicenseContent(_model);
