@@ -11,6 +11,7 @@ namespace GARDENOR.Shared.DApp.Creo.UI
     public partial class GTTaggedItems
     {
         private readonly GTCreoProject _project;
+        private bool _clearingSelection;
 
         public GTTaggedItems(GTCreoProject p)
         {
@@ -28,7 +29,7 @@ namespace GARDENOR.Shared.DApp.Creo.UI
 
         private void MyGrid_OnSelected(object sender, RoutedEventArgs e)
         {
-            if (!(e is SelectionChangedEventArgs eventArgs)) return;
+            if (_clearingSelection || !(e is SelectionChangedEventArgs eventArgs)) return;
 
             // Selecting a row enables its tagged setup, and the row left behind is disabled.
             if (eventArgs.AddedItems.Count > 0 && eventArgs.AddedItems[0] is GTTaggedConfig added) added.Enabled = true;
@@ -38,7 +39,15 @@ namespace GARDENOR.Shared.DApp.Creo.UI
             // The project is revalidated and its template reassigned after every tag change.
             _project.Model.ReValidateProject(false);
             _project.ReassignTemplate();
-            MyGrid.UnselectAllCells();
+            _clearingSelection = true;
+            try
+            {
+                MyGrid.UnselectAllCells();
+            }
+            finally
+            {
+                _clearingSelection = false;
+            }
         }
 
         /// <summary>
