@@ -100,7 +100,14 @@ namespace GARDENOR.Shared.DApp.Creo.UI.Starter
 		private void OpenFolder(object sender, MouseButtonEventArgs e)
 		{
 
-			Process.Start(_model.Folder ?? "");
+			try
+			{
+				Process.Start(_model.Folder ?? "");
+			}
+			catch (Exception ex)
+			{
+				Logger.Debug(ex);
+			}
 
 		}
 
