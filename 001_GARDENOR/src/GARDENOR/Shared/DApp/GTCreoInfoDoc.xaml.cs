@@ -65,7 +65,10 @@ namespace GARDENOR.Shared.DApp
             _prj = null;
             // A null model or a TryGetTarget that yields no project closes the window.
             if (model?.Prj.TryGetTarget(out _prj) != true)
+            {
                 Close();
+                return;
+            }
 
             // Every builder gets the same FlowDocument and is called in this sequence, starting
             // with the table of contents.
