@@ -112,7 +112,7 @@ namespace GARDENOR.Shared.DApp.Generic.App
 
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing) Process.Dispose();
+            if (disposing) Process?.Dispose();
         }
 
         public GTErrorObject GetError()
