@@ -126,6 +126,7 @@ namespace GARDENOR.Shared.DB.DTO
                 SystemEnvId = g.SystemEnvId;
                 Id = g.Id;
                 Type = g.Type;
+                UnitTyp = g.UnitTyp;
             }
 
             _doNotSave = false;
@@ -155,6 +156,7 @@ namespace GARDENOR.Shared.DB.DTO
                         GTDataBase.GetInstance().DeleteProjectGroup(Id);
                         break;
                     default:
+                        _doNotSave = false;
                         return;
                 }
             }
