@@ -35,9 +35,10 @@ namespace GARDENOR.Shared.DB.GARDENORMig
             }
             catch
             {
-                // The exception is not rethrown, so the caller cannot tell whether the rows
-                // changed.
+                // The exception is rethrown, so the caller can tell that the rows did not
+                // change.
                 transaction?.Rollback();
+                throw;
             }
             finally
             {
