@@ -829,8 +829,8 @@ namespace GARDENOR.Shared.DB
 				_hasChanges = false;
 				if (success)
 					obj?.Execute(true, string.Empty);
-				else if (obj != null)
-					obj.WasExecuted = true;
+				else
+					obj?.Execute(false, "Database could not be written to server!");
 			}
 			catch (Exception e)
 			{
