@@ -1,4 +1,5 @@
 using GARDENOR.Shared.DB.DTO;
+using NLog;
 using Shared.DB.Model;
 using Shared.DB.DTO;
 using System;
@@ -10,11 +11,14 @@ namespace GARDENOR.Shared.DB
     /// <summary>
     /// Every Create method reads one whole table, maps the rows to DTOs with
     /// GTAbstractDataBase.MapTo and returns an empty list if reading or mapping throws. Callers
-    /// therefore cannot tell a failed read from an empty table. Rows are read straight from the
-    /// DbSet without AsNoTracking, so the context tracks every entity loaded here.
+    /// therefore cannot tell a failed read from an empty table; the right group and user caches
+    /// log the error. Rows are read straight from the DbSet without AsNoTracking, so the context
+    /// tracks every entity loaded here.
     /// </summary>
     public class GTCacheQueriesTracking : IGTDataBaseCache
     {
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+
         /// <summary>
         /// All queries go through this database's Entities context. The instance is only held here
         /// and is never disposed by this class.
@@ -351,8 +355,9 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTRightGroups>,
                     List<GTRightGroupsDto>>(_db.Entities.TblRightGroup.ToList());
             }
-            catch
+            catch (Exception e)
             {
+                Logger.Error(e);
                 return new List<GTRightGroupsDto>(0);
             }
         }
@@ -509,8 +514,9 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTTblUser>,
                     List<GTTblUserDto>>(_db.Entities.TblUser.ToList());
             }
-            catch
+            catch (Exception e)
             {
+                Logger.Error(e);
                 return new List<GTTblUserDto>(0);
             }
         }
