@@ -570,6 +570,7 @@ namespace GARDENOR.Shared.DB
             }
 
             Entities.TblMultiUnitAggregation.RemoveRange(Entities.TblMultiUnitAggregation.Where(x => !Entities.TblUnit.Select(u => u.IntId).Contains(x.UnitId)));
+            Entities.SaveChanges();
             // Clearing the cache entry makes the next read reload the unit hierarchy rather than
             // patching it in place.
             Cache.MultiUnitAggregationDto = null;
