@@ -141,7 +141,7 @@ namespace GARDENOR.Shared.DB
                 List<GTSyncServerDto> results = new List<GTSyncServerDto>();
 				
 				// The first server's TxtPath may hold several paths separated by ';'. Each path
-				// becomes its own copy of that server, and the remaining servers follow unchanged.
+				// becomes its own copy of that server, and copies of the remaining servers follow.
 				// For example, "a;b" on the first server plus one other server gives three
 				// entries.
 				GTSyncServerDto first = Cache.TblSyncserverDto.First();
@@ -149,7 +149,7 @@ namespace GARDENOR.Shared.DB
                                      .Select(server => new GTSyncServerDto(first) {TxtPath = server}) ?? new List<GTSyncServerDto>());
                 try
                 {
-                    results.AddRange(Cache.TblSyncserverDto.Skip(1));
+                    results.AddRange(Cache.TblSyncserverDto.Skip(1).Select(s => new GTSyncServerDto(s) {TxtServername = s.TxtServername}));
                 }
                 catch
                 {
