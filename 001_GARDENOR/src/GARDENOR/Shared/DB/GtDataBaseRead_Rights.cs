@@ -18,8 +18,8 @@ namespace GARDENOR.Shared.DB
             IEnumerable<GTRightRightGroupAssociationDto> rrs;
             try
             {
-                // The query runs only when the caller enumerates it, so errors raised while
-                // matching surface there rather than in this method.
+                // The query is run here, so errors raised while matching are handled
+                // in this method.
                 rrs = (from u in Cache.TblUserDto
                        join agm in Cache.TblAccessGroupMembersDto on u.IntUserId equals agm.IntMemberId
                        join agu in Cache.TblAccessGroupUsageDto on agm.IntGroupId equals agu.GroupId
@@ -28,7 +28,7 @@ namespace GARDENOR.Shared.DB
                        agu.UsageType == GTAccessGroupType.UserRights &&
                        (string.Equals(u.TxtUserName, userName, StringComparison.OrdinalIgnoreCase) ||
                         new System.Text.RegularExpressions.Regex("^" + u.TxtUserName + "$").Matches(userName).Count > 0 )
-                            select rrg);
+                            select rrg).ToList();
             }
             catch
             {
@@ -55,7 +55,7 @@ namespace GARDENOR.Shared.DB
                             || new System.Text.RegularExpressions.Regex("^" + c.TxtComputerName + "$").Matches(name).Count > 0)
                             && agu.UsageType == GTAccessGroupType.UserRights &&
                             agm.AccessType == GTAccessType.Computer
-                            select rrg);
+                            select rrg).ToList();
             }
             catch
             {
