@@ -23,8 +23,8 @@ namespace GARDENOR.Shared.Msg
 
                 _messengers = GTClassUtil.GetInstancesForType<GTAbstractUserMessenger>(typeof(GTAbstractUserMessenger));
      
-                // Unregistering in Stop removes all of these too, so after a stop this service no
-                // longer reacts to Start.
+                // Stop only unregisters the sync message, so these stay registered and this
+                // service still reacts to Start after a stop.
                 Messenger.Default.Register<GTStopMessengerMsg>(this, Stop);
                 Messenger.Default.Register<GTStartMessengerMsg>(this, Start);
                 Messenger.Default.Register<GTShowUserAlertMessage>(this, ShowAlertMessages);
@@ -68,7 +68,7 @@ namespace GARDENOR.Shared.Msg
         private void Stop(GTStopMessengerMsg msg)
         {
             Logger.Info("Starting User Messaging Deactived");
-            Messenger.Default.Unregister(this);
+            Messenger.Default.Unregister<GTSyncFinishedMessage>(this);
         }
        
     }
