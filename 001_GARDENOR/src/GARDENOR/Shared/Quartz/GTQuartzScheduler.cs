@@ -20,14 +20,15 @@ namespace GARDENOR.Shared.Quartz
     {
         private static readonly GTQuartzScheduler Instance = new();
         private IScheduler _scheduler;
+        private readonly Task _startTask;
 
         public GARDENOR.Sync.GTFileSyncControllerJob SyncController { get; set; }
 
         GTQuartzScheduler()
         {
-            // Not awaited, so _scheduler can still be null when the first calls arrive right after
-            // construction.
-            StartSchedulerAsync().ConfigureAwait(false);
+            // Not awaited here; StartJobAsync waits for it, other calls can still find _scheduler
+            // null right after construction.
+            _startTask = StartSchedulerAsync();
 
             // Shutdown is queued as an action on the pre-shutdown message instead of running at
             // once.
@@ -66,6 +67,7 @@ namespace GARDENOR.Shared.Quartz
             {
                 // Scheduling must come before the trigger call; triggering a job that is not
                 // stored yet fails.
+                await _startTask.ConfigureAwait(true);
                 await _scheduler.ScheduleJob(job, trigger).ConfigureAwait(true);
                 if (triggerJob)
                     await TriggerJobAsync(job.Key.Name, job.Key.Group).ConfigureAwait(true);
