@@ -495,8 +495,7 @@ namespace GARDENOR.Shared.ViewModel.Controls
                             // After copying to the chosen folder, which may be the sync server's,
                             // the image is also copied into the local image folder under the same
                             // relative name.
-                            File.Copy(chosenFile,
-                                Path.Combine(GTAppUtil.GetProjectsImageFolder(null, false), chosenFile.Substring(projectsImageFolder.Length + 1)), true);
+                            CopyToLocalImageFolder(chosenFile, chosenFile.Substring(projectsImageFolder.Length + 1));
                         }
                     },
                     GTAskUserMessage.YesNoDialogSettings));
@@ -505,15 +504,20 @@ namespace GARDENOR.Shared.ViewModel.Controls
             {
                 File.Copy(chosenFile, destFileName, true);
                 chosenFile = destFileName;
-                File.Copy(chosenFile,
-                    Path.Combine(GTAppUtil.GetProjectsImageFolder(null, false), chosenFile.Substring(projectsImageFolder.Length + 1)), true);
+                CopyToLocalImageFolder(chosenFile, chosenFile.Substring(projectsImageFolder.Length + 1));
             }
 
-            // Returns the path relative to the image folder; the +1 skips the separator. Example:
-            // folder "C:\img" (length 6) and file "C:\img\a.png" give "a.png". When the user
-            // declines an overwrite, chosenFile is still the source path, so this cuts a prefix of
-            // the folder's length from a path outside the folder.
-            return chosenFile.Substring(projectsImageFolder.Length + 1);
+            // Returns the name relative to the image folder. Example: folder "C:\img" and file
+            // "C:\img\a.png" give "a.png". When the user declines an overwrite, the file already
+            // in the folder under that name is kept and used.
+            return Path.GetFileName(destFileName);
+        }
+
+        private static void CopyToLocalImageFolder(string file, string relativeName)
+        {
+            var localFile = Path.Combine(GTAppUtil.GetProjectsImageFolder(null, false), relativeName);
+            if (!string.Equals(Path.GetFullPath(localFile), Path.GetFullPath(file), StringComparison.OrdinalIgnoreCase))
+                File.Copy(file, localFile, true);
         }
     }
 }
