@@ -90,11 +90,12 @@ namespace GARDENOR.Shared.ViewModel
       }
 
       // In sync mode the file is also written into the local image folder, overwriting any
-      // existing copy.
+      // existing copy other than the chosen file itself.
       if (GTGlobals.AppStatus.Contains(GTAppStates.SyncMode))
       {
         string localFile = Path.Combine(GTAppUtil.GetProjectsImageFolder(), Path.GetFileName(chosenFile));
-        File.Copy(chosenFile, localFile, true);
+        if (!string.Equals(Path.GetFullPath(localFile), Path.GetFullPath(chosenFile), StringComparison.OrdinalIgnoreCase))
+          File.Copy(chosenFile, localFile, true);
       }
 
       return Path.GetFileName(chosenFile);
