@@ -145,7 +145,7 @@ namespace GARDENOR.Starter.UI.Dialogs
             {
                 var custom = SearchCustomHelpFiles();
                 // A custom unit information file takes precedence over the built-in help page.
-                var file = File.Exists(custom) ? custom : GTAppUtil.GetHelpFile($" app_selectunits.html");
+                var file = File.Exists(custom) ? custom : GTAppUtil.GetHelpFile($"app_selectunits.html");
                 if (File.Exists(file))
                     HelpBrowser.Navigate(new Uri(file));
             }
@@ -193,7 +193,8 @@ namespace GARDENOR.Starter.UI.Dialogs
                 try
                 {
                     // Retries once after a failure; a second failure is ignored.
-                    SendDatabaseSelected();
+                    Thread.Sleep(300);
+                    Messenger.Default.Send(new GTLoadProjectsMessage());
                 }
                 catch
                 {
