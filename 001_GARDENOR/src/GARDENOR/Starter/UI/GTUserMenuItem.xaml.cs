@@ -94,7 +94,8 @@ namespace GARDENOR.Starter.UI {
 
 
         /// <summary>
-        /// Waits 300 ms, then announces the current database's directory and file name.
+        /// Waits 300 ms, then announces the current database's directory and file name; after a
+        /// failure it tries once more the same way, and a second failure is dropped.
         /// </summary>
         private static void SendDatabaseSelected() {
             try {
@@ -102,7 +103,8 @@ namespace GARDENOR.Starter.UI {
                 Messenger.Default.Send(new GTDbSelectedMessage(System.IO.Path.GetDirectoryName(GTDataBase.GetInstance().DatabasePath), System.IO.Path.GetFileName(GTDataBase.GetInstance().DatabasePath), 0));
             } catch {
                 try {
-                    SendDatabaseSelected();
+                    System.Threading.Thread.Sleep(300);
+                    Messenger.Default.Send(new GTDbSelectedMessage(System.IO.Path.GetDirectoryName(GTDataBase.GetInstance().DatabasePath), System.IO.Path.GetFileName(GTDataBase.GetInstance().DatabasePath), 0));
                 } catch {
                 }
             }
