@@ -169,10 +169,10 @@ namespace GARDENOR.Starter.UI
 
             (DataContext as GTUnitsViewModel)?.Fetch();
 
-            // The null-forgiving operator does not guard this: a DataContext that is not a
-            // GTUnitsViewModel throws here, before the null check below.
-            foreach (var item in (DataContext as GTUnitsViewModel)!
-                         .Select(unit => new GTUnitMenuItem(unit)))
+            // A DataContext that is not a GTUnitsViewModel adds no items here; the null check
+            // below then hides the control.
+            foreach (var item in (DataContext as GTUnitsViewModel)?
+                         .Select(unit => new GTUnitMenuItem(unit)) ?? Enumerable.Empty<GTUnitMenuItem>())
             {
                 ModifySettings.ContextMenu.Items.Add(item);
             }
