@@ -91,10 +91,11 @@ namespace GARDENOR.Sync {
                     GTProgressBarHandler.GetInstance().GetWorker().RunWorkerAsync();
             }
             catch (Exception e) {
-                Logger.Debug(e);
+                Logger.Error(e);
+                Messenger.Default.Send(new GTRemoveAppStatus(GTAppStates.SyncRunning));
+                Messenger.Default.Unregister<GTPreShutdownMessage>(this, StopSync);
             }
 
-            Messenger.Default.Unregister<GTPreShutdownMessage>(this, StopSync);
             await Task.Delay(1).ConfigureAwait(true);
         }
 
@@ -219,6 +220,8 @@ namespace GARDENOR.Sync {
                 Messenger.Default.Send(new GTAddAppStatus(GTAppStates.SyncAlertServerUpdate));
                 Messenger.Default.Send(new GTRemoveAppStatus(GTAppStates.SyncRunning));
                 Messenger.Default.Send(new GTCloseProgressDialogMessage(GTShowMessageConst.Sync));
+                GTProgressBarHandler.GetInstance().GetWorker().DoWork -= DoWork;
+                Messenger.Default.Unregister<GTPreShutdownMessage>(this, StopSync);
 
                 return;
             }
@@ -309,6 +312,8 @@ namespace GARDENOR.Sync {
                 GTGlobals.AppStatus.IsTesting = false;
                 SendFinishStatus();
                 Messenger.Default.Send(new GTRemoveAppStatus(GTAppStates.ProjectSyncerOnly));
+                GTProgressBarHandler.GetInstance().GetWorker().DoWork -= DoWork;
+                Messenger.Default.Unregister<GTPreShutdownMessage>(this, StopSync);
             }
         }
 
