@@ -249,9 +249,12 @@ namespace GARDENOR.Sync
 
 
                     var files = GTPathUtil.GetDirectoriesSafe(name, watchDir, "*", SearchOption.AllDirectories);
-                    // Parallel.ForEach iterations add to a plain List without locking.
-                    directories.Add(watchDir);
-                    directories.AddRange(files);
+                    // Parallel.ForEach iterations add to a plain List under a lock on it.
+                    lock (directories)
+                    {
+                        directories.Add(watchDir);
+                        directories.AddRange(files);
+                    }
                 }
                 catch (Exception e)
                 {
@@ -295,8 +298,7 @@ namespace GARDENOR.Sync
         }
 
         /// <summary>
-        /// Same as the queue version, but several iterations add to the List at once without
-        /// locking.
+        /// Same as the queue version, but several iterations add to the List under a lock on it.
         /// </summary>
         public void ScanFoldersRecursive(string name, IEnumerable<string> dirsToWatch,
             List<string> directories, Action stop)
@@ -314,8 +316,11 @@ namespace GARDENOR.Sync
                 {
                     var files = GTPathUtil.GetDirectoriesSafe(name, watchDir, "*", SearchOption.AllDirectories);
                     Logger.Info("Found folder {1} below {0}", watchDir, files.Count);
-                    directories.Add(watchDir);
-                    directories.AddRange(files);
+                    lock (directories)
+                    {
+                        directories.Add(watchDir);
+                        directories.AddRange(files);
+                    }
                 }
                 catch (Exception e)
                 {
