@@ -63,10 +63,10 @@ namespace GARDENOR.Sync
             foreach (var st in stShortList)
             {
                 // Keeps only the topmost folders: a folder is dropped when another kept one is its
-                // prefix, e.g. "C:\a" removes "C:\a\b". This StartsWith is ordinal and
-                // case-sensitive, and it also drops "C:\ab".
+                // prefix, e.g. "C:\a" removes "C:\a\b". This StartsWith is case-sensitive and
+                // needs a separator after the prefix, so "C:\ab" stays.
                 foldersToWatch.RemoveAll(u => !string.Equals(st, u, StringComparison.OrdinalIgnoreCase) 
-                                              && u.StartsWith(st));
+                                              && u.StartsWith(st + Path.DirectorySeparatorChar));
             }
 
             // Replaces the cached folder list, so a later IsDirectory only knows these top
@@ -218,9 +218,8 @@ namespace GARDENOR.Sync
             var f = new List<GTFileInfo>();
 
             directories.AddRange(_folders.Where(x => !x.IsEmpty() && string.Equals(x, path, StringComparison.OrdinalIgnoreCase)));
-            // Matches files only by the last segment of path, so same-named folders elsewhere in
-            // the tree also match.
-            f.AddRange(_files.Where(x => !x.DirectoryName.IsEmpty()  && x.DirectoryName.EndsWith(path.Split('\\').Last(), StringComparison.OrdinalIgnoreCase)));
+            // Matches files whose directory is exactly path.
+            f.AddRange(_files.Where(x => !x.DirectoryName.IsEmpty()  && string.Equals(x.DirectoryName, path, StringComparison.OrdinalIgnoreCase)));
             
             _folders = new List<string>(directories);
             _files = f;
