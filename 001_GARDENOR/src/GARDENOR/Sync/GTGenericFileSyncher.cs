@@ -26,6 +26,7 @@ namespace GARDENOR.Sync
 
 		private readonly GTAppStates _syncRunningFlag;
 		private CountdownEvent _doneEvent;
+		private int _signalled;
 
 		protected GTSyncWorker<Sh, Th> SyncWorker;
 
@@ -79,6 +80,7 @@ namespace GARDENOR.Sync
 				SyncWorker = new GTSyncWorker<Sh, Th>(Name, Stop, Syncher, source, destination);
 
 				_doneEvent = doneEvent;
+				_signalled = 0;
 				Logger.Debug("Starting Check requirements Task Syncer for {0}", Name);
 				Disabled = SyncWorker.CheckForLockFile();
 				CheckRequirements();
@@ -94,6 +96,7 @@ namespace GARDENOR.Sync
 		{
 			Logger.Info("Check Syncher {0} is needed.", Name);
 			_doneEvent = doneEvent;
+			_signalled = 0;
 			Disabled |= SyncWorker.CheckForLockFile();
 			try {
 				if (GTGlobals.AppStatus.Contains(GTAppStates.NeedsRestart) && GTGlobals.AppStatus.Contains(GTAppStates.InitSync) && !GetType().GetInterfaces().Contains(typeof(IGTNeededFileSyncher))) return;
@@ -124,7 +127,8 @@ namespace GARDENOR.Sync
 			try
 			{
 				_doneEvent = doneEvent;
-				Disabled = SyncWorker.CheckForLockFile();
+				_signalled = 0;
+				Disabled |= SyncWorker.CheckForLockFile();
 				if (Disabled) return;
 				SyncWorker.DoWork(_syncRunningFlag, Stop, AlwaysUseCheckSum);
 			}
@@ -144,7 +148,7 @@ namespace GARDENOR.Sync
 		public override void Stop() {
 			Messenger.Default.Send(new GTRemoveAppStatus(_syncRunningFlag, null));
 			try {
-				_doneEvent.Signal();
+				FinishedTask();
 				Thread.CurrentThread.Interrupt();
 				Thread.CurrentThread.Abort();
 			} catch {
@@ -154,6 +158,7 @@ namespace GARDENOR.Sync
 
 		private void FinishedTask() {
 			try {
+				if (Interlocked.Exchange(ref _signalled, 1) == 1) return;
 				_doneEvent.Signal();
 			}
 			catch (Exception e) {
