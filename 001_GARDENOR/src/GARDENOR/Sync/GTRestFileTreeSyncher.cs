@@ -73,7 +73,10 @@ internal class GTRestFileTreeSyncher : GTGenericFileSyncher<GTFileTreeGeneratorH
                 sourceFiles.AddRange(SyncWorker.SourceFileHandler.Files.Where(x => !x.FullName.IsEmpty() &&
                                                                                    x.FullName.StartsWith(serverDirectory,
                                                                                        StringComparison
-                                                                                           .OrdinalIgnoreCase)));
+                                                                                           .OrdinalIgnoreCase) &&
+                                                                                   !new[] { Database, Projects, Standard, Units, Users }.Any(name =>
+                                                                                       x.FullName.StartsWith(Path.Combine(SyncWorker.SourceFileHandler.Source, Configuration, name) + Path.DirectorySeparatorChar,
+                                                                                           StringComparison.InvariantCultureIgnoreCase))));
             }
 
             // The server lists are replaced only by files and folders outside the excluded
