@@ -249,8 +249,8 @@ public class GTSyncWorker<Sh, Th>
     }
 
     /// <summary>
-    /// Directories are skipped. Any exception is only logged, so one failed file does not stop the
-    /// others.
+    /// Directories are skipped. Any exception is logged and reported as a sync error, so one failed
+    /// file does not stop the others.
     /// </summary>
     private void CopyFile(KeyValuePair<GTFileInfo, string> kvp, bool alwaysUseCheckSum)
     {
@@ -261,7 +261,9 @@ public class GTSyncWorker<Sh, Th>
         }
         catch (Exception e)
         {
+            _logger.Error("Error copying file {0} / {1} Couse: {2}", kvp.Key.FullName, kvp.Value, e.Message);
             _logger.Debug(e);
+            Messenger.Default.Send(new GTAddSyncResultMessage(new GTSyncError(_name, kvp.Value, e)));
         }
     }
 
