@@ -67,9 +67,9 @@ namespace GARDENOR.ViewModel
                             return GTLangUtil.GetTranslation("Validation_No_Driveletter");
                         break;
                     case "UserServer":
-                        // The UNC message only appears for the user mapping, while Validate
+                        // The UNC message appears for both kinds, matching Validate, which
                         // rejects a non-UNC server for both kinds.
-                        if (_isUserLw && !UserServer.IsEmpty() && !UserServer.IsUncDrive())
+                        if (!UserServer.IsEmpty() && !UserServer.IsUncDrive())
                             return GTLangUtil.GetTranslation("Validation_No_Valid_UNC");
                         break;
                 }
