@@ -899,11 +899,11 @@ namespace GARDENOR.ViewModel
         return;
       }
 
-      // A folder chosen inside the data root is stored only by its last path segment, relative to
-      // that root. For example, a chosen "<root>\proj" is stored as "proj". A folder outside the
-      // root is stored as a full path. This test is a plain prefix check, so "<root>2\x" also
-      // counts as inside the root.
-      Sutdata = result.StartsWith(GTCreoAppUtil.GetDataFolder()) ? Path.GetFileName(result) : result;
+      // A folder chosen inside the data root is stored by its path relative to that root. For
+      // example, a chosen "<root>\proj\sub" is stored as "proj\sub". A folder outside the root,
+      // such as "<root>2\x", is stored as a full path.
+      var root = GTCreoAppUtil.GetDataFolder().TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+      Sutdata = result.StartsWith(root + Path.DirectorySeparatorChar) ? result.Substring(root.Length + 1) : result;
     }
 
     /// <summary>
