@@ -161,6 +161,9 @@ namespace GARDENOR.ViewModel
 					GTDataBase.GetInstance().ModifyGroupRightRight(_groupId, 6, BoolToString(CanDisableConfigs));
 					GTDataBase.GetInstance().ModifyGroupRightRight(_groupId, 7, BoolToString(CanDisableUserConfigs));
 					break;
+				case nameof(CanDisableUserConfigs):
+					GTDataBase.GetInstance().ModifyGroupRightRight(_groupId, 7, BoolToString(CanDisableUserConfigs));
+					break;
 				case nameof(CanSeeLicenses):
 					GTDataBase.GetInstance().ModifyGroupRightRight(_groupId, 8, BoolToString(CanSeeLicenses));
 					break;
