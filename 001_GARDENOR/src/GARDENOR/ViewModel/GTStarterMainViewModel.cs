@@ -254,12 +254,21 @@ namespace GARDENOR.ViewModel
                 var foundMessage = new GTDbSelectedMessage(Path.GetDirectoryName(GTDataBase.GetInstance().DatabasePath), Path.GetFileName(GTDataBase.GetInstance().DatabasePath), ThrottleReload);
                 Messenger.Default.Send(foundMessage);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // On failure the flag is cleared and the send is retried straight away; if the
-                // database path keeps throwing, this recursion does not end.
-                _projectLoadSend = false;
-                SendDatabaseSelected();
+                // A failed send is retried once after the same pause; if that fails too, the flag
+                // is cleared and the error logged, so a later refresh can try again.
+                Logger.Debug(e);
+                try
+                {
+                    Thread.Sleep(300);
+                    Messenger.Default.Send(new GTDbSelectedMessage(Path.GetDirectoryName(GTDataBase.GetInstance().DatabasePath), Path.GetFileName(GTDataBase.GetInstance().DatabasePath), ThrottleReload));
+                }
+                catch (Exception retryEx)
+                {
+                    _projectLoadSend = false;
+                    Logger.Debug(retryEx);
+                }
             }
         }
 
