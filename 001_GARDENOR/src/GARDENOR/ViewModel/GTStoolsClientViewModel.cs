@@ -304,6 +304,7 @@ namespace GARDENOR.ViewModel {
             TblSystemEnv.TimeoutFlexserver = _timeoutFlexNetServer;
             TblSystemEnv.PaaDisableSupport = _paaDisableSupport;
             TblSystemEnv.DisplayLangSel = _displayLangSel;
+            TblSystemEnv.DisplayCreoSel = _displayCreoSel;
             TblSystemEnv.SendErrorResult = SendErrorResult;
             TblSystemEnv.LogNoProjectPermissions = LogNoProjectPermissions;
             TblSystemEnv.DeleteFromClient = DeleteFromClient;
@@ -371,7 +372,8 @@ namespace GARDENOR.ViewModel {
         }
 
         /// <summary>
-        /// Only the global row requires a numeric project count from 0 to 100. For group rows it
+        /// Only the global row requires a numeric project count from 0 to 100 and a numeric,
+        /// non-negative timeout. For group rows it
         /// always reports valid, so their fields are copied unchecked.
         /// </summary>
         private bool Validate() {
@@ -386,6 +388,10 @@ namespace GARDENOR.ViewModel {
                     IsValid = false;
                 }
             } catch {
+                IsValid = false;
+            }
+
+            if (this["TimeoutFlexNetServer"] != null) {
                 IsValid = false;
             }
 
