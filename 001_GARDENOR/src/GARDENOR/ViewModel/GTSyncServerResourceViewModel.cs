@@ -78,8 +78,8 @@ public class GTSyncServerResourceViewModel : GTBindableBaseNoValidation
             // Every entry must have a "name" key. Otherwise the indexer throws out of this method.
             activeServers.AddRange(satServerList.Select(x => x["name"]));
             // Satellites the main server no longer reports are removed here and in the database.
-            // This match is case-sensitive.
-            var toRemove = SatelliteServer.Where(x => !activeServers.Contains(x.TxtServername)).ToList();
+            // This match is case-insensitive.
+            var toRemove = SatelliteServer.Where(x => !activeServers.Contains(x.TxtServername, StringComparer.OrdinalIgnoreCase)).ToList();
             foreach (var dto in toRemove)
             {
                 SatelliteServer.Remove(dto);
