@@ -177,7 +177,7 @@ namespace GARDENOR.ViewModel
       ParameterTranslation["SutWcSetOnline"] =
         new GTTranslationObj("SutWcSetOnline", nameof(SutWcSetOnline));
       ParameterTranslation["SutWcSrvName"] =
-        new GTTranslationObj("GARDENOR_WCSRVNAME", nameof(SutWcSrvUrl));
+        new GTTranslationObj("GARDENOR_WCSRVNAME", nameof(SutWcSrvName));
       ParameterTranslation["SutWcSrvUrl"] =
         new GTTranslationObj("GARDENOR_WCSRVURL", nameof(SutWcSrvUrl));
       ParameterTranslation["SutWcWs"] =
