@@ -417,8 +417,8 @@ namespace GARDENOR.ViewModel
             if (SutWcSrvName.IsEmpty())
                 IsValid = false;
 
-            // Unlike the indexer, this URL check runs even when the URL is empty.
-            if (!SutWcSrvUrl.IsValidHttpUrl(true))
+            // As in the indexer, the URL is checked only when filled in.
+            if (!SutWcSrvUrl.IsEmpty() && !SutWcSrvUrl.IsValidHttpUrl(true))
                 IsValid = false;
 
             if (SutWcWs.IsEmpty())
