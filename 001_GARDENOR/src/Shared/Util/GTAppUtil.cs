@@ -363,11 +363,10 @@ namespace Shared.Util
                 ? Path.Combine(Directory.GetParent(Directory.GetParent(Environment.CurrentDirectory).FullName).FullName, InstallDepot)
                 : null;
                 if (dir != null) return dir;
-                // This branch returns the grandparent folder of the base directory, not the
-                // installdepot path within it; callers get a different shape than from the first
-                // branch.
+                // Then looks two levels above the base directory and likewise returns the
+                // installdepot folder itself, matching the first branch.
                 dir = GTFileUtil.DirectoryExists(Path.Combine(Directory.GetParent(Directory.GetParent(AppContext.BaseDirectory).FullName).FullName, InstallDepot))
-                ? Directory.GetParent(Directory.GetParent(AppContext.BaseDirectory).FullName).FullName
+                ? Path.Combine(Directory.GetParent(Directory.GetParent(AppContext.BaseDirectory).FullName).FullName, InstallDepot)
                 : null;
             }
             catch
