@@ -21,13 +21,14 @@ namespace Shared.Util {
     public static class GTFileUtil {
         public static bool CheckSafeFolder(string folder) {
             var parentFolder = new DirectoryInfo(folder).Parent;
+            var path = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
             // Rejects drive roots (no parent), anything under the Windows folder, and the exact
             // AppData, profile, Desktop and Program Files folders. Subfolders of those others
-            // still pass, and the match is exact and case-sensitive.
-            return parentFolder != null && !folder.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.Windows)) &&
-                   folder != Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) &&
-                   folder != Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) && folder != Environment.GetFolderPath(Environment.SpecialFolder.Desktop) &&
-                   folder != Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) && folder != Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
+            // still pass, and the match ignores letter case and trailing separators.
+            return parentFolder != null && !path.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.Windows), StringComparison.OrdinalIgnoreCase) &&
+                   !string.Equals(path, Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), StringComparison.OrdinalIgnoreCase) &&
+                   !string.Equals(path, Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), StringComparison.OrdinalIgnoreCase) && !string.Equals(path, Environment.GetFolderPath(Environment.SpecialFolder.Desktop), StringComparison.OrdinalIgnoreCase) &&
+                   !string.Equals(path, Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), StringComparison.OrdinalIgnoreCase) && !string.Equals(path, Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -44,9 +45,9 @@ namespace Shared.Util {
                     inputFileStream.CopyTo(fileStream);
                 }
             } catch (Exception e) {
-                // A failed write is only logged, and the copy below still runs with whatever
-                // reached the temp file.
+                // A failed write is logged, and the destination is left untouched.
                 Logger.Debug(e);
+                return;
             } finally {
                 inputFileStream.Close();
             }
