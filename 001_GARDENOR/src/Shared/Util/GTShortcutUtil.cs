@@ -104,8 +104,8 @@ namespace Shared.Util
 
 			// Removes entries starting with the starter prefix whose executable no longer exists.
 			// The path runs from after the opening quote to the end of "gardenor.exe": the length is
-			// index + 6, which ends at index + 7.
-			foreach (var value in valueNames.Where(value => value.StartsWith("GENIUS TOOLS Starter")).Where(value => !File.Exists(((String) startKey.GetValue(value)).Substring(1, ((String) startKey.GetValue(value)).IndexOf("gardenor.exe", StringComparison.OrdinalIgnoreCase) + 6))))
+			// index + 11, which ends at index + 12.
+			foreach (var value in valueNames.Where(value => value.StartsWith("GENIUS TOOLS Starter")).Where(value => !File.Exists(((String) startKey.GetValue(value)).Substring(1, ((String) startKey.GetValue(value)).IndexOf("gardenor.exe", StringComparison.OrdinalIgnoreCase) + 11))))
 			{
 				startKey.DeleteValue(value, false);
 			}
