@@ -234,16 +234,15 @@ namespace Shared.ViewModel
 		}
 
 		/// <summary>
-		/// Drops the closed id. If it was the current dialog and nothing else is queued, the dialog
-		/// closes. Otherwise the highest waiting id takes over the title and replays its queued
-		/// updates.
+		/// Drops the closed id. If no id is left registered, the dialog closes. Otherwise the
+		/// highest waiting id takes over the title and replays its queued updates.
 		/// </summary>
 		private void CloseProgress(GTCloseProgressDialogMessage obj)
 		{
 			_msgWaiting.Remove(obj.Id);
 			_waitingDialog.RemoveAll(x => x.Id == obj.Id);
 
-			if (_currentOpenDialog == obj.Id && _msgWaiting.Count == 0)
+			if (_msgWaiting.Count == 0)
 			{
 				DoCloseProgress();
 				_currentOpenDialog = GTShowMessageConst.None;
@@ -281,16 +280,15 @@ namespace Shared.ViewModel
 		}
 
 		/// <summary>
-		/// Waits up to 8 s for the lock, then closes in the background. It first polls up to 500 ×
-		/// 10 ms = 5 s for the controller to exist and the waiting list to empty. It then polls up
+		/// Closes in the background. It first polls up to 500 × 10 ms = 5 s for the controller to
+		/// exist and the waiting list to empty, then waits up to 8 s for the lock, which it holds
+		/// until the close is done. An id opened meanwhile keeps the dialog. It then polls up
 		/// to 500 × 5 ms = 2.5 s for CloseAsync to finish, and clears all queue state.
 		/// </summary>
 		private void DoCloseProgress()
 		{
 			try
 			{
-				Semaphore2.Wait(8000);
-
 				Logger.Debug("Dialog closing event received.");
 
 				Task.Run(() =>
@@ -303,8 +301,13 @@ namespace Shared.ViewModel
 						count++;
 					}
 
+					bool entered = Semaphore2.Wait(8000);
+
 					try
 					{
+						if (_msgWaiting.Count > 0)
+							return;
+
 						Logger.Debug("Start closing dialog");
 
 						Task task = _pdc?.CloseAsync();
@@ -328,15 +331,16 @@ namespace Shared.ViewModel
 					{
 						// ignored
 					}
+					finally
+					{
+						if (entered)
+							Semaphore2.Release();
+					}
 				});
 			}
 			catch (Exception ex)
 			{
 				Logger.Debug(ex);
-			}
-			finally
-			{
-				Semaphore2.Release();
 			}
 		}
 
@@ -377,9 +381,11 @@ namespace Shared.ViewModel
 		{
 			Task.Run(() =>
 			{
+				bool entered = false;
+
 				try
 				{
-					Semaphore.Wait(100);
+					entered = Semaphore.Wait(100);
 
 					if (_msgWaiting.ContainsKey(obj.Id))
 						return;
@@ -407,7 +413,8 @@ namespace Shared.ViewModel
 				}
 				finally
 				{
-					Semaphore.Release();
+					if (entered)
+						Semaphore.Release();
 					obj.DoCallback();
 				}
 			});
