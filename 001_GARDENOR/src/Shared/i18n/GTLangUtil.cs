@@ -107,9 +107,9 @@ namespace Shared.i18n
                 else
                     Application.Current.Resources.MergedDictionaries[replacementLocation] = dict;
             }
-            else
+            else if (!string.Equals(inFile, GetLocXamlFilePath("lang", "en"), StringComparison.OrdinalIgnoreCase))
             { //Doesn't exist return to standard
-                // A missing file switches the language to en instead.
+                // A missing file switches the language to en instead, unless the en file itself is missing.
                 SwitchLanguage("en");
             }
         }
