@@ -172,9 +172,10 @@ namespace RENNELIO.UI
                 DataGrid dg = (DataGrid)sender;
                 dg.BeginEdit(e);
 
-                // This subscribes again on every cell selection, so DG_KeyDown runs once per
-                // earlier selection; the repeat adds are harmless because duplicates are filtered
-                // below.
+                // Each handler is detached before attaching so DG_KeyDown, DG_KeyUp and
+                // DG_MultiCellEditEnding stay subscribed once however often a cell is selected
+                // or a key pressed.
+                DG.KeyDown -= DG_KeyDown;
                 DG.KeyDown += DG_KeyDown;
             }
         }
@@ -193,7 +194,7 @@ namespace RENNELIO.UI
                     }
                 }
             }
-            // Same accumulation applies to KeyUp and, through it, to DG_MultiCellEditEnding.
+            DG.KeyUp -= DG_KeyUp;
             DG.KeyUp += DG_KeyUp;
         }
 
@@ -205,6 +206,7 @@ namespace RENNELIO.UI
             {
                 //multiple cells selected
                 dgcell = DG.CurrentCell;
+                DG.CellEditEnding -= DG_MultiCellEditEnding;
                 DG.CellEditEnding += DG_MultiCellEditEnding;
             }
         }
@@ -294,13 +296,13 @@ namespace RENNELIO.UI
         private void deleteFileParameter_Click(object sender, RoutedEventArgs e)
         {
             DataGridCell cell = (DataGridCell)((ContextMenu)((MenuItem)sender).Parent).PlacementTarget;
-            if (DG.CurrentCell.Column != null)
+            if (cell.Column != null)
             {
-                if (!DG.CurrentCell.Column.IsReadOnly)
+                if (!cell.Column.IsReadOnly)
                 {
-                    // columnheader keeps its previous value when the current cell is missing or
-                    // read-only, so the delete then targets the last edited column.
-                    columnheader = DG.CurrentCell.Column.Header.ToString().Replace("__", "_");
+                    // columnheader keeps its previous value when the clicked cell's column is
+                    // missing or read-only, so the delete then targets the last edited column.
+                    columnheader = cell.Column.Header.ToString().Replace("__", "_");
                 }
             }
             mtlfile = cell.DataContext as GTMtlFile;
