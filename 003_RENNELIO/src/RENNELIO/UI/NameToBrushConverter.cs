@@ -11,8 +11,10 @@ namespace RENNELIO.UI
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A non-string value makes filename null and the next call throws.
+            // A non-string value makes filename null; the normal brush is kept.
             string filename = value as string;
+            if (filename == null)
+                return DependencyProperty.UnsetValue;
 
             // Extract filename from path
             int lastIndexOfFwdSlash = filename.LastIndexOf("/");
