@@ -35,6 +35,7 @@ namespace RENNELIO.ViewModel
         private bool _isSettingsOpen;
 
         private ProgressDialogController _pdc;
+        private Task<ProgressDialogController> _pdcTask;
 
         /// <summary>
         ///     Constructor
@@ -234,6 +235,7 @@ namespace RENNELIO.ViewModel
             // The controller is dropped at once without waiting for the close animation, so a new
             // dialog may start while the old one is still closing.
             _pdc = null;
+            _pdcTask = null;
         }
 
         private async Task DoShowProgress(GTShowProgressDialogMessage obj)
@@ -244,7 +246,7 @@ namespace RENNELIO.ViewModel
             {
                 _currentOpenDialog = obj.Id;
 
-                if (_pdc != null)
+                if (_pdc != null || _pdcTask != null)
                 {
                     SetProgressMessage(obj.Detail);
                     // A progress of -1 means "no value": only the detail text is updated and the
@@ -339,9 +341,9 @@ namespace RENNELIO.ViewModel
 
                     _msgWaiting.Remove(tmp.Key);
 
-                    // If another id is still queued, the slot stays with the replayed id until its
-                    // close message arrives.
-                    if (_msgWaiting.Count == 0)
+                    // The slot stays with the replayed id until its close message arrives, unless it
+                    // opened no dialog and no other id is queued.
+                    if (_pdcTask == null && _msgWaiting.Count == 0)
                     {
                         _currentOpenDialog = GTShowMessageConst.None;
                     }
@@ -376,7 +378,16 @@ namespace RENNELIO.ViewModel
             ProgressDialogController dummy = _pdc;
             // The dialog is not closeable by default and no settings are passed, so it can only be
             // closed by a message with Show set to false.
-            _pdc = await _dialogCoordinator.ShowProgressAsync(this, obj.Title, obj.Detail, closeable, settings).ConfigureAwait(true);
+            Task<ProgressDialogController> task = _dialogCoordinator.ShowProgressAsync(this, obj.Title, obj.Detail, closeable, settings);
+            _pdcTask = task;
+            ProgressDialogController controller = await task.ConfigureAwait(true);
+            if (_pdcTask != task)
+            {
+                await controller.CloseAsync().ConfigureAwait(true);
+                return;
+            }
+
+            _pdc = controller;
             // Every new dialog starts indeterminate; the first progress value other than -1
             // switches it to a determinate bar.
             _pdc.SetIndeterminate();
