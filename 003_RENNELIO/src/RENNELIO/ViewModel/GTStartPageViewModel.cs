@@ -250,7 +250,10 @@ namespace RENNELIO.ViewModel
             {
                 folderBrowserDialog.SelectedPath = OrdnerClickCommandText;
             }
-            folderBrowserDialog.ShowDialog();
+            if (folderBrowserDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            {
+                return;
+            }
             string path = folderBrowserDialog.SelectedPath;
             if (path != "")
             {
@@ -846,7 +849,10 @@ namespace RENNELIO.ViewModel
                 SaveSavedParameter();
                 mtl_files.Clear();
                 OBS_parameter.Clear();
-                GetAllFiles(OrdnerClickCommandText);
+                if (!string.IsNullOrEmpty(OrdnerClickCommandText))
+                {
+                    GetAllFiles(OrdnerClickCommandText);
+                }
             }
         }
         #endregion
@@ -891,7 +897,10 @@ namespace RENNELIO.ViewModel
             if (option == System.IO.SearchOption.TopDirectoryOnly)
             {
                 option = System.IO.SearchOption.AllDirectories;
-                GetAllFiles(OrdnerClickCommandText);
+                if (!string.IsNullOrEmpty(OrdnerClickCommandText))
+                {
+                    GetAllFiles(OrdnerClickCommandText);
+                }
                 Check = true;
             }
             //wenn der Wert verändert wurde
@@ -1114,7 +1123,7 @@ namespace RENNELIO.ViewModel
                 foreach (GTMtlFile mtlfile in mtl_files)
                 {
                     //überprüfen ob der Parameter enthalten ist und ob enthaltener Param ungüleltig ist
-                    if (mtlfile.Parameter.Values.Any(x => x.Name == headerName && x.Value != null && x.Value.Contains(ifThenDialog.enteredIf.Text)))
+                    if (!string.IsNullOrEmpty(ifThenDialog.enteredIf.Text) && mtlfile.Parameter.Values.Any(x => x.Name == headerName && x.Value != null && x.Value.Contains(ifThenDialog.enteredIf.Text)))
                     {
                         // ersetzen des eingetragenen ifText gegen den eingegebenen thenText
                         mtlfile.Parameter.Values.Where(x => x.Name == headerName).ElementAt(0).Value = mtlfile.Parameter.Values.Where(x => x.Name == headerName).ElementAt(0).Value.Replace(ifThenDialog.enteredIf.Text, g);
