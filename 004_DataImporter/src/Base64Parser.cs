@@ -32,12 +32,21 @@ namespace DataImporter
                 }
                 else
                 {
-                    HttpWebResponse httpResp = sharedMethods.webStream(filesNImgs[1]);
-                    // If the response is null, thumbs[2] keeps the previous image. Scaling then
-                    // still runs on that image.
-                    if (httpResp != null)
+                    using (HttpWebResponse httpResp = sharedMethods.webStream(filesNImgs[1]))
                     {
-                        thumbs[2] = Image.FromStream(httpResp.GetResponseStream());
+                        // If the response is null, no image can be loaded and false is returned.
+                        if (httpResp != null)
+                        {
+                            using (Image webImg = Image.FromStream(httpResp.GetResponseStream()))
+                            {
+                                thumbs[2] = new Bitmap(webImg);
+                            }
+                        }
+                        else
+                        {
+                            sharedMethods.logger("ERROR: The image " + filesNImgs[0] + " from File " + filesNImgs[2] + " could not be converted\r\n");
+                            return false;
+                        }
                     }
                 }
             }
@@ -130,6 +139,11 @@ namespace DataImporter
             try
             {
                 string[] folders = { "img_w40", "img_w100", "img" };
+                string basePath = CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_db_thumbnail_path");
+                while (folders.Any(f => File.Exists(Path.Combine(Path.Combine(basePath, f), img_Name))))
+                {
+                    img_Name = _imgName + "_" + moveCounter++ + ".png";
+                }
 
                 for (int i = 0; i < 3; i++)
                 {
@@ -181,6 +195,7 @@ namespace DataImporter
             catch (Exception ex)
             {
                 sharedMethods.logger("ERROR: thumbnail " + img_Name + " could not be saved" + "\r\n" + ex);
+                return "";
             }
 
             return Path.Combine(new string[] { img_Name });
