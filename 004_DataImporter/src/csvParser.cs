@@ -9,8 +9,8 @@ namespace DataImporter
     public class csvParser
     {
         /// <summary>
-        /// Static, so rules loaded by getTemplate persist across instances. A second load of the
-        /// same rule file hits the duplicate check and fails.
+        /// Static, so rules loaded by getTemplate persist across instances. Each load starts from
+        /// an empty table, so loading the same rule file again does not hit the duplicate check.
         /// </summary>
         private static Dictionary<string, string> csvStartTemplate = new Dictionary<string, string>();
         /// <summary>
@@ -81,6 +81,7 @@ namespace DataImporter
         {
             try
             {
+                csvStartTemplate.Clear();
                 foreach (string line in File.ReadLines(string.Format("{0}", CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_csv_rule_file"))))
                 {
                     // Each rule line must be key=value with both parts non-blank. A blank line, a
@@ -195,10 +196,14 @@ namespace DataImporter
                                 sharedMethods.logger("ERROR: At least one key or value doesn't fit the necessary format in file" + Environment.NewLine + string.Format("{0}" + Environment.NewLine, csvFilePathList[i]) + "line" + Environment.NewLine + string.Format("{0}" + Environment.NewLine, csvFileLineList[j]) + ex.ToString());
                                 sharedMethods.fileMove(csvFilePathList[i], CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
                                 fileClear();
-                                // This break leaves only the key loop; the line checks below still
-                                // run on a partial record.
+                                // This break leaves only the key loop; the check below then leaves
+                                // the line loop too.
                                 break;
                             }
+                        }
+                        if (csvFileLineList.Count == 0)
+                        {
+                            break;
                         }
                         // A record is kept only if it has "name", "Name" or the configured reverse
                         // lookup key when that option is not empty.
