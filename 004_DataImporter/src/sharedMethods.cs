@@ -309,6 +309,7 @@ namespace DataImporter
                             " in file " + string.Format("{0}", Path.GetFileName(objSuccessFiles.Keys.ToList()[i])) + " could not be saved to database." +
                             "\r\nEvery Object in this file before that, was already transferred to database");
                         fileMove(objSuccessFiles.Keys.ToList()[i], CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
+                        tblObject.multiO = false;
                         // fileMove has just removed this file from objSuccessFiles, so the next
                         // file has moved into index i. Without the decrement that file would be
                         // skipped.
@@ -484,6 +485,7 @@ namespace DataImporter
                     logger("ERROR: Could not move file " + Path.GetFileName(file) + "from " +
                         CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_polling_dir") +
                         " to folder " + folder + "\r\n" + e);
+                    throw;
                 }
 
                 try
@@ -728,7 +730,7 @@ namespace DataImporter
                     }
                     else
                     {
-                        json = ("{\"root\":" + File.ReadAllText(file).Trim(new char[] { ' ', '\t', '\r', '\n' }) + "}").Replace("\\", "\\\\").Replace("&", "&amp;"); //cause JSON only transfers 1 instance whereby XML transforms may have more than one root node.Need to sum up these nodes in one root node
+                        json = ("{\"root\":" + File.ReadAllText(file).Trim(new char[] { ' ', '\t', '\r', '\n' }) + "}").Replace("\\", "\\\\"); //cause JSON only transfers 1 instance whereby XML transforms may have more than one root node.Need to sum up these nodes in one root node
                     }
                     
                     //Needed because even VERIFIED sessionweb works with ' instead of " and without it there'd be problems with the xml pattern
