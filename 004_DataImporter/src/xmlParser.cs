@@ -246,8 +246,8 @@ namespace DataImporter
 						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
 						sharedMethods.logger("ERROR: Xslt-File does not include the necessary separator for keys and values: '=' in xml-Line " +
                             string.Format("{0}", output) + "\nxml-file " + string.Format("{0}", Path.GetFileName(path)) + " moved to error-folder");
-                        // Records completed before this line stay in allObjects and are still
-                        // passed to generateObject below, even though the file was moved.
+                        // Records completed before this line are dropped, as the file was moved.
+                        allObjects.Clear();
                         break;
                     }
 
@@ -286,8 +286,9 @@ namespace DataImporter
 						//moves file into Error-Folder
 						sharedMethods.fileMove(path, CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_error_dir"));
 						// This rethrow leaves the method, so later files of this batch are not
-						// read and the batch is not moved into xmlFilePathListOld at the end; the
-						// next call moves it there at the top instead.
+						// read; they are dropped from xmlFilePathList so that only the files read
+						// so far are moved into xmlFilePathListOld at the top of the next call.
+						xmlFilePathList.RemoveRange(xmlFilePathList.IndexOf(path) + 1, xmlFilePathList.Count - xmlFilePathList.IndexOf(path) - 1);
 						throw new Exception("ERROR: Unexpected Error reading xml-file: " + string.Format("{0}", Path.GetFileName(path)) +
                             " Check xslt-file for invalid format! " + string.Format("{0}", ex));
                     }
