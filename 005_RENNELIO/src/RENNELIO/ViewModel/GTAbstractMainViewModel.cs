@@ -34,6 +34,7 @@ namespace RENNELIO.ViewModel
         private string _dialogResult;
         private bool _isSettingsOpen;
         private ProgressDialogController _pdc;
+        private Task<ProgressDialogController> _pdcTask;
 
         public string DialogResult
         {
@@ -177,6 +178,7 @@ namespace RENNELIO.ViewModel
         {
             _pdc?.CloseAsync();
             _pdc = null;
+            _pdcTask = null;
         }
 
         private async Task DoShowProgress(GTShowProgressDialogMessage obj)
@@ -186,7 +188,7 @@ namespace RENNELIO.ViewModel
             if (_currentOpenDialog == None || _currentOpenDialog == obj.Id)
             {
                 _currentOpenDialog = obj.Id;
-                if (_pdc != null)
+                if (_pdc != null || _pdcTask != null)
                 {
                     SetProgressMessage(obj.Detail);
                     // A progress of -1 means leave the bar unchanged, so only message and detail
@@ -281,9 +283,9 @@ namespace RENNELIO.ViewModel
                     while (first.Value.Count > 0)
                         ShowProgress(first.Value.Dequeue());
                     _msgWaiting.Remove(first.Key);
-                    // Ownership is reset only when nothing else waits, so a remaining queue keeps
-                    // the replayed source as owner.
-                    if (_msgWaiting.Count == 0)
+                    // Ownership is reset only when no dialog is open or opening and nothing else
+                    // waits; otherwise the replayed source stays owner.
+                    if (_pdcTask == null && _msgWaiting.Count == 0)
                         _currentOpenDialog = None;
                 }
                 else
@@ -306,7 +308,14 @@ namespace RENNELIO.ViewModel
         {
             // The dialog is shown on the view registered for this view model through the
             // coordinator.
-            var pdc = await _dialogCoordinator.ShowProgressAsync(this, obj.Title, obj.Detail, closeable, settings).ConfigureAwait(true);
+            var task = _dialogCoordinator.ShowProgressAsync(this, obj.Title, obj.Detail, closeable, settings);
+            _pdcTask = task;
+            var pdc = await task.ConfigureAwait(true);
+            if (_pdcTask != task)
+            {
+                await pdc.CloseAsync().ConfigureAwait(true);
+                return;
+            }
             _pdc = pdc;
             // Bar starts indeterminate until a progress value other than -1 arrives.
             _pdc.SetIndeterminate();
