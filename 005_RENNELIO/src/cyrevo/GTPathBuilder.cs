@@ -86,6 +86,7 @@ namespace cyrevo
                     if (!string.IsNullOrWhiteSpace(percents[key]))
                     {
                         mc = r.Matches(percents[key]);
+                        doubles.Clear();
                         ValueDeAmpercenter(mc, key);
                     }
                 }
@@ -117,6 +118,8 @@ namespace cyrevo
             {
                 // Any exception ends up here, such as a match across a backslash that the
                 // per-segment pass never registered. path keeps the replacements made so far.
+                percents.Clear();
+                doubles.Clear();
                 Messenger.Default.Send(
                 new GTAskUserMessage(
                     GTLangUtil.GetTranslation("GTPathBuilder_EnvVarFailStart") +
@@ -231,7 +234,7 @@ namespace cyrevo
             if (percents[key].ToLower().Contains(key.ToLower()) && !doubles.Contains(key.ToLower())) doubles.Add(key.ToLower());
             foreach (Match m in mc)
             {
-                // Each name is substituted at most once per AmperCenter call. Marking it here is
+                // Each name is substituted at most once per key. Marking it here is
                 // what stops cycles like a=%b%, b=%a%.
                 if (!doubles.Contains(m.ToString().ToLower()))
                 {
