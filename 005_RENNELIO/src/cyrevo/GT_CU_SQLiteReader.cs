@@ -78,9 +78,10 @@ namespace cyrevo
                 {
                     while (reader.Read())
                     {
-                        if (ConfigOptions.Collection.Any(n => n.Name == reader["GTfCoption"].ToString()) && !update_items)
+                        var optName = reader["GTfCoption"].ToString() == "gt_confpath" ? "gt_conf_app" : reader["GTfCoption"].ToString();
+                        if (ConfigOptions.Collection.Any(n => n.Name == optName) && !update_items)
                         {
-                            var m = ConfigOptions.Collection.Where(n => n.Name == reader["GTfCoption"].ToString()).ElementAt(0);
+                            var m = ConfigOptions.Collection.Where(n => n.Name == optName).ElementAt(0);
                             m.Description = reader["descr"].ToString().Trim();
                             m.ValueRange = reader["vRange"].ToString().Trim();
                         }
@@ -89,8 +90,8 @@ namespace cyrevo
                             GTConfigOption cfgOption;
                             if (update_items)
                             {
-                                if (ConfigOptions.Collection.Any(n => n.Name == reader["GTfCoption"].ToString()))
-                                    cfgOption = ConfigOptions.Collection.Where(n => n.Name == reader["GTfCoption"].ToString()).ElementAt(0);
+                                if (ConfigOptions.Collection.Any(n => n.Name == optName))
+                                    cfgOption = ConfigOptions.Collection.Where(n => n.Name == optName).ElementAt(0);
                                 else cfgOption = new GTConfigOption();
                             }
                             else cfgOption = new GTConfigOption();
