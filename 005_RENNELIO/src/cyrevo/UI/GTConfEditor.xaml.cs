@@ -518,7 +518,7 @@ namespace cyrevo.UI
             foreach (GTStartPage.GTConfigOption.AltVal av in cb.Items)
             {
                 ComboBoxItem cbi = cb.ItemContainerGenerator.ContainerFromItem(av) as ComboBoxItem;
-                if (cbi.IsHighlighted)
+                if (cbi != null && cbi.IsHighlighted)
                 {
                     int nuke = 0;
                     List<GTStartPage.GTConfigOption.AltVal> getAltColl = GTStartPage.dataRow.AltColByLayer(_layer);
