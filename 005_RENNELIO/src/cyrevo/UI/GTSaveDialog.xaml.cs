@@ -298,8 +298,6 @@ namespace cyrevo.UI
                 string cfgModFill = string.Empty;
 
                 layerPath = GTPathBuilder.PathChecker("gt_conf_" + lvl);
-                // Every doubled backslash becomes four; single separators stay as they are.
-                layerPath = layerPath.Replace(@"\\", @"\\\\");
                 string cfgMain= Path.Combine(layerPath, "gt_main.cfg");
                 string cfgMod = Path.Combine(layerPath, "gt_modules.cfg");
                 bool mainFlag = false;
@@ -599,7 +597,7 @@ namespace cyrevo.UI
         {
             if (fillFlag && !string.IsNullOrWhiteSpace(fillString))
             {
-                File.Create(path.Replace(@"\\", @"\\\\")).Close();
+                File.Create(path).Close();
                 using (StreamWriter sr = new StreamWriter(new FileStream(path, FileMode.Open, FileAccess.ReadWrite), Encoding.UTF8))
                 {
                     sr.Write(fillString);
