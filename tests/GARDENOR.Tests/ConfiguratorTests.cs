@@ -317,7 +317,8 @@ namespace GARDENOR.Tests
         /// D10: the sync server page refreshes the satellites from the main server's status
         /// service (the stand-in, at the main server's RestBase): the database then holds exactly
         /// the satellites listed there, with their shares, and the page shows their display names;
-        /// disabling satellites is kept in the global settings.
+        /// disabling satellites is kept in the global settings; a satellite listed in other letter
+        /// case keeps its record.
         /// </summary>
         [Fact]
         public void SatelliteRefresh_DatabaseHoldsExactlyTheListedSatellites()
@@ -346,6 +347,15 @@ namespace GARDENOR.Tests
             Assert.Equal(new[] { @"sat-a \\sat-a\env", @"sat-b \\sat-b\env" },
                 _db.GetSyncServers().Where(x => x.IntId != 1).Select(x => $"{x.TxtServername} {x.TxtPath}").OrderBy(x => x));
             Assert.True(_db.GetSystemEnv(1).DisableSatServer);
+
+            var satA = _db.GetSyncServers().Single(x => x.TxtServername == "sat-a").IntId;
+            using (var service = new SyncStatusServer(port, new[] { new[] { "SAT-A", "Satellite A", @"\\sat-a\env" }, new[] { "sat-b", "Satellite B", @"\\sat-b\env" } }))
+            {
+                service.Start();
+                page.FetchData();
+                page.UpdateSatellites();
+            }
+            Assert.Equal(new[] { satA }, _db.GetSyncServers().Where(x => string.Equals(x.TxtServername, "sat-a", StringComparison.OrdinalIgnoreCase)).Select(x => x.IntId));
         }
 
         /// <summary>
