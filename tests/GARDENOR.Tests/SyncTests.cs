@@ -240,8 +240,7 @@ namespace GARDENOR.Tests
         /// Runs GTFileSyncer on the job that GTGlobals.StartSynchronization makes from the saved
         /// sync server and settings, with the context Quartz gives it, until its worker is done.
         /// Mono's WPF Dispatcher cannot take work from another thread, so the worker's thread is
-        /// made the UI thread that DispatcherHelper marshals to. The run that meets a .lock leaves
-        /// its handler on the shared worker, which is taken off here.
+        /// made the UI thread that DispatcherHelper marshals to.
         /// </summary>
         private static void RunSync()
         {
@@ -266,7 +265,6 @@ namespace GARDENOR.Tests
             finally
             {
                 worker.DoWork -= uiThread;
-                worker.DoWork -= (DoWorkEventHandler)Delegate.CreateDelegate(typeof(DoWorkEventHandler), syncer, typeof(GTFileSyncer).GetMethod("DoWork", BindingFlags.NonPublic | BindingFlags.Instance));
                 DispatcherHelper.Reset();
             }
         }
