@@ -2,6 +2,8 @@ using GARDENOR.Shared.DB.DTO;
 using Shared.DB.DTO;
 using Shared.DB.Model;
 using GARDENOR.Shared.DB;
+using NLog;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,10 +11,13 @@ namespace GARDENOR.Shared.DB {
     /// <summary>
     /// Each method reads one whole table with no filter and no ordering, so rows come in whatever
     /// order the provider returns them. All methods share the same shape: load without tracking,
-    /// materialise, map to a DTO list, fall back to an empty list. A new table is added by copying
+    /// materialise, map to a DTO list, fall back to an empty list (the right group and user
+    /// caches log the error first). A new table is added by copying
     /// a method and changing the set and the two list types.
     /// </summary>
     public class GTCacheQueriesNonTracking : IGTDataBaseCache {
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+
         /// <summary>
         /// Every method queries through this one context. An Entity Framework context does not
         /// support concurrent use, so calls on one instance must not overlap across threads.
@@ -197,7 +202,8 @@ namespace GARDENOR.Shared.DB {
         public List<GTRightGroupsDto> CreateRightGroupsCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTRightGroups>, List<GTRightGroupsDto>>(_db.Entities.TblRightGroup.AsNoTracking().ToList());
-            } catch {
+            } catch (Exception e) {
+                Logger.Error(e);
                 return new List<GTRightGroupsDto>(0);
             }
         }
@@ -278,7 +284,8 @@ namespace GARDENOR.Shared.DB {
         public List<GTTblUserDto> CreateUserCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblUser>, List<GTTblUserDto>>(_db.Entities.TblUser.AsNoTracking().ToList());
-            } catch {
+            } catch (Exception e) {
+                Logger.Error(e);
                 return new List<GTTblUserDto>(0);
             }
         }
