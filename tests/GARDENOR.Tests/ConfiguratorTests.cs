@@ -137,6 +137,21 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
+        /// D1: Save to a main server whose database folder cannot be written reports the failure
+        /// to the Save item (which then shows the error) instead of never answering.
+        /// </summary>
+        [Fact]
+        public void Publish_ToAServerThatCannotBeWritten_ReportsTheFailure()
+        {
+            GTGlobals.SetTestEnv(new List<GTSyncServerDto> { new GTSyncServerDto { IntId = 1, IsMain = true, TxtPath = Path.Combine(_dir, "missing"), Active = GTYesNo.Yes } }, new GTTblSystemEnvDto());
+            Send(New("Shared.Messages.GTAdminModeMessage", true));
+
+            bool? published = null;
+            Send(New("Shared.Messages.GTSaveDatabaseMessage", new Action<bool, string>((ok, error) => published = ok)));
+            Assert.False(published);
+        }
+
+        /// <summary>
         /// D2: the project page's creators name new projects and copies after the ones there
         /// are and copy a project's settings; an app (FreeStyle project) is made after the
         /// Advanced Extension question. The page deletes a project, and a drop on its list writes
