@@ -280,6 +280,7 @@ namespace GARDENOR.Tests
             rights.Fetch(group.IntRightGroupId);
             rights.PauseSyncRight = true;
             rights.CanBorrowLicenses = true;
+            rights.CanDisableUserConfigs = true;
             var role = _db.CreateAccessGroup();
             var usage = new GTAccessGroupUsageViewModel();
             usage.FetchData(group.IntRightGroupId, GTAccessGroupType.UserRights);
@@ -293,6 +294,7 @@ namespace GARDENOR.Tests
             Assert.Equal((false, false), (bob.PauseSyncRight, bob.CanBorrowLicenses));
             rights.Fetch(group.IntRightGroupId);
             Assert.True(rights.PauseSyncRight && rights.CanBorrowLicenses && !rights.CanSeeAnalyze);
+            Assert.True(rights.CanDisableUserConfigs);
         }
 
         /// <summary>
