@@ -172,7 +172,9 @@ namespace GARDENOR.Tests
         /// that holds the standard, unit, project and user options in that order, the excluded
         /// option commented out and the tagged file only for the chosen unit's tag; gardenor.psf is
         /// written beside parametric.exe, and the exported batch sets the environment (the start
-        /// key's licence server) and names the start line with gardenor.psf.
+        /// key's licence server) and names the start line with gardenor.psf. In Creo's Windchill
+        /// server file the configured server, already listed, is made active though automatic
+        /// registration is off.
         /// </summary>
         [Fact]
         public void StartProject_Worker_WritesConfigProPsfAndStartBatch()
@@ -185,7 +187,14 @@ namespace GARDENOR.Tests
             var settings = _db.GetSystemEnv(1);
             settings.ProeUserDir = start;
             settings.CopyConfigPro = GTYesNo.Yes;
+            settings.TbxSearchMode = GTTbxSearchMode.Yes;
+            settings.PtcWfRoot = Path.Combine(_root, "wf");
+            settings.SutWcSrvName = "Main";
+            settings.SutWcSetOnline = GTYesNo.Yes;
+            settings.SutAutoReg = GTYesNo.No;
             _db.SaveSystemEnv(settings);
+            var servers = Path.Combine(settings.PtcWfRoot, ".ssappd", "ServerMgr", ".srv_mgr_db3.fldx");
+            Write(_root, servers, "<srv_mgr_db><active_server>Other</active_server><servers><item><name>Other</name></item><item><name>Main</name></item></servers></srv_mgr_db>");
             var plant = RootUnit("Plant", "plant");
             // As the unit menu item takes the unit the user picks (B13).
             GTConfigDb.Instance.SaveLastUsedUnit(new[] { new GTUnitsViewModel().Single(x => x.Unit.IntId == plant.IntId) });
@@ -210,6 +219,7 @@ namespace GARDENOR.Tests
             var lines = File.ReadAllLines(batch);
             Assert.Contains("set PTC_D_LICENSE_FILE=7788@localhost", lines);
             Assert.Contains(lines, x => x.StartsWith("echo \"call \"" + Path.Combine(Creo, "Parametric", "bin", "parametric.exe") + "\"  \"" + Path.Combine(Creo, "Parametric", "bin", "gardenor.psf") + "\" pro_wait"));
+            Assert.Contains("<active_server>Main</active_server>", File.ReadAllText(servers));
         }
 
         /// <summary>
@@ -291,7 +301,8 @@ namespace GARDENOR.Tests
         /// <summary>
         /// B12: the analysis puts a project's config options beside another project's, key by key
         /// (equal, different, or on one side only), lists the options set more than once, and puts
-        /// the environment the program runs with beside the one the project starts Creo with.
+        /// the environment the program runs with beside the one the project starts Creo with. A
+        /// mapkey that spans two lines is kept as one entry, as written.
         /// </summary>
         [Fact]
         public void Analyze_ComparesOptionsAndEnvironmentOfProjects()
@@ -302,6 +313,8 @@ namespace GARDENOR.Tests
             Write(configuration, "standard/config.pro", "display shade");
             Write(configuration, "projects/demo/config.pro", "search_path demo\nallow_anatomic_features yes\ndisplay hidden");
             Write(configuration, "projects/other/config.pro", "search_path other");
+            DemoProject("Mapkeys", "mapkeys");
+            Write(configuration, "projects/mapkeys/config.pro", "mapkey $F2 @MAPKEY_LABELSave;\\\nmapkey(continued) ~ Command `ProCmdModelSave`;");
             var projects = LoadProjects().Cast<Core.DApp.Creo.GTCreoProject>().ToList();
             var registry = SimpleIoc.Default.GetInstance<GTProjectRegistry>();
 
@@ -319,6 +332,8 @@ namespace GARDENOR.Tests
             var name = environment.Right.Single(x => x.Key.Equals("GARDENOR_PROJECT_NAME", StringComparison.OrdinalIgnoreCase));
             Assert.Equal(("Demo", false), (name.Value, name.IsEquals));
             Assert.True(environment.Left.Single(x => x.Key.Equals("PATH", StringComparison.OrdinalIgnoreCase)).IsEquals);
+            Assert.Equal(new[] { "mapkey $F2 @MAPKEY_LABELSave;\\\nmapkey(continued) ~ Command `ProCmdModelSave`;\n" },
+                projects.Single(x => x.PrjName == "Mapkeys").Model.GetConfigData().Where(x => x.Key == "mapkey").Select(x => x.Value));
         }
 
         /// <summary>
