@@ -64,7 +64,7 @@ namespace GARDENOR.Core.DApp.Schematics
                 var str = SchematicsRelease.Split('.');
                 if (str.Length != 4) return 0;
 
-                int num = int.Parse(str[0]) * 100000000 + int.Parse(str[1]) * 10000000 + int.Parse(str[2]) * 1000000;
+                var num = int.Parse(str[0]) * 100000000000000L + int.Parse(str[1]) * 100000000000L + int.Parse(str[2]) * 100000000L;
 
                 var strArray = str[3].Split('_');
 
