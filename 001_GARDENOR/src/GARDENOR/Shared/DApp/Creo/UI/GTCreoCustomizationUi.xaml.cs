@@ -123,7 +123,10 @@ namespace GARDENOR.Shared.DApp.Creo.UI
 
         private void Info_Click(object sender, RoutedEventArgs e)
         {
-            var wnd = new GTCreoInfoDoc(DataContext as GTCreoInfoViewModel);
+            // Without a live project the document closes itself in its constructor, and a closed
+            // window cannot be shown.
+            if (!(DataContext is GTCreoInfoViewModel model) || !model.Prj.TryGetTarget(out _)) return;
+            var wnd = new GTCreoInfoDoc(model);
             wnd.Show();
         }
 
