@@ -147,10 +147,11 @@ namespace GARDENOR.Shared.DApp.Generic
         protected virtual void OnDo(GTStartBehavior<Lc> behavior, GTAbstractLicenseContext starterContext, bool delete = true)
         {
             // The file is opened to append, so these lines follow whatever batch content was
-            // written earlier. Paths that are not ASCII are lost under this encoding.
-            using (TextWriter writer = new StreamWriter(behavior.StartBatchFile, true, Encoding.ASCII, 65536))
+            // written earlier. Code page 65001 lets the batch read the UTF-8 paths written here.
+            using (TextWriter writer = new StreamWriter(behavior.StartBatchFile, true, new UTF8Encoding(false), 65536))
             {
                 writer.WriteLine("@echo off");
+                writer.WriteLine("CHCP 65001");
                 writer.WriteLine("cd /D \"" + _executionDir + "\"");
                 writer.WriteLine("call \"" + _executionFile + "\" " + Process.StartInfo.Arguments);
             }
