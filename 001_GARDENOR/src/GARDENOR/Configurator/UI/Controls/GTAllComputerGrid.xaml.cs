@@ -41,13 +41,13 @@ namespace GARDENOR.Configurator.UI.Controls
         private bool IsInit { get; set; }
 
         /// <summary>
-        /// Opens the edit flyout for the placeholder entry with Id 0; First throws if the view
-        /// model holds no such entry, so the null check only covers a missing grid or view model.
+        /// Opens the edit flyout for the placeholder entry with Id 0; without such an entry, or
+        /// without the grid or view model, nothing opens.
         /// </summary>
         private void AddComputer(object sender, RoutedEventArgs e)
         {
             var viewModel = ComputerList?.ItemsSource as GTComputerGroupEntryViewModel;
-            var newComputer = viewModel?.First(x => x.Id == 0);
+            var newComputer = viewModel?.FirstOrDefault(x => x.Id == 0);
             if (newComputer == null) return;
 
 
