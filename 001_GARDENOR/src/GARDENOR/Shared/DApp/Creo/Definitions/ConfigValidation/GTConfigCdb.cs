@@ -29,7 +29,7 @@ namespace GARDENOR.Shared.DApp.Creo.Definitions.ConfigValidation
                 // A path starting with a backslash gets one more, so a UNC path keeps its two
                 // leading backslashes.
                 cleanedPath = cleanedPath.StartsWith("\\") ? "\\"+cleanedPath : cleanedPath; // For UNC path
-                SQLiteConnection dbConnection = new SQLiteConnection("Data Source=" + cleanedPath + ";Version=3;Password=<DB_PASSWORD>");
+                using SQLiteConnection dbConnection = new SQLiteConnection("Data Source=" + cleanedPath + ";Version=3;Password=<DB_PASSWORD>");
                 dbConnection.Open();
                 string sql = "SELECT name FROM sqlite_master WHERE type = 'table' AND name = @name";
                 using (SQLiteCommand fmd = new SQLiteCommand(sql, dbConnection))
