@@ -104,6 +104,18 @@ namespace GT_Material_Browser.Tests
         }
 
         [Fact]
+        public void SubfolderSwitchAndReload_BeforeAnyFolderIsChosen_ReadNothing()
+        {
+            // A first start: no folder chosen and none saved.
+            _vm.OrdnerClickCommandText = null;
+            Call("SubFolder_Checked");
+            Call("ReloadFiles", MessageDialogResult.Affirmative);
+
+            Assert.True(_vm.Check);
+            Assert.Empty(_vm.mtl_files);
+        }
+
+        [Fact]
         public void Save_AtExit_KeepsTheFolderAndTheSubfolderSwitch_ForTheNextStart()
         {
             // GTStartPage registers its Save for GTPreShutdownMessage once WPF has built it, and its
