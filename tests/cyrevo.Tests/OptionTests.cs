@@ -70,6 +70,8 @@ namespace cyrevo.Tests
             GTConfigHandler.FillConfig("gt_show_license_dialog", "false", "gt_main.cfg", "user");
 
             Assert.Throws<NotSupportedException>(() => ReFresh(true));
+            // As GT_CU_SQLiteReader's answer to a language change.
+            GT_CU_SQLiteReader.ReadDb();
 
             var licence = Option("gt_show_license_dialog");
             Assert.Equal(("true", "default"), (licence.Value, Assert.Single(licence.HistoryVal).Item3));
@@ -116,6 +118,11 @@ namespace cyrevo.Tests
             GTConfigHandler.FillConfig("gt_conf_user", @"%GT_CONF_PROJECT%\Users\Me", "gt_main.cfg", "app");
 
             Assert.Equal(@"c:\res\projects\users\me", GTPathBuilder.PathChecker("gt_conf_user"));
+
+            // Two names in one path whose values both name gt_resource_folder.
+            GTConfigHandler.FillConfig("gt_conf_unit", @"%gt_resource_folder%\Units", "gt_main.cfg", "app");
+            GTConfigHandler.FillConfig("gt_conf_user", @"%gt_conf_project%\%gt_conf_unit%", "gt_main.cfg", "app");
+            Assert.Equal(@"c:\res\projects\c:\res\units", GTPathBuilder.PathChecker("gt_conf_user"));
         }
 
         [Fact]
