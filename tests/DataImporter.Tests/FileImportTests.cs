@@ -23,6 +23,12 @@ namespace DataImporter.Tests
                 Assert.Equal(new[] { "12.5" }, l.Query("SELECT value FROM tbldimvalues WHERE objID = 1 AND name = 'weight'"));
                 Assert.Equal(new[] { "parts.csv" }, l.Moved("success"));
                 Assert.True(File.Exists(l.DbPath + ".date"));
+
+                // A success folder that cannot be made: the file is kept, in the error folder.
+                File.WriteAllText(Path.Combine(l.Root, "blocked"), "");
+                File.WriteAllLines(Path.Combine(l.Polling, "more.csv"), new[] { Header, "Nut.prt;Brass;2;Nut;;" });
+                l.Run("-c", "gtl_dataimporter_success_dir", Path.Combine(l.Root, "blocked", "success"));
+                Assert.Equal(new[] { "more.csv" }, l.Moved("error"));
             }
         }
 
