@@ -29,9 +29,10 @@ namespace DataImporter.Tests
                 l.CreateLibrary();
                 l.AddObject("Pump", "Pump.prt");
                 l.AddObject("Released/Valve", "Valve.prt");
+                l.AddObject("Seal", "Seal&Ring.prt");
                 l.WriteMainCfg(Windchill(l, l.StartWindchill(), "gtl_dataimporter_wc_webapi_xslt=../conf/wc_webapi.xslt"));
                 l.Run();
-                Assert.Equal(new[] { "Pump.prt=N-Pump.prt", "Valve.prt=N-Valve.prt" },
+                Assert.Equal(new[] { "Pump.prt=N-Pump.prt", "Seal&Ring.prt=N-Seal&Ring.prt", "Valve.prt=N-Valve.prt" },
                     l.Query("SELECT o.name || '=' || p.value FROM tblobjects o JOIN tblparamvalues p ON p.objID = o.objID AND p.name = 'number' ORDER BY o.name"));
                 Assert.Equal(new[] { "objects.json", "objects.xml" }, l.Moved("success"));
             }
