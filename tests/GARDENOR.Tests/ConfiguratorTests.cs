@@ -137,6 +137,21 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
+        /// D1: Save to a main server whose database folder cannot be written reports the failure
+        /// to the Save item (which then shows the error) instead of never answering.
+        /// </summary>
+        [Fact]
+        public void Publish_ToAServerThatCannotBeWritten_ReportsTheFailure()
+        {
+            GTGlobals.SetTestEnv(new List<GTSyncServerDto> { new GTSyncServerDto { IntId = 1, IsMain = true, TxtPath = Path.Combine(_dir, "missing"), Active = GTYesNo.Yes } }, new GTTblSystemEnvDto());
+            Send(New("Shared.Messages.GTAdminModeMessage", true));
+
+            bool? published = null;
+            Send(New("Shared.Messages.GTSaveDatabaseMessage", new Action<bool, string>((ok, error) => published = ok)));
+            Assert.False(published);
+        }
+
+        /// <summary>
         /// D2: the project page's creators name new projects and copies after the ones there
         /// are and copy a project's settings; an app (FreeStyle project) is made after the
         /// Advanced Extension question. The page deletes a project, and a drop on its list writes
@@ -265,6 +280,7 @@ namespace GARDENOR.Tests
             rights.Fetch(group.IntRightGroupId);
             rights.PauseSyncRight = true;
             rights.CanBorrowLicenses = true;
+            rights.CanDisableUserConfigs = true;
             var role = _db.CreateAccessGroup();
             var usage = new GTAccessGroupUsageViewModel();
             usage.FetchData(group.IntRightGroupId, GTAccessGroupType.UserRights);
@@ -278,6 +294,7 @@ namespace GARDENOR.Tests
             Assert.Equal((false, false), (bob.PauseSyncRight, bob.CanBorrowLicenses));
             rights.Fetch(group.IntRightGroupId);
             Assert.True(rights.PauseSyncRight && rights.CanBorrowLicenses && !rights.CanSeeAnalyze);
+            Assert.True(rights.CanDisableUserConfigs);
         }
 
         /// <summary>
@@ -317,7 +334,8 @@ namespace GARDENOR.Tests
         /// D10: the sync server page refreshes the satellites from the main server's status
         /// service (the stand-in, at the main server's RestBase): the database then holds exactly
         /// the satellites listed there, with their shares, and the page shows their display names;
-        /// disabling satellites is kept in the global settings.
+        /// disabling satellites is kept in the global settings; a satellite listed in other letter
+        /// case keeps its record.
         /// </summary>
         [Fact]
         public void SatelliteRefresh_DatabaseHoldsExactlyTheListedSatellites()
@@ -346,6 +364,15 @@ namespace GARDENOR.Tests
             Assert.Equal(new[] { @"sat-a \\sat-a\env", @"sat-b \\sat-b\env" },
                 _db.GetSyncServers().Where(x => x.IntId != 1).Select(x => $"{x.TxtServername} {x.TxtPath}").OrderBy(x => x));
             Assert.True(_db.GetSystemEnv(1).DisableSatServer);
+
+            var satA = _db.GetSyncServers().Single(x => x.TxtServername == "sat-a").IntId;
+            using (var service = new SyncStatusServer(port, new[] { new[] { "SAT-A", "Satellite A", @"\\sat-a\env" }, new[] { "sat-b", "Satellite B", @"\\sat-b\env" } }))
+            {
+                service.Start();
+                page.FetchData();
+                page.UpdateSatellites();
+            }
+            Assert.Equal(new[] { satA }, _db.GetSyncServers().Where(x => string.Equals(x.TxtServername, "sat-a", StringComparison.OrdinalIgnoreCase)).Select(x => x.IntId));
         }
 
         /// <summary>
