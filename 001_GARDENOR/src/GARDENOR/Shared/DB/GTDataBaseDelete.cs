@@ -162,11 +162,11 @@ namespace GARDENOR.Shared.DB
                 // leaves it in place.
                 if (systemEnvEntity != null && systemEnvEntity.IntSystemEnvId != 1)
                 {
-                    //remove all from Cache list not only the first one - issue 1418
+                    //remove all from Cache list not only the first one
                     this.Cache.TblSystemenvDto.RemoveAll(x => x.IntSystemEnvId == systemEnvEntity.IntSystemEnvId);
                     this.Entities.TblSystemenv.Remove(systemEnvEntity);
                 }
-                //remove all from Cache list not only the first one - issue 1418
+                //remove all from Cache list not only the first one
                 this.Cache.TblComputergroupDto.RemoveAll(x => x.IntComputerGroupId == entity.IntComputerGroupId);
                 // Unlike ClearComputerGroups, add-on settings of the removed environment are not
                 // touched here.
@@ -223,7 +223,7 @@ namespace GARDENOR.Shared.DB
             // Remove returns the entity so it can still be mapped to a DTO after the save.
             GTTblFreeStyleProject entity = Entities.TblFreeStyleProject.Remove(
                 Entities.TblFreeStyleProject.Find(id) ?? throw new InvalidOperationException());
-            //remove all from Cache list not only the first one - issue 1418
+            //remove all from Cache list not only the first one
             Cache.TblFreeStyleProjectDto.RemoveAll(x => x.IntId == id);
             Entities.SaveChanges();
             // The returned DTO describes the deleted project; an unknown id throws
@@ -254,7 +254,7 @@ namespace GARDENOR.Shared.DB
         {
             GTTblProject entity = Entities.TblProject.Remove(
                 Entities.TblProject.Find(id) ?? throw new InvalidOperationException());
-            //remove all from Cache list not only the first one - issue 1418
+            //remove all from Cache list not only the first one
             Cache.TblProjectDto.RemoveAll(x => x.IntProjectId == id);
             Entities.SaveChanges();
             return MapTo<GTTblProject, GTCreoProjectDto>(entity);
@@ -265,7 +265,7 @@ namespace GARDENOR.Shared.DB
             // SearchProjectByProjectName decides what happens for an unknown name; the cache
             // removal below matches by name, so every cached project with that name goes.
             GTTblProject entity = Entities.TblProject.Remove(SearchProjectByProjectName(projectName));
-            //remove all from Cache list not only the first one - issue 1418
+            //remove all from Cache list not only the first one
             Cache.TblProjectDto.RemoveAll(x => x.TxtProjectName == projectName);
             Entities.SaveChanges();
             return MapTo<GTTblProject, GTCreoProjectDto>(entity);
@@ -284,10 +284,10 @@ namespace GARDENOR.Shared.DB
             // queries the database, where the group still exists until the save.
             CleanUpProjectRights(id);
 
-            //remove all from Cache list not only the first one - issue 1418
+            //remove all from Cache list not only the first one
             Cache.TblProjectgroupdetailsDto.RemoveAll(x => x.IntProjectGroupId == id || x.IntProjectGroupId == 0 || x.IntUserId == 0);
 
-            //remove all from Cache list not only the first one - issue 1418
+            //remove all from Cache list not only the first one
             Cache.TblProjectgroupDto.RemoveAll(x => x.IntProjectGroupId == id);
             Entities.SaveChanges();
         }
@@ -297,7 +297,7 @@ namespace GARDENOR.Shared.DB
 
             try
             {
-                //remove all from Cache list not only the first one - issue 1418
+                //remove all from Cache list not only the first one
                 this.Cache.ProjectGroupingDto.RemoveAll(x => x.IntId == key.IntId);
 
                 // An unknown id throws and is swallowed after the cache entry was already removed.
@@ -389,7 +389,7 @@ namespace GARDENOR.Shared.DB
             this.Entities.TblSyncserver.Remove(this.Entities.TblSyncserver.Find(srvIntId) ??
                                                     throw new InvalidOperationException());
 
-            //remove all from Cache list not only the first one - issue 1418
+            //remove all from Cache list not only the first one
             this.Cache.TblSyncserverDto.RemoveAll(x => x.IntId == srvIntId);
             this.Entities.SaveChanges();
         }
@@ -416,7 +416,7 @@ namespace GARDENOR.Shared.DB
         {
             this.Entities.TblUser.Remove(this.Entities.TblUser.Find(id) ??
                                          throw new InvalidOperationException());
-            //remove all from Cache list not only the first one - issue 1418
+            //remove all from Cache list not only the first one
             this.Cache.TblUserDto.RemoveAll(x => x.IntUserId == id);
             this.Entities.SaveChanges();
         }
@@ -428,13 +428,13 @@ namespace GARDENOR.Shared.DB
             // As in DeleteComputerGroup, environment id 1 is kept.
             if (systemEnvEntity != null && systemEnvEntity.IntSystemEnvId != 1)
             {
-                //remove all from Cache list not only the first one - issue 1418
+                //remove all from Cache list not only the first one
                 this.Cache.TblSystemenvDto.RemoveAll(x => x.IntSystemEnvId == systemEnvEntity.IntSystemEnvId);
                 this.Entities.TblSystemenv.Remove(systemEnvEntity);
             }
 
 
-            //remove all from Cache list not only the first one - issue 1418
+            //remove all from Cache list not only the first one
             this.Cache.TblUsergroupDto.RemoveAll(x => x.IntUserGroupId == entity.IntUserGroupId);
             this.Entities.TblUsergroup.Remove(entity);
             this.Entities.SaveChanges();
@@ -492,7 +492,7 @@ namespace GARDENOR.Shared.DB
         {
             try
             {
-                // issue 1418 remove proper items not only the first one
+                // remove proper items not only the first one
                 this.Cache.TblProjectrightsDto.RemoveAll(
                     x => x.IntProjectGroupId == group.Id && x.IntProjectId == id && x.ProjectType == prjType);
                 // The database column holds the project type as int, so the enum is cast for the
@@ -517,7 +517,7 @@ namespace GARDENOR.Shared.DB
                     ? GTProjectType.Creo
                     : GTProjectType.FreeStyle;
 
-                // issue 1418 remove proper items not only the first one
+                // remove proper items not only the first one
                 this.Cache.CustomProjectGroupAssociationDto.RemoveAll(
                     x => x.CpgId == currentGrouping.IntId
                          && x.PrjId == selectedPrj.Id
@@ -575,7 +575,7 @@ namespace GARDENOR.Shared.DB
             {
                 Entities.TblProjectgroupdetails.RemoveRange(
                     this.Entities.TblProjectgroupdetails.Where(x => x.IntUserId == id && x.IntProjectGroupId == group.Id));
-                // issue 1418 remove proper items not only the first one
+                // remove proper items not only the first one
                 this.Cache.TblProjectgroupdetailsDto.RemoveAll(x => x.IntUserId == id && x.IntProjectGroupId == group.Id);
                 this.Entities.SaveChanges();
             }
@@ -680,7 +680,7 @@ namespace GARDENOR.Shared.DB
                 // removal too.
                 this.Cache.TblSystemenvDto.Remove(this.Cache.TblSystemenvDto.Find(x => x.IntSystemEnvId == systemEnvId) ??
                                               throw new InvalidOperationException());
-                //remove all from Cache list not only the first one - issue 1418
+                //remove all from Cache list not only the first one
                 this.Cache.TblSystemenvaddDto.RemoveAll(x => x.IntSystemEnvId == systemEnvId);
                 this.Entities.TblSystemenv.Remove(this.Entities.TblSystemenv.Find(systemEnvId) ??
                                               throw new InvalidOperationException());

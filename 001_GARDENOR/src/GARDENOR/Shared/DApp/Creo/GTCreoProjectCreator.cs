@@ -118,7 +118,7 @@ namespace GARDENOR.Shared.DApp.Creo
         /// </summary>
         private IGTGenericProject CopyProject(GTCreoProjectDto template)
         {
-            GTDataBase.GetInstance().GetProjects(); // workaround for query lost, issu to #112972
+            GTDataBase.GetInstance().GetProjects(); // workaround for query lost
 
             // The free name is checked against TxtApplProiName, but the prefix is then applied to
             // TxtProjectName. If the two fields differ, the stored name is not the one that was
