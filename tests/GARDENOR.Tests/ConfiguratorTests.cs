@@ -95,7 +95,7 @@ namespace GARDENOR.Tests
                 .MakeGenericMethod(message.GetType()).Invoke(Messenger.Default, new[] { message });
 
         /// <summary>
-        /// D1: the Configurator starts on the main server's database (App.StartingDatabase), its
+        /// The Configurator starts on the main server's database (App.StartingDatabase), its
         /// edits enable the Save item, Save publishes the database to the main server, Revert drops
         /// what was not published, and at exit the user is asked to publish what is left; a fresh
         /// start then loads the edited projects from the server.
@@ -137,7 +137,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D1: Save to a main server whose database folder cannot be written reports the failure
+        /// Save to a main server whose database folder cannot be written reports the failure
         /// to the Save item (which then shows the error) instead of never answering.
         /// </summary>
         [Fact]
@@ -152,7 +152,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D2: the project page's creators name new projects and copies after the ones there
+        /// The project page's creators name new projects and copies after the ones there
         /// are and copy a project's settings; an app (FreeStyle project) is made after the
         /// Advanced Extension question. The page deletes a project, and a drop on its list writes
         /// the new place through the project's sortable view model (GTFilteredProjects.Drop; the
@@ -189,7 +189,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D5: the create dialog's groups (a computer group and a user group, each with settings of
+        /// The create dialog's groups (a computer group and a user group, each with settings of
         /// its own, and a unit put under the root of the unit tree), a user added to the user group
         /// (GTAddUserControl) and the global page's delete.
         /// The page lists them as GTConfigGroup, whose icons need WPF: the database's lists stand
@@ -228,7 +228,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D7: the admin menu's export writes users and computers as XML records, and its import
+        /// The admin menu's export writes users and computers as XML records, and its import
         /// reads them into another database (replacing what is there) as the same users and
         /// computers, groups included.
         /// </summary>
@@ -268,7 +268,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D8: the rights page's right group gets its rights and, through the authorization group
+        /// The rights page's right group gets its rights and, through the authorization group
         /// chosen for it, its users: a member sees the group's rights, another user does not.
         /// </summary>
         [Fact]
@@ -298,7 +298,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D9: the resource page's licence server and PSF key lists create, edit and delete their
+        /// The resource page's licence server and PSF key lists create, edit and delete their
         /// entries; a key is given to a project by ticking it in the project's key list.
         /// </summary>
         [Fact]
@@ -331,7 +331,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D10: the sync server page refreshes the satellites from the main server's status
+        /// The sync server page refreshes the satellites from the main server's status
         /// service (the stand-in, at the main server's RestBase): the database then holds exactly
         /// the satellites listed there, with their shares, and the page shows their display names;
         /// disabling satellites is kept in the global settings; a satellite listed in other letter
@@ -376,7 +376,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D4: a group's sync area (GTSyncServerControl) switched to Daily at a time stores that
+        /// A group's sync area (GTSyncServerControl) switched to Daily at a time stores that
         /// schedule in the group's settings, which the sync job reads, and leaves the group's
         /// sync switch inherited.
         /// </summary>
@@ -398,7 +398,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D11: the grouping page creates a custom grouping, the add dialog puts a project into
+        /// The grouping page creates a custom grouping, the add dialog puts a project into
         /// it (and no longer offers it), and the page deletes the grouping again.
         /// </summary>
         [Fact]
@@ -423,7 +423,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D12: answering yes to the Advanced Extension question backs the database up on the main
+        /// Answering yes to the Advanced Extension question backs the database up on the main
         /// server (BackupBeforeUpgrade, the state before) and then turns the extension on.
         /// </summary>
         [Fact]
@@ -443,7 +443,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// D14: the admin menu's local copy copies the environment from the sync destination to
+        /// The admin menu's local copy copies the environment from the sync destination to
         /// &lt;environment&gt;_local (in the progress dialog's callback) and takes the sync servers out
         /// of the copy's database; the change-database dialog opens the database chosen in it.
         /// </summary>

@@ -56,7 +56,7 @@ namespace GARDENOR.Tests
     /// configured, so the licence checks put GARDENOR into education mode, and the projects' start
     /// key names an education licence.
     ///
-    /// The Starter runs as the headless worker (A3), which builds its projects on the calling
+    /// The Starter runs as the headless worker, which builds its projects on the calling
     /// thread; without it, building and starting go through the progress dialog of the main view
     /// model, which needs WPF. Of the program's own start (App.Init) the tests take the headless
     /// steps: the project builder that AfterGuiLoaded makes, the Init status, the load message.
@@ -130,7 +130,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B1: a project whose Creo is given by path is listed on that installation, its release
+        /// A project whose Creo is given by path is listed on that installation, its release
         /// read from xtop.exe's version, under its grouping in the groupings the Starter's page
         /// shows; a locked project and one whose project group leaves the user out are not listed.
         /// (The other tests use the Creo that the registry names.)
@@ -167,8 +167,8 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B2 through the headless worker (A3), the project handed over as a second start hands it
-        /// to the running instance (A2): the old config.pro in the start folder is replaced by one
+        /// Through the headless worker, the project handed over as a second start hands it
+        /// to the running instance: the old config.pro in the start folder is replaced by one
         /// that holds the standard, unit, project and user options in that order, the excluded
         /// option commented out and the tagged file only for the chosen unit's tag; gardenor.psf is
         /// written beside parametric.exe, and the exported batch sets the environment (the start
@@ -196,7 +196,7 @@ namespace GARDENOR.Tests
             var servers = Path.Combine(settings.PtcWfRoot, ".ssappd", "ServerMgr", ".srv_mgr_db3.fldx");
             Write(_root, servers, "<srv_mgr_db><active_server>Other</active_server><servers><item><name>Other</name></item><item><name>Main</name></item></servers></srv_mgr_db>");
             var plant = RootUnit("Plant", "plant");
-            // As the unit menu item takes the unit the user picks (B13).
+            // As the unit menu item takes the unit the user picks.
             GTConfigDb.Instance.SaveLastUsedUnit(new[] { new GTUnitsViewModel().Single(x => x.Unit.IntId == plant.IntId) });
             DemoProject();
 
@@ -223,7 +223,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B7: the licence analysis of a listed project (the analyse button's work,
+        /// The licence analysis of a listed project (the analyse button's work,
         /// GTLicenseContextViewModel.Analyze) asks the licence server its PSF names through
         /// plpf_status (the stand-in, where the Creo installation keeps it), finds no free licence,
         /// lists it among the base licences, and marks the project with the licence error ("8", an
@@ -257,7 +257,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B10: the user's Creo UI customization file, found in the start folder, is backed up
+        /// The user's Creo UI customization file, found in the start folder, is backed up
         /// beside it (file.ui.old) over the old backup and deleted, as the user agrees, and
         /// restored from the backup, which the user keeps; the page's buttons are set again after
         /// each answer.
@@ -299,7 +299,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B12: the analysis puts a project's config options beside another project's, key by key
+        /// The analysis puts a project's config options beside another project's, key by key
         /// (equal, different, or on one side only), lists the options set more than once, and puts
         /// the environment the program runs with beside the one the project starts Creo with. A
         /// mapkey that spans two lines is kept as one entry, as written.
@@ -337,7 +337,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B15: asked to validate its projects again (the pipe command that the Configurator's save
+        /// Asked to validate its projects again (the pipe command that the Configurator's save
         /// and the refresh item lead to), the Starter reads sut.db again and lists a project added
         /// since the first load.
         /// </summary>
@@ -354,7 +354,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B5: the Creo language the user picks in a project's customization is kept in
+        /// The Creo language the user picks in a project's customization is kept in
         /// gardenorConf.db and applied to the project when the list is built again.
         /// </summary>
         [Fact]
@@ -382,7 +382,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B13: the unit picker (its view model, GTUnitsViewModel) offers the root units open to
+        /// The unit picker (its view model, GTUnitsViewModel) offers the root units open to
         /// the user, a locked one left out; the unit chosen there is saved and taken up with its
         /// own settings, and named to the programs started from here.
         /// </summary>
@@ -411,7 +411,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B14: after a sync the administrator's unread messages (alert* in the environment's
+        /// After a sync the administrator's unread messages (alert* in the environment's
         /// _Information) are opened through the shell, and the user-messages item counts them all,
         /// none unread. A message here is a script, which Mono's shell runs, leaving a mark.
         /// </summary>
@@ -448,7 +448,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// B17: "under construction" pauses the sync and keeps the pause in gardenorConf.db for the
+        /// "Under construction" pauses the sync and keeps the pause in gardenorConf.db for the
         /// next start; leaving it resumes the sync and drops the mark. "Start synchronization"
         /// runs the scheduled sync jobs at once (here a job of the test in the sync job's place).
         /// </summary>

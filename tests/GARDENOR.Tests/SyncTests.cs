@@ -86,10 +86,10 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// C1: a .lock on the server less than 5 minutes old pauses the sync, which then sends no
-        /// report; a sync of the project syncers alone (C3's sync before a project start) brings
+        /// A .lock on the server less than 5 minutes old pauses the sync, which then sends no
+        /// report; a sync of the project syncers alone (the sync before a project start) brings
         /// only their folders; then new, changed and deleted server files reach the local copy, the
-        /// server-only folder does not, and the run's report lands on the main server (C6).
+        /// server-only folder does not, and the run's report lands on the main server.
         /// </summary>
         [Fact]
         public void Sync_LockPauses_ProjectSyncBringsProjects_ThenNewChangedAndDeletedFilesArrive()
@@ -127,7 +127,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// C1: the filetree index (gardenor_filetree_structure.zip) gives the same local copy as the
+        /// The filetree index (gardenor_filetree_structure.zip) gives the same local copy as the
         /// folder compare. Under Mono this holds for the folders that the syncers join with
         /// Path.Combine: those named as Windows paths ("configuration\\standard") meet the disk
         /// through MONO_IOMAP but no entry of the index, so they are left out here; without the
@@ -165,7 +165,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// C5: while a process named xtop (Creo) runs, the process watcher job reports it and the
+        /// While a process named xtop (Creo) runs, the process watcher job reports it and the
         /// toolkit syncer leaves the server's apps folder alone; once it ends, apps are synced.
         /// </summary>
         [Fact]
@@ -197,7 +197,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// C6: at the end of a sync the results the syncers sent are written to the main server's
+        /// At the end of a sync the results the syncers sent are written to the main server's
         /// serveronly/_SyncResults/&lt;computer&gt;.log.
         /// </summary>
         [Fact]
@@ -215,7 +215,7 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// C2: of the main server and a satellite that both hold the environment, the one that
+        /// Of the main server and a satellite that both hold the environment, the one that
         /// answers the ping ranks first and is saved as the last sync server in gardenorConf.db. Both
         /// are UNC paths that Mono leads to folders of this machine: the satellite's host is the
         /// loopback address, the main server's a name that never resolves. Mono's ping needs root or

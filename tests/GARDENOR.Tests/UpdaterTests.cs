@@ -9,7 +9,7 @@ namespace GARDENOR.Tests
     public class UpdaterTests
     {
         /// <summary>
-        /// A7: GARDENORUpdater.exe, started beside GARDENOR_Update.exe as App.RestartThread starts it,
+        /// GARDENORUpdater.exe, started beside GARDENOR_Update.exe as App.RestartThread starts it,
         /// waits for the running GARDENOR, puts the update in place of GARDENOR.exe and starts it with
         /// its own arguments. The old GARDENOR is a copy of sleep under that name; the new one is a
         /// script that writes its arguments down.
