@@ -591,8 +591,7 @@ namespace GARDENOR
 				};
 
 			var retryWrapper = new NLog.Targets.Wrappers.RetryingTargetWrapper(name + "Retry", susawNlogTarget, 5, 100);
-			var asyncTarget = new NLog.Targets.Wrappers.AsyncTargetWrapper(name + "AsyncWrapper", retryWrapper);
-			return asyncTarget;
+			return new NLog.Targets.Wrappers.AsyncTargetWrapper(name + "AsyncWrapper", retryWrapper);
 		}
 
 
@@ -668,7 +667,7 @@ namespace GARDENOR
             }
 
             Messenger.Default.Send(new GTShowProgressDialogMessage(global::Shared.Const.GTShowMessageConst.RestartLocal,
-                    string.Format(GTLangUtil.GetTranslation(DialogRestartIn), 0), (double) 0));
+                    string.Format(GTLangUtil.GetTranslation(DialogRestartIn), 0), 0d));
 
             Restart(false);
         }
@@ -1091,7 +1090,7 @@ namespace GARDENOR
                 Messenger.Default.Send(new GTShowProgressDialogMessage(global::Shared.Const.GTShowMessageConst.RestartLocal, string.Format(GTLangUtil.GetTranslation(DialogRestartIn), i), nowwww));
                 Thread.Sleep(1000);
 			}
-            Messenger.Default.Send(new GTShowProgressDialogMessage(global::Shared.Const.GTShowMessageConst.RestartLocal, string.Format(GTLangUtil.GetTranslation(DialogRestartIn), 0), (double)0));
+            Messenger.Default.Send(new GTShowProgressDialogMessage(global::Shared.Const.GTShowMessageConst.RestartLocal, string.Format(GTLangUtil.GetTranslation(DialogRestartIn), 0), 0d));
             // A background thread, so it does not keep the process alive on its own.
             var starter = new Thread(() => RestartThread(obj)) { IsBackground = true };
 			starter.Start();

@@ -265,7 +265,7 @@ namespace GARDENOR
                 
                 // tell someone that I changed the db.
                 _gardenorStati = null;
-                var foo = ResolveGardenorAppStati();
+                ResolveGardenorAppStati();
                 Messenger.Default.Send(new GTSubscriptionStatusChangedMessage());
             }, GTAskUserMessage.OkCancelDialogSettings));
         }

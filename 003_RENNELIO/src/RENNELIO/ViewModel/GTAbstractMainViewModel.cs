@@ -374,8 +374,6 @@ namespace RENNELIO.ViewModel
         /// <returns></returns>
         private async Task ShowProgressCoordinatorAsync(GTShowProgressDialogMessage obj, bool closeable = false, MetroDialogSettings settings = null)
         {
-            // ReSharper disable once UnusedVariable
-            ProgressDialogController dummy = _pdc;
             // The dialog is not closeable by default and no settings are passed, so it can only be
             // closed by a message with Show set to false.
             Task<ProgressDialogController> task = _dialogCoordinator.ShowProgressAsync(this, obj.Title, obj.Detail, closeable, settings);

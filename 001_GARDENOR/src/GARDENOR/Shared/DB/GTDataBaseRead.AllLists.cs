@@ -85,8 +85,7 @@ namespace GARDENOR.Shared.DB
                         usrGrp = string.Empty;
                     }
 
-                    var         k = x.ToSimpleGroupEntry(usrGrp,groupId);
-                    return k;
+                    return x.ToSimpleGroupEntry(usrGrp,groupId);
                 }).ToList());
             }
             catch
@@ -96,8 +95,7 @@ namespace GARDENOR.Shared.DB
                 allEntries.AddRange(Cache.TblUserDto.Select( x => x.ToSimpleGroupEntry("",groupId)).ToList());
             }
 
-            var res = allEntries;
-            return res;
+            return allEntries;
         }
 
         /// <inheritdoc />

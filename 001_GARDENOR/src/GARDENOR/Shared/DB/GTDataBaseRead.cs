@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using TableExCellValuePair = System.Collections.Generic.Dictionary<int,
-    System.Collections.Generic.Dictionary<int,
-    string>>;
-
-
 using Shared.DB;
 using Shared.DB.Enums;
 using Shared.DB.Model;

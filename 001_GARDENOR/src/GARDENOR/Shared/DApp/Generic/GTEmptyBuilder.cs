@@ -16,8 +16,7 @@ namespace GARDENOR.Shared.DApp.Generic
         /// </summary>
         public IEnumerable<IGTGenericProject> Create(bool force)
         {
-            List<IGTGenericProject> tmp = new List<IGTGenericProject>(0);
-            return tmp;
+            return new List<IGTGenericProject>(0);
         }
 
         public IGTGenericProject CreateOne(GTCreoProjectDto prj)
