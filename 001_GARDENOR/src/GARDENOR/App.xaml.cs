@@ -318,11 +318,11 @@ namespace GARDENOR
 						Software, GardenorExe);
 					var gardenorExeConfig = Path.Combine(GTGlobals.SystemEnv.SyncDestinationResolved,
 						GTAppUtil.GetAppSystem(), Software, $"{GardenorExe}.config");
-					var gtsi18N = Path.Combine(GTGlobals.SystemEnv.SyncDestinationResolved, GTAppUtil.GetAppSystem(),
+					var defaultLangFile = Path.Combine(GTGlobals.SystemEnv.SyncDestinationResolved, GTAppUtil.GetAppSystem(),
 						Software, "i18n", "lang.default.xaml");
 					// The restart starts only when the executable, its config and the default
 					// language file all exist in the local copy.
-					if (File.Exists(gardenorExe) && File.Exists(gardenorExeConfig) && File.Exists(gtsi18N))
+					if (File.Exists(gardenorExe) && File.Exists(gardenorExeConfig) && File.Exists(defaultLangFile))
 						new Thread(DoRestartToLocal).Start();
 				}).Start();
 			}
@@ -577,7 +577,7 @@ namespace GARDENOR
 			// Each start archives the previous log and deletes the old file, keeping at most two
 			// archives. Writes are buffered (64 KB, no auto flush) and retried up to 5 times 100
 			// ms apart. The async wrapper queues them so callers do not block on disk.
-			var susawNlogTarget =
+			var fileTarget =
 				new FileTarget(name + "FileLogger")
 				{
 					FileName = file,
@@ -590,7 +590,7 @@ namespace GARDENOR
 					AutoFlush = false,
 				};
 
-			var retryWrapper = new NLog.Targets.Wrappers.RetryingTargetWrapper(name + "Retry", susawNlogTarget, 5, 100);
+			var retryWrapper = new NLog.Targets.Wrappers.RetryingTargetWrapper(name + "Retry", fileTarget, 5, 100);
 			return new NLog.Targets.Wrappers.AsyncTargetWrapper(name + "AsyncWrapper", retryWrapper);
 		}
 
@@ -660,9 +660,9 @@ namespace GARDENOR
             // 0.2, then 0 just before the restart.
             for (var i = 5; i > 0; i--)
             {
-                var nowwww = 0.2 * i;
+                var progress = 0.2 * i;
                 Messenger.Default.Send(new GTShowProgressDialogMessage(global::Shared.Const.GTShowMessageConst.RestartLocal,
-                    string.Format(GTLangUtil.GetTranslation(DialogRestartIn), i), nowwww));
+                    string.Format(GTLangUtil.GetTranslation(DialogRestartIn), i), progress));
                 Thread.Sleep(1000);
             }
 
@@ -698,9 +698,9 @@ namespace GARDENOR
 					File.Copy(bakPath, path, true);
 					StartingDatabase();
 				}
-				catch (Exception exx)
+				catch (Exception backupError)
 				{
-					Logger.Debug(exx);
+					Logger.Debug(backupError);
 					Logger.Info("Looking for old sync server");
 					// Look for old sync server
 					var lastInfo = GTGlobals.GardenorConfig.GetLastSyncServer();
@@ -722,9 +722,9 @@ namespace GARDENOR
 						File.Copy(Path.Combine(dbFolder, Path.GetFileName(DataBase.DatabasePath) ?? ShowDatabaseCorrupt()),
 							DataBase.DatabasePath, true);
 					}
-					catch (Exception exxx)
+					catch (Exception serverCopyError)
 					{
-						Logger.Debug(exxx);
+						Logger.Debug(serverCopyError);
 						Logger.Error("Database corrupt and no sync server found");
 						ShowDatabaseCorrupt();
 						return;
@@ -1086,8 +1086,8 @@ namespace GARDENOR
             Logger.Info("Waiting for {0} seconds.", 5);
 			for (var i = 5; i > 0; i--)
 			{
-				var nowwww = 0.2 * i;
-                Messenger.Default.Send(new GTShowProgressDialogMessage(global::Shared.Const.GTShowMessageConst.RestartLocal, string.Format(GTLangUtil.GetTranslation(DialogRestartIn), i), nowwww));
+				var progress = 0.2 * i;
+                Messenger.Default.Send(new GTShowProgressDialogMessage(global::Shared.Const.GTShowMessageConst.RestartLocal, string.Format(GTLangUtil.GetTranslation(DialogRestartIn), i), progress));
                 Thread.Sleep(1000);
 			}
             Messenger.Default.Send(new GTShowProgressDialogMessage(global::Shared.Const.GTShowMessageConst.RestartLocal, string.Format(GTLangUtil.GetTranslation(DialogRestartIn), 0), 0d));
