@@ -200,13 +200,13 @@ namespace GARDENOR.Shared.DB
                 string groupname = this.Cache.TblUsergroupDto.Find(x => x.IntUserGroupId == item.IntUserGroupId)?.TxtUserGroupName ?? "";
                 // Users without a user group get -1 as their group id, matching the "everybody" id
                 // used elsewhere.
-                long grpnId      = item.IntUserGroupId ?? -1;
+                long userGroupId      = item.IntUserGroupId ?? -1;
 
                 try
                 {
                     // A user whose entry cannot be built is logged and left out instead of ending
                     // the loop.
-                    ret.Add(item.ToSimpleGroupEntry(groupname, grpnId));
+                    ret.Add(item.ToSimpleGroupEntry(groupname, userGroupId));
                 }
                 catch (Exception e)
                 {

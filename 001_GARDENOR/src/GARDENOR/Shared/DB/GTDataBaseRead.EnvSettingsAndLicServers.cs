@@ -39,21 +39,21 @@ public abstract partial class GTDataBaseRead : GTDataBaseCacheQuery
 	/// </summary>
 	public override GARDENORLicServerDto GetCurrentLicServers()
 	{
-		GTTblUserGroupDto? usergr = GetUserGroupForCurrentUser();
-		if (usergr is not null && usergr.IntSystemEnvId.HasValue)
+		GTTblUserGroupDto? userGroup = GetUserGroupForCurrentUser();
+		if (userGroup is not null && userGroup.IntSystemEnvId.HasValue)
 		{
-			GARDENORLicServerDto? envLs = GetGardenorLicServer(usergr.IntSystemEnvId.Value);
+			GARDENORLicServerDto? envLs = GetGardenorLicServer(userGroup.IntSystemEnvId.Value);
 			if (envLs is not null)
 			{
 				return envLs;
 			}
 		}
-		GTTblComputergroupDto? cmpgr = GetComputerGroupForCurrentMachine();
-		if (cmpgr is null || !cmpgr.IntSystemEnvId.HasValue)
+		GTTblComputergroupDto? computerGroup = GetComputerGroupForCurrentMachine();
+		if (computerGroup is null || !computerGroup.IntSystemEnvId.HasValue)
 		{
 			return GetGardenorLicServer(1) ?? new GARDENORLicServerDto();
 		}
-		GARDENORLicServerDto? envLsCmp = GetGardenorLicServer(cmpgr.IntSystemEnvId.Value);
+		GARDENORLicServerDto? envLsCmp = GetGardenorLicServer(computerGroup.IntSystemEnvId.Value);
 		return envLsCmp ?? (GetGardenorLicServer(1) ?? new GARDENORLicServerDto());
 	}
 

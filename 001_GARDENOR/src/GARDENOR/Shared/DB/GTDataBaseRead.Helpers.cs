@@ -23,17 +23,17 @@ namespace GARDENOR.Shared.DB
                 if (prj.BlnUseGroups)
                 {
                     var userId = this.GetUserByName(userName).IntUserId;
-                    var groups = (from pgr in Cache.TblProjectrightsDto
-                        join pg in Cache.TblProjectgroupDto on pgr.IntProjectGroupId equals
+                    var groups = (from pr in Cache.TblProjectrightsDto
+                        join pg in Cache.TblProjectgroupDto on pr.IntProjectGroupId equals
                             pg.IntProjectGroupId
-                        join agu in Cache.TblAccessGroupUsageDto on pgr.IntProjectGroupId
+                        join agu in Cache.TblAccessGroupUsageDto on pr.IntProjectGroupId
                             equals agu.UserId
                         join agm in Cache.TblAccessGroupMembersDto on agu.GroupId equals agm
                             .IntGroupId
                         where
                             agu.UsageType == GTAccessGroupType.ProjectRights &&
                             agm.AccessType == GTAccessType.User &&
-                            agm.IntMemberId == userId && pgr.IntProjectId == prj.IntProjectId
+                            agm.IntMemberId == userId && pr.IntProjectId == prj.IntProjectId
                         select pg.TxtProjectGroupName);
                     // Distinct stops the same group name being added more than once when several
                     // access groups grant the user the same project group.

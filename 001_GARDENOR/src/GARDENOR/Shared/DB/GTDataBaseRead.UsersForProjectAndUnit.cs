@@ -1,8 +1,8 @@
 using GARDENOR.Shared.DB.DTO;
 using System.Collections.Generic;
 using System.Linq;
-using DopProjectTypeShared = GARDENOR.Shared.DApp.Generic.GTProjectType;
-using DopSUT = Shared.Enums.SUT;
+using GTProjectType = GARDENOR.Shared.DApp.Generic.GTProjectType;
+using SUT = Shared.Enums.SUT;
 using GTAccessGroupType = Shared.DB.Enums.GTAccessGroupType;
 using GTAccessType = Shared.DB.Enums.GTAccessType;
 
@@ -15,7 +15,7 @@ namespace GARDENOR.Shared.DB
         /// </summary>
         /// <param name="intProjectId"></param>
         /// <returns></returns>
-        public override IEnumerable<string> GetUsersForProject(long intProjectId, DopProjectTypeShared prjType)
+        public override IEnumerable<string> GetUsersForProject(long intProjectId, GTProjectType prjType)
         {
             // Without entities an empty list is returned even though the query itself reads only
             // the cache.
@@ -44,7 +44,7 @@ namespace GARDENOR.Shared.DB
                 .Where(a => a.a.a.agu.UsageType == GTAccessGroupType.ProjectRights
                          && a.a.agm.AccessType == GTAccessType.User
                          && a.a.a.pr.IntProjectId == intProjectId
-                         && a.a.a.pr.IntStatus == DopSUT.GTYesNo.Yes
+                         && a.a.a.pr.IntStatus == SUT.GTYesNo.Yes
                          && a.a.a.pr.ProjectType == prjType
                 )
                 .Select(a => a.u.TxtUserName.ToLower());

@@ -131,7 +131,7 @@ namespace GARDENOR.Shared.DB
             {
                 // Project rights are joined to access group usages through the project group id
                 // matching the usage's UserId, then to the group's members.
-                var categ = Cache.TblProjectrightsDto.Join(
+                var everyoneRights = Cache.TblProjectrightsDto.Join(
                             Cache.TblAccessGroupUsageDto,
                             pr => pr.IntProjectGroupId,
                             agu => agu.UserId,
@@ -150,7 +150,7 @@ namespace GARDENOR.Shared.DB
                                     a.agm.IntMemberId == -1)
                             .Select(a => a.a.agu.IntId);
 
-                return categ.Any();
+                return everyoneRights.Any();
             }
             catch
             {
