@@ -491,22 +491,22 @@ namespace GARDENOR.ViewModel
 
             // The global settings are read from row 1 and only fill the Global* properties, which
             // are never written back by this view model.
-            var glblSettings = GTDataBase.GetInstance().GetSystemEnv(1L);
+            var globalSettings = GTDataBase.GetInstance().GetSystemEnv(1L);
 
-            this.GlobalDataDir = glblSettings.SutData;
-            this.GlobalProeStdKey = glblSettings.ProeStdKey;
-            this.GlobalProeUserDir = glblSettings.ProeUserDir;
-            this.GlobalProeDir = glblSettings.ProeDir;
-            this.GlobalPtcWfCache = glblSettings.PtcWfCache;
-            this.GlobalPtcWfRoot = glblSettings.PtcWfRoot;
-            this.GlobalCreoAgentHome = glblSettings.CreoAgentHome;
-            this.GlobalMaxBorrowDuration = glblSettings.MaxLicBorrowDuration;
-            this.GlobalDefaultBorrowDuration = glblSettings.DefaultLicBorrowDuration;
+            this.GlobalDataDir = globalSettings.SutData;
+            this.GlobalProeStdKey = globalSettings.ProeStdKey;
+            this.GlobalProeUserDir = globalSettings.ProeUserDir;
+            this.GlobalProeDir = globalSettings.ProeDir;
+            this.GlobalPtcWfCache = globalSettings.PtcWfCache;
+            this.GlobalPtcWfRoot = globalSettings.PtcWfRoot;
+            this.GlobalCreoAgentHome = globalSettings.CreoAgentHome;
+            this.GlobalMaxBorrowDuration = globalSettings.MaxLicBorrowDuration;
+            this.GlobalDefaultBorrowDuration = globalSettings.DefaultLicBorrowDuration;
             this.PsfAggregationType = this._tblProject.PsfAggregationType;
             this.SyncBeforeProjectStart = this._tblProject.SyncBeforeProjectStart;
 
-            this.GlobalLicServer = GTDataBase.GetInstance().GetPtcLicServerById(glblSettings.PtcDefaultLicServer);
-            this.GlobalLicServerBehavior = glblSettings.PtcDefaultLicServerBehavior;
+            this.GlobalLicServer = GTDataBase.GetInstance().GetPtcLicServerById(globalSettings.PtcDefaultLicServer);
+            this.GlobalLicServerBehavior = globalSettings.PtcDefaultLicServerBehavior;
 
             InitToolTips(false);
             // From here on, property changes pass through ChangeSetting and Save and reach the

@@ -3,7 +3,7 @@ namespace Shared.DApp.Generic {
     /// Sort positions of automatic groups. Gaps leave room to insert new ones.
     /// </summary>
     internal class GTAutoGroupPositions {
-        public const int Csreo = 100;
+        public const int Creo = 100;
         public const int FreeStyle = 150;          
         public const int MathCad = 200;
         public const int Illustrate = 300;

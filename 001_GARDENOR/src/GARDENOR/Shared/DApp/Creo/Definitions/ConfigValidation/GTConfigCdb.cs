@@ -181,21 +181,21 @@ namespace GARDENOR.Shared.DApp.Creo.Definitions.ConfigValidation
     public class GTConfigValidationHolder
     {
         private static GTConfigValidationHolder _instance;
-        private readonly System.Collections.Concurrent.ConcurrentDictionary<string, GTConfigCdb> _cdps;
+        private readonly System.Collections.Concurrent.ConcurrentDictionary<string, GTConfigCdb> _cdbs;
 
         public static GTConfigValidationHolder Instance => _instance ?? (_instance = new GTConfigValidationHolder());
 
         private GTConfigValidationHolder()
         {
-            _cdps = new System.Collections.Concurrent.ConcurrentDictionary<string, GTConfigCdb>();
+            _cdbs = new System.Collections.Concurrent.ConcurrentDictionary<string, GTConfigCdb>();
         }
 
         public GTConfigCdb GetOrCreateValidationContext(string file)
         {
             // The argument is passed as a version name, and a failed load is cached as an empty
             // set.
-            if (!_cdps.ContainsKey(file)) _cdps[file] = new GTConfigCdb(file);
-            return _cdps[file];
+            if (!_cdbs.ContainsKey(file)) _cdbs[file] = new GTConfigCdb(file);
+            return _cdbs[file];
         }
     }
 }
