@@ -174,25 +174,25 @@ namespace cyrevo
         /// <summary>
         /// Only app, unit, project and user get alternative lists; other layers are dropped.
         /// </summary>
-        public static void CfgAltListFiller(GTConfigOption.AltVal _allts)
+        public static void CfgAltListFiller(GTConfigOption.AltVal altValue)
         {
             foreach (var entry in ConfigOptions.Collection)
             {
-                if (entry.Name == _allts.CfgName)
+                if (entry.Name == altValue.CfgName)
                 {
-                    switch (_allts.CfgLayer)
+                    switch (altValue.CfgLayer)
                     {
                         case ("app"):
-                            entry.AppAltValues.Add(_allts);
+                            entry.AppAltValues.Add(altValue);
                             break;
                         case ("unit"):
-                            entry.UnitAltValues.Add(_allts);
+                            entry.UnitAltValues.Add(altValue);
                             break;
                         case ("project"):
-                            entry.ProjectAltValues.Add(_allts);
+                            entry.ProjectAltValues.Add(altValue);
                             break;
                         case ("user"):
-                            entry.UserAltValues.Add(_allts);
+                            entry.UserAltValues.Add(altValue);
                             break;
                         default: break;
                     }

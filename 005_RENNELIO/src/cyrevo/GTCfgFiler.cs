@@ -103,17 +103,17 @@ namespace cyrevo
                     else if (line.Contains('=') && line.First() == ';' && !line.Substring(1, line.IndexOf("=")).Trim().StartsWith("*")) // "=" is in the line, first symbol is ";" and the name doesn't start with "*"
                     {
                         // creating a new AltVal object and feed it with Cfg Name, Value and Layer
-                        var _allts = new RENNELIO.UI.GTStartPage.GTConfigOption.AltVal();
+                        var altValue = new RENNELIO.UI.GTStartPage.GTConfigOption.AltVal();
                         string[] newStr = line.Split('=');
                         // Lines with a second '=' in the value are dropped, since Split must yield
                         // exactly two parts.
                         if (newStr.Count()==2)
                         {
-                            _allts.CfgName = newStr[0].Substring(1).Trim();
-                            _allts.CfgValue = newStr[1].Trim();
-                            _allts.CfgLayer = _lvlAbbr;
+                            altValue.CfgName = newStr[0].Substring(1).Trim();
+                            altValue.CfgValue = newStr[1].Trim();
+                            altValue.CfgLayer = _lvlAbbr;
 
-                            GTConfigHandler.CfgAltListFiller(_allts);
+                            GTConfigHandler.CfgAltListFiller(altValue);
 
 
 

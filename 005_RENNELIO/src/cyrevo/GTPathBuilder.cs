@@ -66,9 +66,9 @@ namespace cyrevo
         /// Expands every %name%, including names nested in values, and warns about blank or
         /// self-referencing variables. The result is lowercased.
         /// </summary>
-        public static string AmperCenter(string toRegExaggerate)
+        public static string AmperCenter(string value)
         {
-            var path = toRegExaggerate.ToLower();
+            var path = value.ToLower();
 
             try
             {
