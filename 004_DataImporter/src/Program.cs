@@ -152,10 +152,10 @@ namespace DataImporter
                 sharedMethods.logger("PLEASE NOTE: \"gtl_dataimporter_db_thumbnail_path\" was not set. Thumbnails will not be saved\r\n");
             }
 
-            funkCaller();
+            RunImport();
         }
 
-        private static void funkCaller()
+        private static void RunImport()
         {
             #region Logic
 
