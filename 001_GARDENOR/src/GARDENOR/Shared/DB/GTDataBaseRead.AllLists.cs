@@ -85,8 +85,7 @@ namespace GARDENOR.Shared.DB
                         usrGrp = string.Empty;
                     }
 
-                    var         k = x.ToSimpleGroupEntry(usrGrp,groupId);
-                    return k;
+                    return x.ToSimpleGroupEntry(usrGrp,groupId);
                 }).ToList());
             }
             catch
@@ -96,8 +95,7 @@ namespace GARDENOR.Shared.DB
                 allEntries.AddRange(Cache.TblUserDto.Select( x => x.ToSimpleGroupEntry("",groupId)).ToList());
             }
 
-            var res = allEntries;
-            return res;
+            return allEntries;
         }
 
         /// <inheritdoc />
@@ -202,13 +200,13 @@ namespace GARDENOR.Shared.DB
                 string groupname = this.Cache.TblUsergroupDto.Find(x => x.IntUserGroupId == item.IntUserGroupId)?.TxtUserGroupName ?? "";
                 // Users without a user group get -1 as their group id, matching the "everybody" id
                 // used elsewhere.
-                long grpnId      = item.IntUserGroupId ?? -1;
+                long userGroupId      = item.IntUserGroupId ?? -1;
 
                 try
                 {
                     // A user whose entry cannot be built is logged and left out instead of ending
                     // the loop.
-                    ret.Add(item.ToSimpleGroupEntry(groupname, grpnId));
+                    ret.Add(item.ToSimpleGroupEntry(groupname, userGroupId));
                 }
                 catch (Exception e)
                 {
