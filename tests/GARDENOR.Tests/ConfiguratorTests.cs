@@ -286,6 +286,9 @@ namespace GARDENOR.Tests
             usage.FetchData(group.IntRightGroupId, GTAccessGroupType.UserRights);
             usage.AccessGroup = usage.AccessGroups.Single(x => x.IntId == role.IntId);
             GTUserGroupEntryViewModel.OnAddNamedUserToGroup(_db.GetUserByName("anna").IntUserId, role.IntId);
+            // A computer member whose id is bob's user id gives bob nothing.
+            _db.ImportCmps(new[] { new GTImportCmp { COMPUTERNAME = "PC-1" }, new GTImportCmp { COMPUTERNAME = "PC-2" } });
+            GTUserGroupEntryViewModel.OnAddNamedComputerToGroup(_db.GetAllComputer().Single(x => x.IntComputerId == _db.GetUserByName("bob").IntUserId).IntComputerId, role.IntId);
             Reopen();
 
             var anna = new GTUserRightDetailsViewModel(_db.GetUserByName("anna").IntUserId);

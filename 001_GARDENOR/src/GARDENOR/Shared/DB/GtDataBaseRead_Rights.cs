@@ -26,6 +26,7 @@ namespace GARDENOR.Shared.DB
                        join rrg in Cache.TblRightRightGroupAssociationDto on agu.UserId equals rrg.IntRightGroupId
                        where
                        agu.UsageType == GTAccessGroupType.UserRights &&
+                       agm.AccessType == GTAccessType.User &&
                        (string.Equals(u.TxtUserName, userName, StringComparison.OrdinalIgnoreCase) ||
                         new System.Text.RegularExpressions.Regex("^" + u.TxtUserName + "$").Matches(userName).Count > 0 )
                             select rrg).ToList();
