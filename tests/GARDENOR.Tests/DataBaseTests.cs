@@ -100,6 +100,24 @@ namespace GARDENOR.Tests
             Assert.False(GTRightUtil.EveryoneHasProjectRights(project.IntProjectId, GTProjectType.Creo));
             Assert.Empty(_db.GetProjectForUser("bob"));
             Assert.Equal(new[] { "Restricted" }, _db.GetProjectForUser("anna").SelectMany(x => x.Value).Select(x => x.TxtProjectName));
+
+            // A table that cannot be read while the database loads is read again on its next use.
+            RenameTable("TblAccessGroupMember", "TblAway");
+            Reopen();
+            RenameTable("TblAway", "TblAccessGroupMember");
+            Assert.True(GTRightUtil.UserHasProjectRights(project.IntProjectId, GTProjectType.Creo, "anna"));
+        }
+
+        private void RenameTable(string from, string to)
+        {
+            var password = (string)typeof(GTAbstractDataBase).GetField("Pwd", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            using (var connection = new SQLiteConnection("Data Source=" + _db.DatabasePath + ";Password=" + password))
+            using (var command = connection.CreateCommand())
+            {
+                connection.Open();
+                command.CommandText = "ALTER TABLE " + from + " RENAME TO " + to;
+                command.ExecuteNonQuery();
+            }
         }
 
         [Fact]

@@ -11,9 +11,9 @@ namespace GARDENOR.Shared.DB {
     /// <summary>
     /// Each method reads one whole table with no filter and no ordering, so rows come in whatever
     /// order the provider returns them. All methods share the same shape: load without tracking,
-    /// materialise, map to a DTO list, fall back to an empty list (the right group and user
-    /// caches log the error first). A new table is added by copying
-    /// a method and changing the set and the two list types.
+    /// materialise, map to a DTO list, on failure log the error and return null (the licence
+    /// server cache returns an empty list). A new table is added by copying a method and changing
+    /// the set and the two list types.
     /// </summary>
     public class GTCacheQueriesNonTracking : IGTDataBaseCache {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
@@ -27,7 +27,7 @@ namespace GARDENOR.Shared.DB {
         /// <summary>
         /// No null check is made here. A null db fails only inside each method's try, where the
         /// error is caught, so the instance is created without complaint and every cache comes back
-        /// empty.
+        /// null.
         /// </summary>
         public GTCacheQueriesNonTracking(GTAbstractDataBase db) {
             _db = db;
@@ -40,59 +40,66 @@ namespace GARDENOR.Shared.DB {
                 // anything read here. ToList runs the query inside the try, so query and
                 // connection errors are caught along with mapping errors.
                 return GTAbstractDataBase.MapTo<List<GTTblAccessGroup>, List<GTTblAccessGroupDto>>(_db.Entities.TblAccessGroup.AsNoTracking().ToList());
-            } catch {
+            } catch (Exception e) {
                 // Any failure, whether a missing table, a lost connection or a bad mapping, ends
-                // here with an empty list. Callers therefore cannot tell a failed load from an
-                // empty table. The same holds for every method below.
-                return new List<GTTblAccessGroupDto>(0);
+                // here with null, so GTDataBaseCache keeps no empty table in its place and reads it
+                // again on its next use. The same holds for every method below.
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblAccessGroupUsageDto> CreateAccessGroupUsagesCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblAccessGroupUsage>, List<GTTblAccessGroupUsageDto>>(_db.Entities.TblAccessGroupUsage.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblAccessGroupUsageDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblComputerDto> CreateComputerCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblComputer>, List<GTTblComputerDto>>(_db.Entities.TblComputer.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblComputerDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblComputergroupDto> CreateComputerGroupsCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblComputerGroup>, List<GTTblComputergroupDto>>(_db.Entities.TblComputergroup.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblComputergroupDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTCreoLicFilesDto> CreateCreoLicFilesCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblCreoLicFiles>, List<GTCreoLicFilesDto>>(_db.Entities.TblCreoLicFiles.AsNoTracking().ToList());
-            } catch {
-                return new List<GTCreoLicFilesDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTCreoLicServerDto> CreateCreoLicServerCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblCreoLicServer>, List<GTCreoLicServerDto>>(_db.Entities.TblCreoLicServer.AsNoTracking().ToList());
-            } catch {
-                return new List<GTCreoLicServerDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblCustomProjectGroupAssociationDto> CreateCustomProjectGroupAssociationDtoCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblCustomProjectGroupAssociation>, List<GTTblCustomProjectGroupAssociationDto>>(_db.Entities.TblCustomProjectGroupAssociation.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblCustomProjectGroupAssociationDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -101,24 +108,27 @@ namespace GARDENOR.Shared.DB {
                 // The set read here is TblCustomProjectGroup. Its rows are GTTblProjectGrouping
                 // entities, the source type this mapping expects.
                 return GTAbstractDataBase.MapTo<List<GTTblProjectGrouping>, List<GTProjectGroupingDto>>(_db.Entities.TblCustomProjectGroup.AsNoTracking().ToList());
-            } catch {
-                return new List<GTProjectGroupingDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTFreeStyleProjectDto> CreateFreeStyleProjectDtoCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblFreeStyleProject>, List<GTFreeStyleProjectDto>>(_db.Entities.TblFreeStyleProject.AsNoTracking().ToList());
-            } catch {
-                return new List<GTFreeStyleProjectDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblAccessGroupMemberDto> CreateGroupMembersCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblAccessGroupMember>, List<GTTblAccessGroupMemberDto>>(_db.Entities.TblAccessGroupMembers.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblAccessGroupMemberDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -133,8 +143,9 @@ namespace GARDENOR.Shared.DB {
         public List<GTTblGardenorStatusDto> CreateGardenorStatiCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblGardenorStatus>, List<GTTblGardenorStatusDto>>(_db.Entities.TblGardenorStatus.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblGardenorStatusDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -144,8 +155,9 @@ namespace GARDENOR.Shared.DB {
                 // methods return whatever MapTo returns, null included.
                 return GTAbstractDataBase.MapTo<List<GTLdapQuery>, List<GTLdapQueryDto>>(_db.Entities.TblLdapQuery.AsNoTracking().ToList()) ??
                        new List<GTLdapQueryDto>();
-            } catch {
-                return new List<GTLdapQueryDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -154,48 +166,54 @@ namespace GARDENOR.Shared.DB {
                 // The set read here is TblMultiUnitAggregation. Its rows are GTTblMultiUnitUnit
                 // entities, the source type this mapping expects.
                 return GTAbstractDataBase.MapTo<List<GTTblMultiUnitUnit>, List<GTMultiUnitAggregationDto>>(_db.Entities.TblMultiUnitAggregation.AsNoTracking().ToList());
-            } catch {
-                return new List<GTMultiUnitAggregationDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblProjectEnvAddDto> CreateProjectenvaddCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblProjectEnvAdd>, List<GTTblProjectEnvAddDto>>(_db.Entities.TblProjectenvadd.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblProjectEnvAddDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblProjectGroupDto> CreateProjectGroupCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblProjectGroup>, List<GTTblProjectGroupDto>>(_db.Entities.TblProjectgroup.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblProjectGroupDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblProjectGroupDetailsDto> CreateProjectGroupDetailsCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblProjectGroupDetails>, List<GTTblProjectGroupDetailsDto>>(_db.Entities.TblProjectgroupdetails.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblProjectGroupDetailsDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblProjectRightsDto> CreateProjectRightsCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblProjectRights>, List<GTTblProjectRightsDto>>(_db.Entities.TblProjectrights.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblProjectRightsDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTCreoProjectDto> CreateProjectsCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblProject>, List<GTCreoProjectDto>>(_db.Entities.TblProject.AsNoTracking().ToList());
-            } catch {
-                return new List<GTCreoProjectDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -204,39 +222,43 @@ namespace GARDENOR.Shared.DB {
                 return GTAbstractDataBase.MapTo<List<GTRightGroups>, List<GTRightGroupsDto>>(_db.Entities.TblRightGroup.AsNoTracking().ToList());
             } catch (Exception e) {
                 Logger.Error(e);
-                return new List<GTRightGroupsDto>(0);
+                return null;
             }
         }
 
         public List<GTRightRightGroupAssociationDto> CreateRightGroupsRightsCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTRightRightGroupAssociation>, List<GTRightRightGroupAssociationDto>>(_db.Entities.TblRightRightGroupAssociation.AsNoTracking().ToList());
-            } catch {
-                return new List<GTRightRightGroupAssociationDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTShadowUserDto> CreateShadowUsersCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTShadowUser>, List<GTShadowUserDto>>(_db.Entities.TblShadowUser.AsNoTracking().ToList());
-            } catch {
-                return new List<GTShadowUserDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTSyncServerDto> CreateSyncServerCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTSyncServer>, List<GTSyncServerDto>>(_db.Entities.TblSyncserver.AsNoTracking().ToList());
-            } catch {
-                return new List<GTSyncServerDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTSyncServerEnvRelationDto> CreateSyncServerRelationCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTSyncServerEnvRelation>, List<GTSyncServerEnvRelationDto>>(_db.Entities.TblSyncserverenvrelation.AsNoTracking().ToList());
-            } catch {
-                return new List<GTSyncServerEnvRelationDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -244,40 +266,45 @@ namespace GARDENOR.Shared.DB {
             try {
                 // This set is named SyncServerUsage, without the Tbl prefix the other sets carry.
                 return GTAbstractDataBase.MapTo<List<GTSyncServerUsage>, List<GTSyncServerUsageDto>>(_db.Entities.SyncServerUsage.AsNoTracking().ToList());
-            } catch {
-                return new List<GTSyncServerUsageDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblSystemEnvAddDto> CreateSystemEnvAddCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblSystemEnvAdd>, List<GTTblSystemEnvAddDto>>(_db.Entities.TblSystemenvadd.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblSystemEnvAddDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblSystemEnvDto> CreateSystemEnvCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblSystemEnv>, List<GTTblSystemEnvDto>>(_db.Entities.TblSystemenv.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblSystemEnvDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTTblPsfFileAggregationDto> CreateTblPsfFileGroupAggregationCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblPsfFileAggregation>, List<GTTblPsfFileAggregationDto>>(_db.Entities.TblPsfFileAggregation.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblPsfFileAggregationDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTUnitDto> CreateUnitsCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTUnit>, List<GTUnitDto>>(_db.Entities.TblUnit.AsNoTracking().ToList());
-            } catch {
-                return new List<GTUnitDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -286,23 +313,25 @@ namespace GARDENOR.Shared.DB {
                 return GTAbstractDataBase.MapTo<List<GTTblUser>, List<GTTblUserDto>>(_db.Entities.TblUser.AsNoTracking().ToList());
             } catch (Exception e) {
                 Logger.Error(e);
-                return new List<GTTblUserDto>(0);
+                return null;
             }
         }
 
         public List<GTTblUserGroupDto> CreateUserGroupCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTTblUserGroup>, List<GTTblUserGroupDto>>(_db.Entities.TblUsergroup.AsNoTracking().ToList());
-            } catch {
-                return new List<GTTblUserGroupDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
 
         public List<GTUserRightGroupAssociationDto> CreateUserRightGroupsCache() {
             try {
                 return GTAbstractDataBase.MapTo<List<GTUserRightGroupAssociation>, List<GTUserRightGroupAssociationDto>>(_db.Entities.TblUserRightGroupAssociation.AsNoTracking().ToList());
-            } catch {
-                return new List<GTUserRightGroupAssociationDto>(0);
+            } catch (Exception e) {
+                Logger.Error(e);
+                return null;
             }
         }
     }

@@ -17,7 +17,7 @@ namespace GARDENOR.Shared.DB
 
         /// <summary>
         /// Each field stays null until its property is first read or the database reports loaded;
-        /// null means the table has not been fetched yet.
+        /// null means the table has not been fetched yet or its last fetch failed.
         /// </summary>
         private List<GTSyncServerUsageDto> _syncServerUsageDto;
         private List<GTTblAccessGroupDto> _tblAccessGroupDto;
@@ -56,13 +56,14 @@ namespace GARDENOR.Shared.DB
 
         /// <summary>
         /// Each getter fetches its table only while the field is null, so a setter given null makes
-        /// the next read fetch again.
+        /// the next read fetch again. A failed fetch leaves the field null and that read gets an
+        /// empty list.
         /// </summary>
         public List<GTTblCustomProjectGroupAssociationDto> CustomProjectGroupAssociationDto
         {
             // Reads on two threads at once can both see null and both fetch; the last assignment
             // wins and no lock guards this.
-            get => _tblCustomProjectGroupAssociationDto ?? (_tblCustomProjectGroupAssociationDto = GTDataBase.GetCacheCreate().CreateCustomProjectGroupAssociationDtoCache());
+            get => _tblCustomProjectGroupAssociationDto ?? (_tblCustomProjectGroupAssociationDto = GTDataBase.GetCacheCreate().CreateCustomProjectGroupAssociationDtoCache()) ?? new List<GTTblCustomProjectGroupAssociationDto>();
             // A setter replaces the cached list without touching the database, so the value stays
             // until the next database loaded message.
             set => _tblCustomProjectGroupAssociationDto = value;
@@ -70,67 +71,67 @@ namespace GARDENOR.Shared.DB
 
         public List<GTMultiUnitAggregationDto> MultiUnitAggregationDto
         {
-            get => _tblMultiUnitAggregationDto ?? (_tblMultiUnitAggregationDto = GTDataBase.GetCacheCreate().CreateMultiUnitUnitAggregationDtoCache());
+            get => _tblMultiUnitAggregationDto ?? (_tblMultiUnitAggregationDto = GTDataBase.GetCacheCreate().CreateMultiUnitUnitAggregationDtoCache()) ?? new List<GTMultiUnitAggregationDto>();
             set => _tblMultiUnitAggregationDto = value;
         }
 
         public List<GTProjectGroupingDto> ProjectGroupingDto
         {
-            get => _tblCustomProjectGroupDto ?? (_tblCustomProjectGroupDto = GTDataBase.GetCacheCreate().CreateProjectGroupingCache());
+            get => _tblCustomProjectGroupDto ?? (_tblCustomProjectGroupDto = GTDataBase.GetCacheCreate().CreateProjectGroupingCache()) ?? new List<GTProjectGroupingDto>();
             set => _tblCustomProjectGroupDto = value;
         }
 
         public List<GTSyncServerUsageDto> SyncServerUsageDto
         {
-            get => _syncServerUsageDto ?? (_syncServerUsageDto = GTDataBase.GetCacheCreate().CreateSyncServerUsageCache());
+            get => _syncServerUsageDto ?? (_syncServerUsageDto = GTDataBase.GetCacheCreate().CreateSyncServerUsageCache()) ?? new List<GTSyncServerUsageDto>();
             set => _syncServerUsageDto = value;
         }
 
         public List<GTTblAccessGroupDto> TblAccessGroupDto
         {
-            get => _tblAccessGroupDto ?? (_tblAccessGroupDto = GTDataBase.GetCacheCreate().CreateAccessGroupsCache());
+            get => _tblAccessGroupDto ?? (_tblAccessGroupDto = GTDataBase.GetCacheCreate().CreateAccessGroupsCache()) ?? new List<GTTblAccessGroupDto>();
             set => _tblAccessGroupDto = value;
         }
 
         public List<GTTblAccessGroupMemberDto> TblAccessGroupMembersDto
         {
-            get => _tblAccessGroupMembersDto ?? (_tblAccessGroupMembersDto = GTDataBase.GetCacheCreate().CreateGroupMembersCache());
+            get => _tblAccessGroupMembersDto ?? (_tblAccessGroupMembersDto = GTDataBase.GetCacheCreate().CreateGroupMembersCache()) ?? new List<GTTblAccessGroupMemberDto>();
             set => _tblAccessGroupMembersDto = value;
         }
 
         public List<GTTblAccessGroupUsageDto> TblAccessGroupUsageDto
         {
-            get => _tblAccessGroupUsageDto ?? (_tblAccessGroupUsageDto = GTDataBase.GetCacheCreate().CreateAccessGroupUsagesCache());
+            get => _tblAccessGroupUsageDto ?? (_tblAccessGroupUsageDto = GTDataBase.GetCacheCreate().CreateAccessGroupUsagesCache()) ?? new List<GTTblAccessGroupUsageDto>();
             set => _tblAccessGroupUsageDto = value;
         }
 
         public List<GTTblComputerDto> TblComputerDto
         {
-            get => _tblComputerDto ?? (_tblComputerDto = GTDataBase.GetCacheCreate().CreateComputerCache());
+            get => _tblComputerDto ?? (_tblComputerDto = GTDataBase.GetCacheCreate().CreateComputerCache()) ?? new List<GTTblComputerDto>();
             set => _tblComputerDto = value;
         }
 
         public List<GTTblComputergroupDto> TblComputergroupDto
         {
-            get => _tblComputergroupDto ?? (_tblComputergroupDto = GTDataBase.GetCacheCreate().CreateComputerGroupsCache());
+            get => _tblComputergroupDto ?? (_tblComputergroupDto = GTDataBase.GetCacheCreate().CreateComputerGroupsCache()) ?? new List<GTTblComputergroupDto>();
             set => _tblComputergroupDto = value;
         }
 
         public List<GTCreoLicFilesDto> TblCreoLicFilesDto
         {
-            get => _tblCreoLicFiles ?? (_tblCreoLicFiles = GTDataBase.GetCacheCreate().CreateCreoLicFilesCache());
+            get => _tblCreoLicFiles ?? (_tblCreoLicFiles = GTDataBase.GetCacheCreate().CreateCreoLicFilesCache()) ?? new List<GTCreoLicFilesDto>();
             set => _tblCreoLicFiles = value;
         }
 
         public List<GTCreoLicServerDto> TblCreoLicServerDto
         {
-            get => _tblCreoLicServer ?? (_tblCreoLicServer = GTDataBase.GetCacheCreate().CreateCreoLicServerCache());
+            get => _tblCreoLicServer ?? (_tblCreoLicServer = GTDataBase.GetCacheCreate().CreateCreoLicServerCache()) ?? new List<GTCreoLicServerDto>();
             set => _tblCreoLicServer = value;
         }
 
         public List<GTFreeStyleProjectDto> TblFreeStyleProjectDto
         {
-            get => _tblFreeStyleProjectDto ?? (_tblFreeStyleProjectDto = GTDataBase.GetCacheCreate().CreateFreeStyleProjectDtoCache());
+            get => _tblFreeStyleProjectDto ?? (_tblFreeStyleProjectDto = GTDataBase.GetCacheCreate().CreateFreeStyleProjectDtoCache()) ?? new List<GTFreeStyleProjectDto>();
             set => _tblFreeStyleProjectDto = value;
         }
 
@@ -142,13 +143,13 @@ namespace GARDENOR.Shared.DB
 
         public List<GTTblGardenorStatusDto> TblGardenorStatusDto
         {
-            get => _tblGardenorStatusDto ?? (_tblGardenorStatusDto = GTDataBase.GetCacheCreate().CreateGardenorStatiCache());
+            get => _tblGardenorStatusDto ?? (_tblGardenorStatusDto = GTDataBase.GetCacheCreate().CreateGardenorStatiCache()) ?? new List<GTTblGardenorStatusDto>();
             set => _tblGardenorStatusDto = value;
         }
 
         public List<GTLdapQueryDto> TblLdapQueryDto
         {
-            get => _tblLdapQueryDto ?? (_tblLdapQueryDto = GTDataBase.GetCacheCreate().CreateLdapQueryCache());
+            get => _tblLdapQueryDto ?? (_tblLdapQueryDto = GTDataBase.GetCacheCreate().CreateLdapQueryCache()) ?? new List<GTLdapQueryDto>();
             set => _tblLdapQueryDto = value;
         }
 
@@ -158,79 +159,79 @@ namespace GARDENOR.Shared.DB
         /// </summary>
         public List<GTCreoProjectDto> TblProjectDto
         {
-            get => _tblProjectDto ?? (_tblProjectDto = GTDataBase.GetCacheCreate().CreateProjectsCache());
+            get => _tblProjectDto ?? (_tblProjectDto = GTDataBase.GetCacheCreate().CreateProjectsCache()) ?? new List<GTCreoProjectDto>();
             set => _tblProjectDto = value;
         }
 
         public List<GTTblProjectEnvAddDto> TblProjectenvaddDto
         {
-            get => _tblProjectenvaddDto ?? (_tblProjectenvaddDto = GTDataBase.GetCacheCreate().CreateProjectenvaddCache());
+            get => _tblProjectenvaddDto ?? (_tblProjectenvaddDto = GTDataBase.GetCacheCreate().CreateProjectenvaddCache()) ?? new List<GTTblProjectEnvAddDto>();
             set => _tblProjectenvaddDto = value;
         }
 
         public List<GTTblProjectGroupDetailsDto> TblProjectgroupdetailsDto
         {
-            get => _tblProjectgroupdetailsDto ?? (_tblProjectgroupdetailsDto = GTDataBase.GetCacheCreate().CreateProjectGroupDetailsCache());
+            get => _tblProjectgroupdetailsDto ?? (_tblProjectgroupdetailsDto = GTDataBase.GetCacheCreate().CreateProjectGroupDetailsCache()) ?? new List<GTTblProjectGroupDetailsDto>();
             set => _tblProjectgroupdetailsDto = value;
         }
 
         public List<GTTblProjectGroupDto> TblProjectgroupDto
         {
-            get => _tblProjectgroupDto ?? (_tblProjectgroupDto = GTDataBase.GetCacheCreate().CreateProjectGroupCache());
+            get => _tblProjectgroupDto ?? (_tblProjectgroupDto = GTDataBase.GetCacheCreate().CreateProjectGroupCache()) ?? new List<GTTblProjectGroupDto>();
             set => _tblProjectgroupDto = value;
         }
 
         public List<GTTblProjectRightsDto> TblProjectrightsDto
         {
-            get => _tblProjectrightsDto ?? (_tblProjectrightsDto = GTDataBase.GetCacheCreate().CreateProjectRightsCache());
+            get => _tblProjectrightsDto ?? (_tblProjectrightsDto = GTDataBase.GetCacheCreate().CreateProjectRightsCache()) ?? new List<GTTblProjectRightsDto>();
             set => _tblProjectrightsDto = value;
         }
 
         public List<GTTblPsfFileAggregationDto> TblPsfFileGroupAggregationDto
         {
-            get => _tblPsfFileGroupAggregationDto ?? (_tblPsfFileGroupAggregationDto = GTDataBase.GetCacheCreate().CreateTblPsfFileGroupAggregationCache());
+            get => _tblPsfFileGroupAggregationDto ?? (_tblPsfFileGroupAggregationDto = GTDataBase.GetCacheCreate().CreateTblPsfFileGroupAggregationCache()) ?? new List<GTTblPsfFileAggregationDto>();
             set => _tblPsfFileGroupAggregationDto = value;
         }
 
         public List<GTRightGroupsDto> TblRightGroupDto
         {
-            get => _tblRightGroupDto ?? (_tblRightGroupDto = GTDataBase.GetCacheCreate().CreateRightGroupsCache());
+            get => _tblRightGroupDto ?? (_tblRightGroupDto = GTDataBase.GetCacheCreate().CreateRightGroupsCache()) ?? new List<GTRightGroupsDto>();
             set => _tblRightGroupDto = value;
         }
 
         public List<GTRightRightGroupAssociationDto> TblRightRightGroupAssociationDto
         {
-            get => _tblRightRightGroupAssociationDto ?? (_tblRightRightGroupAssociationDto = GTDataBase.GetCacheCreate().CreateRightGroupsRightsCache());
+            get => _tblRightRightGroupAssociationDto ?? (_tblRightRightGroupAssociationDto = GTDataBase.GetCacheCreate().CreateRightGroupsRightsCache()) ?? new List<GTRightRightGroupAssociationDto>();
             set => _tblRightRightGroupAssociationDto = value;
         }
 
         public List<GTShadowUserDto> TblShadowUserDto
         {
-            get => _tblShadowUserDto ?? (_tblShadowUserDto = GTDataBase.GetCacheCreate().CreateShadowUsersCache());
+            get => _tblShadowUserDto ?? (_tblShadowUserDto = GTDataBase.GetCacheCreate().CreateShadowUsersCache()) ?? new List<GTShadowUserDto>();
             set => _tblShadowUserDto = value;
         }
 
         public List<GTSyncServerDto> TblSyncserverDto
         {
-            get => _tblSyncserverDto ?? (_tblSyncserverDto = GTDataBase.GetCacheCreate().CreateSyncServerCache());
+            get => _tblSyncserverDto ?? (_tblSyncserverDto = GTDataBase.GetCacheCreate().CreateSyncServerCache()) ?? new List<GTSyncServerDto>();
             set => _tblSyncserverDto = value;
         }
 
         public List<GTSyncServerEnvRelationDto> TblSyncserverenvrelationDto
         {
-            get => _tblSyncserverenvrelationDto ?? (_tblSyncserverenvrelationDto = GTDataBase.GetCacheCreate().CreateSyncServerRelationCache());
+            get => _tblSyncserverenvrelationDto ?? (_tblSyncserverenvrelationDto = GTDataBase.GetCacheCreate().CreateSyncServerRelationCache()) ?? new List<GTSyncServerEnvRelationDto>();
             set => _tblSyncserverenvrelationDto = value;
         }
 
         public List<GTTblSystemEnvAddDto> TblSystemenvaddDto
         {
-            get => _tblSystemenvaddDto ?? (_tblSystemenvaddDto = GTDataBase.GetCacheCreate().CreateSystemEnvAddCache());
+            get => _tblSystemenvaddDto ?? (_tblSystemenvaddDto = GTDataBase.GetCacheCreate().CreateSystemEnvAddCache()) ?? new List<GTTblSystemEnvAddDto>();
             set => _tblSystemenvaddDto = value;
         }
 
         public List<GTTblSystemEnvDto> TblSystemenvDto
         {
-            get => _tblSystemenvDto ?? (_tblSystemenvDto = GTDataBase.GetCacheCreate().CreateSystemEnvCache());
+            get => _tblSystemenvDto ?? (_tblSystemenvDto = GTDataBase.GetCacheCreate().CreateSystemEnvCache()) ?? new List<GTTblSystemEnvDto>();
             set => _tblSystemenvDto = value;
         }
 
@@ -243,25 +244,25 @@ namespace GARDENOR.Shared.DB
         public List<GTUnitDto> TblUnitDto
         {
             // Like the others, this list is kept until a database loaded message replaces it.
-            get => _tblUnitDto ?? (_tblUnitDto = GTDataBase.GetCacheCreate().CreateUnitsCache());
+            get => _tblUnitDto ?? (_tblUnitDto = GTDataBase.GetCacheCreate().CreateUnitsCache()) ?? new List<GTUnitDto>();
             set => _tblUnitDto = value;
         }
 
         public List<GTTblUserDto> TblUserDto
         {
-            get => _tblUserDto ?? (_tblUserDto = GTDataBase.GetCacheCreate().CreateUserCache());
+            get => _tblUserDto ?? (_tblUserDto = GTDataBase.GetCacheCreate().CreateUserCache()) ?? new List<GTTblUserDto>();
             set => _tblUserDto = value;
         }
 
         public List<GTTblUserGroupDto> TblUsergroupDto
         {
-            get => _tblUsergroupDto ?? (_tblUsergroupDto = GTDataBase.GetCacheCreate().CreateUserGroupCache());
+            get => _tblUsergroupDto ?? (_tblUsergroupDto = GTDataBase.GetCacheCreate().CreateUserGroupCache()) ?? new List<GTTblUserGroupDto>();
             set => _tblUsergroupDto = value;
         }
 
         public List<GTUserRightGroupAssociationDto> TblUserRightGroupAssociationDto
         {
-            get => _tblUserRightGroupAssociationDto ?? (_tblUserRightGroupAssociationDto =GTDataBase.GetCacheCreate().CreateUserRightGroupsCache());
+            get => _tblUserRightGroupAssociationDto ?? (_tblUserRightGroupAssociationDto =GTDataBase.GetCacheCreate().CreateUserRightGroupsCache()) ?? new List<GTUserRightGroupAssociationDto>();
             set => _tblUserRightGroupAssociationDto = value;
         }
 
@@ -309,8 +310,8 @@ namespace GARDENOR.Shared.DB
             _tblSyncserverenvrelationDto = GTDataBase.GetCacheCreate().CreateSyncServerRelationCache();
             _tblSystemenvDto = GTDataBase.GetCacheCreate().CreateSystemEnvCache();
             _tblSystemenvaddDto = GTDataBase.GetCacheCreate().CreateSystemEnvAddCache();
-            // A failure in any fetch stops this method, leaving the earlier tables new and the
-            // later ones from before the message.
+            // A failed fetch leaves its field null, so that table is fetched again on its next
+            // read.
             _tblUserDto = GTDataBase.GetCacheCreate().CreateUserCache();
             _tblUsergroupDto = GTDataBase.GetCacheCreate().CreateUserGroupCache();
             _tblFreeStyleProjectDto = GTDataBase.GetCacheCreate().CreateFreeStyleProjectDtoCache();

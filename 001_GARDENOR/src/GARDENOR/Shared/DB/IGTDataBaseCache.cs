@@ -6,7 +6,8 @@ using Shared.DB.Model;
 namespace GARDENOR.Shared.DB {
    /// <summary>
    /// Each Create method returns a fresh list of DTOs, one for each table or relation, to be held
-   /// as a cache.
+   /// as a cache, or null when the table cannot be read (the licence server cache then gives an
+   /// empty list).
    /// </summary>
    public interface IGTDataBaseCache {
       #region DB
