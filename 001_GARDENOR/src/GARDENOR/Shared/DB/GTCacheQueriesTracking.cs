@@ -10,9 +10,9 @@ namespace GARDENOR.Shared.DB
 {
     /// <summary>
     /// Every Create method reads one whole table, maps the rows to DTOs with
-    /// GTAbstractDataBase.MapTo and returns an empty list if reading or mapping throws. Callers
-    /// therefore cannot tell a failed read from an empty table; the right group and user caches
-    /// log the error. Rows are read straight from the DbSet without AsNoTracking, so the context
+    /// GTAbstractDataBase.MapTo, and logs the error and returns null if reading or mapping throws,
+    /// so a failed read is not cached as an empty table (the licence server cache returns an
+    /// empty list). Rows are read straight from the DbSet without AsNoTracking, so the context
     /// tracks every entity loaded here.
     /// </summary>
     public class GTCacheQueriesTracking : IGTDataBaseCache
@@ -31,7 +31,7 @@ namespace GARDENOR.Shared.DB
         public GTCacheQueriesTracking(GTAbstractDataBase db)
         {
             // db is not checked for null. A null shows up later as an exception inside each Create
-            // method's try block, and that method then returns an empty list.
+            // method's try block, and that method then returns null.
             _db = db;
         }
 
@@ -46,11 +46,12 @@ namespace GARDENOR.Shared.DB
                 // caught along with mapping errors. MapTo receives rows that are already loaded.
                 return GTAbstractDataBase.MapTo<List<GTTblAccessGroup>, List<GTTblAccessGroupDto>>(_db.Entities.TblAccessGroup.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                // This is a new empty list on every call, so a caller that adds to it does not
-                // affect later calls.
-                return new List<GTTblAccessGroupDto>(0);
+                // Null, not an empty list: GTDataBaseCache keeps nothing and reads the table again
+                // on its next use.
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -63,9 +64,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTTblAccessGroupUsage>, List<GTTblAccessGroupUsageDto>>(_db.Entities.TblAccessGroupUsage.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblAccessGroupUsageDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -81,9 +83,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTTblCustomProjectGroupAssociation>, List<GTTblCustomProjectGroupAssociationDto>>(
                 _db.Entities.TblCustomProjectGroupAssociation.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblCustomProjectGroupAssociationDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -99,10 +102,11 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTTblProjectGrouping>,
                     List<GTProjectGroupingDto>>(_db.Entities.TblCustomProjectGroup.ToList());
             }
-            catch
+            catch (Exception e)
             {
 
-                return new List<GTProjectGroupingDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -115,9 +119,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTTblComputer>, List<GTTblComputerDto>>(_db.Entities.TblComputer.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblComputerDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -130,9 +135,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTTblComputerGroup>, List<GTTblComputergroupDto>>(_db.Entities.TblComputergroup.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblComputergroupDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -145,9 +151,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTTblCreoLicFiles>, List<GTCreoLicFilesDto>>(_db.Entities.TblCreoLicFiles.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTCreoLicFilesDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -160,9 +167,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTTblCreoLicServer>, List<GTCreoLicServerDto>>(_db.Entities.TblCreoLicServer.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTCreoLicServerDto>(0);
+                Logger.Error(e);
+                return null;
             }
 
         }
@@ -177,9 +185,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTTblFreeStyleProject>,
                     List<GTFreeStyleProjectDto>>(_db.Entities.TblFreeStyleProject.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTFreeStyleProjectDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -194,9 +203,10 @@ namespace GARDENOR.Shared.DB
                 // this class.
                 return GTAbstractDataBase.MapTo<List<GTTblAccessGroupMember>, List<GTTblAccessGroupMemberDto>>(_db.Entities.TblAccessGroupMembers.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblAccessGroupMemberDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
         /// <summary>
@@ -223,9 +233,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTTblGardenorStatus>, List<GTTblGardenorStatusDto>>(_db.Entities.TblGardenorStatus.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblGardenorStatusDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -243,16 +254,17 @@ namespace GARDENOR.Shared.DB
                           _db.Entities.TblLdapQuery.ToList()) ?? new List<GTLdapQueryDto>();
 
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTLdapQueryDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
         /// <summary>
         /// Reads TblMultiUnitAggregation, maps its GTTblMultiUnitUnit rows into
-        /// GTMultiUnitAggregationDto, and returns an empty list if the read throws or the mapping
-        /// yields null.
+        /// GTMultiUnitAggregationDto, and returns null if the read throws or an empty list if the
+        /// mapping yields null.
         /// </summary>
         public List<GTMultiUnitAggregationDto> CreateMultiUnitUnitAggregationDtoCache()
         {
@@ -261,9 +273,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTTblMultiUnitUnit>, List<GTMultiUnitAggregationDto>>
                     (_db.Entities.TblMultiUnitAggregation.ToList()) ?? new List<GTMultiUnitAggregationDto>();
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTMultiUnitAggregationDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -276,9 +289,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTTblProjectEnvAdd>, List<GTTblProjectEnvAddDto>>(_db.Entities.TblProjectenvadd.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblProjectEnvAddDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -291,9 +305,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTTblProjectGroup>, List<GTTblProjectGroupDto>>(_db.Entities.TblProjectgroup.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblProjectGroupDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -307,9 +322,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTTblProjectGroupDetails>,
                     List<GTTblProjectGroupDetailsDto>>(_db.Entities.TblProjectgroupdetails.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblProjectGroupDetailsDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -322,9 +338,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTTblProjectRights>, List<GTTblProjectRightsDto>>(_db.Entities.TblProjectrights.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblProjectRightsDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -339,9 +356,10 @@ namespace GARDENOR.Shared.DB
                 // share a base name.
                 return GTAbstractDataBase.MapTo<List<GTTblProject>, List<GTCreoProjectDto>>(_db.Entities.TblProject.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTCreoProjectDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -358,7 +376,7 @@ namespace GARDENOR.Shared.DB
             catch (Exception e)
             {
                 Logger.Error(e);
-                return new List<GTRightGroupsDto>(0);
+                return null;
             }
         }
 
@@ -372,9 +390,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTRightRightGroupAssociation>,
                     List<GTRightRightGroupAssociationDto>>(_db.Entities.TblRightRightGroupAssociation.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTRightRightGroupAssociationDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -387,9 +406,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTShadowUser>, List<GTShadowUserDto>>(_db.Entities.TblShadowUser.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTShadowUserDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -402,9 +422,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTSyncServer>, List<GTSyncServerDto>>(_db.Entities.TblSyncserver.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTSyncServerDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -418,9 +439,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTSyncServerEnvRelation>,
                     List<GTSyncServerEnvRelationDto>>(_db.Entities.TblSyncserverenvrelation.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTSyncServerEnvRelationDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -435,9 +457,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTSyncServerUsage>,
                     List<GTSyncServerUsageDto>>(_db.Entities.SyncServerUsage.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTSyncServerUsageDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -451,9 +474,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTTblSystemEnvAdd>,
                     List<GTTblSystemEnvAddDto>>(_db.Entities.TblSystemenvadd.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblSystemEnvAddDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -466,9 +490,10 @@ namespace GARDENOR.Shared.DB
             {
                 return GTAbstractDataBase.MapTo<List<GTTblSystemEnv>, List<GTTblSystemEnvDto>>(_db.Entities.TblSystemenv.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblSystemEnvDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -482,9 +507,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTTblPsfFileAggregation>,
                     List<GTTblPsfFileAggregationDto>>(_db.Entities.TblPsfFileAggregation.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblPsfFileAggregationDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -498,9 +524,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTUnit>,
                     List<GTUnitDto>>(_db.Entities.TblUnit.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTUnitDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -517,7 +544,7 @@ namespace GARDENOR.Shared.DB
             catch (Exception e)
             {
                 Logger.Error(e);
-                return new List<GTTblUserDto>(0);
+                return null;
             }
         }
 
@@ -531,9 +558,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTTblUserGroup>,
                     List<GTTblUserGroupDto>>(_db.Entities.TblUsergroup.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTTblUserGroupDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
 
@@ -547,9 +575,10 @@ namespace GARDENOR.Shared.DB
                 return GTAbstractDataBase.MapTo<List<GTUserRightGroupAssociation>,
                     List<GTUserRightGroupAssociationDto>>(_db.Entities.TblUserRightGroupAssociation.ToList());
             }
-            catch
+            catch (Exception e)
             {
-                return new List<GTUserRightGroupAssociationDto>(0);
+                Logger.Error(e);
+                return null;
             }
         }
     }
