@@ -355,18 +355,25 @@ namespace GARDENOR.Tests
 
         /// <summary>
         /// The Creo language the user picks in a project's customization is kept in
-        /// gardenorConf.db and applied to the project when the list is built again.
+        /// gardenorConf.db and applied to the project when the list is built again. Filtered to
+        /// the installation, the languages offered are those of its text folders, the mainland
+        /// Chinese folder giving simplified Chinese.
         /// </summary>
         [Fact]
         public void Customization_ChosenLanguage_IsKeptForTheNextLoad()
         {
             var settings = _db.GetSystemEnv(1);
             settings.DisplayLangSel = GTYesNo.Yes;
+            settings.FilterCreoLang = GTYesNo.Yes;
             _db.SaveSystemEnv(settings);
+            var text = Path.Combine(Creo, "Parametric", "text");
+            foreach (var lang in new[] { "german", "chinese_cn" })
+                Directory.CreateDirectory(Path.Combine(text, lang));
             var id = NewProject("Demo").IntProjectId;
             try
             {
                 var project = (Core.DApp.Creo.GTCreoProject)LoadProjects().Single();
+                Assert.Equal(new[] { GTCreoLangId.None, GTCreoLangId.System, GTCreoLangId.German, GTCreoLangId.ChinesiseSimple }, project.Model.InstalledLang.ToArray());
                 // As the language box offers the installed languages.
                 project.Model.Lang = project.Model.InstalledLang.Single(x => x == GTCreoLangId.German);
 
@@ -378,6 +385,7 @@ namespace GARDENOR.Tests
             finally
             {
                 GTConfigDb.Instance.RemoveUserCustomization(id, "txtLANGID");
+                Directory.Delete(text, true);
             }
         }
 

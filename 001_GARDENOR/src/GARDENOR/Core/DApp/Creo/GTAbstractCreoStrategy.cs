@@ -70,12 +70,12 @@ namespace GARDENOR.Core.DApp.Creo
                     switch (langStr.ToLower())
                     {
                         case "chinese_cn":
-                            if (!InstalledLang.Contains(GTCreoLangId.Chinesise))
-                                InstalledLang.Add(GTCreoLangId.Chinesise);
-                            break;
-                        case "chinese_tw":
                             if (!InstalledLang.Contains(GTCreoLangId.ChinesiseSimple))
                                 InstalledLang.Add(GTCreoLangId.ChinesiseSimple);
+                            break;
+                        case "chinese_tw":
+                            if (!InstalledLang.Contains(GTCreoLangId.Chinesise))
+                                InstalledLang.Add(GTCreoLangId.Chinesise);
                             break;
                         case "french":
                             if (!InstalledLang.Contains(GTCreoLangId.France))
