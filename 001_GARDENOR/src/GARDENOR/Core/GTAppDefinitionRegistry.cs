@@ -55,8 +55,8 @@ namespace GARDENOR.Core
 
         public global::Shared.DApp.Generic.IGTAppDefinition GetHighestByName(string productName)
         {
-            // Sorts ascending by release, then by version, and takes the first element.
-            return FindByFunction(x => x.GetName() == productName).OrderBy(x => x.GetComparableRelease()).ThenBy(x => x.GetComparableVersion()).FirstOrDefault();
+            // Sorts ascending by release, then by version, and takes the last element.
+            return FindByFunction(x => x.GetName() == productName).OrderBy(x => x.GetComparableRelease()).ThenBy(x => x.GetComparableVersion()).LastOrDefault();
         }
 
         public global::Shared.DApp.Generic.IGTAppDefinition GetHighestByNameAndRelease(Type type, string productName)
