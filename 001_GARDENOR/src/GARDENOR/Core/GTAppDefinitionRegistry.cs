@@ -66,8 +66,8 @@ namespace GARDENOR.Core
 
         public global::Shared.DApp.Generic.IGTAppDefinition GetLowestByName(string productName)
         {
-            // Same ascending sort as GetHighestByName, but takes the last element.
-            return FindByFunction(x => x.GetName() == productName).OrderBy(x => x.GetComparableRelease()).ThenBy(x => x.GetComparableVersion()).LastOrDefault();
+            // Same ascending sort as GetHighestByName, but takes the first element.
+            return FindByFunction(x => x.GetName() == productName).OrderBy(x => x.GetComparableRelease()).ThenBy(x => x.GetComparableVersion()).FirstOrDefault();
         }
 
         public global::Shared.DApp.Generic.IGTAppDefinition GetLowestByNameAndRelease(Type type, string productName)
