@@ -15,6 +15,7 @@ using GARDENOR.AnalyzeMain.Utils;
 using GARDENOR.Comm;
 using GARDENOR.Core;
 using GARDENOR.Core.DApp;
+using GARDENOR.Core.DApp.CoCreate;
 using GARDENOR.Core.DApp.Creo.Builder;
 using GARDENOR.Shared.Config;
 using GARDENOR.Shared.DApp.Creo;
@@ -387,6 +388,18 @@ namespace GARDENOR.Tests
                 GTConfigDb.Instance.RemoveUserCustomization(id, "txtLANGID");
                 Directory.Delete(text, true);
             }
+        }
+
+        /// <summary>
+        /// Drafting installations (the keys of their projects) compare by release before the
+        /// service tag: a later release is higher whatever letter an older one's tag has.
+        /// </summary>
+        [Fact]
+        public void DraftingVersions_ReleaseOutweighsTheServiceTag()
+        {
+            var strategy = new GTDraftingStrategy("20.2");
+
+            Assert.True(strategy.ConvertToComparableVersion("20.1 M3") < strategy.ConvertToComparableVersion("20.2 U1"));
         }
 
         /// <summary>

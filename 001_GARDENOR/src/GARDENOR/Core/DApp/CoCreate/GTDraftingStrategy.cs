@@ -60,24 +60,24 @@ namespace GARDENOR.Core.DApp.CoCreate
         public override long ConvertToComparableVersion(string version)
         {
             // Letter form: the first four characters are the release, and the rest is the service
-            // tag. For "20.1 U3": 20*100000 + 1*10000 + 0 + 3 = 2010003. A non-'U' tag adds 1000
-            // times its character code.
+            // tag. For "20.1 U3": 20*100000000000 + 1*100000000 + 0 + 3. A non-'U' tag adds 1000
+            // times its character code, which stays below one release step.
             if (version.Any(char.IsLetter))
             {
                 var releaseNo = version.Substring(0, 4);
                 var serviceNo = version.Substring(4).Trim();
                 var split     = releaseNo.Split('.');
 
-                return int.Parse(split[0]) * 100000 
-                       + int.Parse(split[1]) * 10000 
+                return int.Parse(split[0]) * 100000000000L 
+                       + int.Parse(split[1]) * 100000000L 
                        + (serviceNo[0] == 'U' ? 0 : 1000 * serviceNo[0])
                        + int.Parse(serviceNo.Substring(1));
 
             }
 
             var split2 = version.Split('.');
-            return int.Parse(split2[0]) * 100000
-                   + int.Parse(split2[1]) * 10000
+            return int.Parse(split2[0]) * 100000000000L
+                   + int.Parse(split2[1]) * 100000000L
                    + int.Parse(split2[2]) * 1000
                    + int.Parse(split2[3]) * 100;
         }
