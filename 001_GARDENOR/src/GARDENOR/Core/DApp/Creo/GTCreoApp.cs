@@ -773,8 +773,9 @@ namespace GARDENOR.Core.DApp.Creo
                 }
 
                 // Revalidation happens after sync because the sync may have changed the config
-                // files that validation collects.
-                OnValidate( prj );
+                // files that validation collects. It runs on the UI thread and is waited for, so
+                // the start preparation reads the refilled view models.
+                DispatcherHelper.UIDispatcher.Invoke( () => OnValidate( prj ) );
                 DoBeforeStart( prj );
             }
             else
