@@ -15,6 +15,7 @@ using GARDENOR.AnalyzeMain.Utils;
 using GARDENOR.Comm;
 using GARDENOR.Core;
 using GARDENOR.Core.DApp;
+using GARDENOR.Core.DApp.CoCreate;
 using GARDENOR.Core.DApp.Creo.Builder;
 using GARDENOR.Shared.Config;
 using GARDENOR.Shared.DApp.Creo;
@@ -355,18 +356,25 @@ namespace GARDENOR.Tests
 
         /// <summary>
         /// The Creo language the user picks in a project's customization is kept in
-        /// gardenorConf.db and applied to the project when the list is built again.
+        /// gardenorConf.db and applied to the project when the list is built again. Filtered to
+        /// the installation, the languages offered are those of its text folders, the mainland
+        /// Chinese folder giving simplified Chinese.
         /// </summary>
         [Fact]
         public void Customization_ChosenLanguage_IsKeptForTheNextLoad()
         {
             var settings = _db.GetSystemEnv(1);
             settings.DisplayLangSel = GTYesNo.Yes;
+            settings.FilterCreoLang = GTYesNo.Yes;
             _db.SaveSystemEnv(settings);
+            var text = Path.Combine(Creo, "Parametric", "text");
+            foreach (var lang in new[] { "german", "chinese_cn" })
+                Directory.CreateDirectory(Path.Combine(text, lang));
             var id = NewProject("Demo").IntProjectId;
             try
             {
                 var project = (Core.DApp.Creo.GTCreoProject)LoadProjects().Single();
+                Assert.Equal(new[] { GTCreoLangId.None, GTCreoLangId.System, GTCreoLangId.German, GTCreoLangId.ChinesiseSimple }, project.Model.InstalledLang.ToArray());
                 // As the language box offers the installed languages.
                 project.Model.Lang = project.Model.InstalledLang.Single(x => x == GTCreoLangId.German);
 
@@ -378,7 +386,20 @@ namespace GARDENOR.Tests
             finally
             {
                 GTConfigDb.Instance.RemoveUserCustomization(id, "txtLANGID");
+                Directory.Delete(text, true);
             }
+        }
+
+        /// <summary>
+        /// Drafting installations (the keys of their projects) compare by release before the
+        /// service tag: a later release is higher whatever letter an older one's tag has.
+        /// </summary>
+        [Fact]
+        public void DraftingVersions_ReleaseOutweighsTheServiceTag()
+        {
+            var strategy = new GTDraftingStrategy("20.2");
+
+            Assert.True(strategy.ConvertToComparableVersion("20.1 M3") < strategy.ConvertToComparableVersion("20.2 U1"));
         }
 
         /// <summary>

@@ -55,8 +55,8 @@ namespace GARDENOR.Core
 
         public global::Shared.DApp.Generic.IGTAppDefinition GetHighestByName(string productName)
         {
-            // Sorts ascending by release, then by version, and takes the first element.
-            return FindByFunction(x => x.GetName() == productName).OrderBy(x => x.GetComparableRelease()).ThenBy(x => x.GetComparableVersion()).FirstOrDefault();
+            // Sorts ascending by release, then by version, and takes the last element.
+            return FindByFunction(x => x.GetName() == productName).OrderBy(x => x.GetComparableRelease()).ThenBy(x => x.GetComparableVersion()).LastOrDefault();
         }
 
         public global::Shared.DApp.Generic.IGTAppDefinition GetHighestByNameAndRelease(Type type, string productName)
@@ -66,8 +66,8 @@ namespace GARDENOR.Core
 
         public global::Shared.DApp.Generic.IGTAppDefinition GetLowestByName(string productName)
         {
-            // Same ascending sort as GetHighestByName, but takes the last element.
-            return FindByFunction(x => x.GetName() == productName).OrderBy(x => x.GetComparableRelease()).ThenBy(x => x.GetComparableVersion()).LastOrDefault();
+            // Same ascending sort as GetHighestByName, but takes the first element.
+            return FindByFunction(x => x.GetName() == productName).OrderBy(x => x.GetComparableRelease()).ThenBy(x => x.GetComparableVersion()).FirstOrDefault();
         }
 
         public global::Shared.DApp.Generic.IGTAppDefinition GetLowestByNameAndRelease(Type type, string productName)
