@@ -68,7 +68,7 @@ namespace DataImporter
                         // skipped silently and missing ones are only logged.
                         foreach (JToken t in attributeList["attributes"].Select(p => p["thePersistInfo.modifyStamp"]))
                         {
-                            string attributeString = t.ToString();
+                            string attributeString = t?.ToString();
                             try
                             {
                                 if (!String.IsNullOrWhiteSpace(attributeString))

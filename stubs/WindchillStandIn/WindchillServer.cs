@@ -186,7 +186,7 @@ namespace WindchillStandIn
         private static JObject Item(string id, JObject attributes, string[] select, params JProperty[] extra)
         {
             JObject kept = new JObject(attributes.Properties().Where(p => select.Length == 0 || select.Contains(p.Name)).Select(p => new JProperty(p)));
-            foreach (JProperty property in extra)
+            foreach (JProperty property in extra.Where(p => select.Length == 0 || select.Contains(p.Name)))
             {
                 kept.Add(property);
             }

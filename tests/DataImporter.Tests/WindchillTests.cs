@@ -74,6 +74,10 @@ namespace DataImporter.Tests
                 // Every item inside the window: the batches end when fewer come back than were asked for.
                 l.Run("-c", "gtl_dataimporter_rest_query_days", "60");
                 Assert.Equal(new[] { "LastMonth.prt", "LastWeek.prt", "Today.prt", "TwoDaysAgo.prt", "Yesterday.prt" }, Names(l));
+
+                // A query whose $select leaves out the modify stamp: the missing dates are logged, not thrown.
+                l.Run("-c", "gtl_dataimporter_wc_rest_query", server + "/servlet/rest/objects?$select=name,number&$top=");
+                Assert.Contains("At least one date is missing!", l.ReadLog());
             }
         }
 
