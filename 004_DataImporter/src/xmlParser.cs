@@ -14,8 +14,10 @@ namespace DataImporter
     internal class xmlParser
     {
         /// <summary>
-        /// Static, so shared by all instances and kept between calls. xmlFilePathListOld only
-        /// grows: a path seen once is never read again, even if a new file later appears under it.
+        /// Static, so shared by all instances and kept between calls. xmlFilePathListOld holds the
+        /// handled files still in the polling folder, so that a call with another stylesheet does not
+        /// read them again; a file moved out while it was handled is not kept, so a new file under its
+        /// path is read.
         /// </summary>
         private static List<string> xmlFilePathList = new List<string>();
         private static List<string> xmlFilePathListOld = new List<string>();
@@ -84,7 +86,7 @@ namespace DataImporter
             // The previous batch is remembered as handled before the list is rebuilt.
             if (xmlFilePathList.Count != 0)
             {
-                xmlFilePathListOld.AddRange(xmlFilePathList);
+                xmlFilePathListOld.AddRange(xmlFilePathList.Where(File.Exists));
             }
             xmlFilePathList.Clear();
 
@@ -311,7 +313,7 @@ namespace DataImporter
                 }
             }
             //resets list of handled files
-            xmlFilePathListOld.AddRange(xmlFilePathList);
+            xmlFilePathListOld.AddRange(xmlFilePathList.Where(File.Exists));
             xmlFilePathList.Clear();
 
             if (orig != CfgParser.getInstance().GetConfigoptionAsString("gtl_dataimporter_wc_rest_xslt"))

@@ -35,6 +35,12 @@ namespace DataImporter.Tests
                 Assert.Equal(new[] { "Pump.prt=N-Pump.prt", "Seal&Ring.prt=N-Seal&Ring.prt", "Valve.prt=N-Valve.prt" },
                     l.Query("SELECT o.name || '=' || p.value FROM tblobjects o JOIN tblparamvalues p ON p.objID = o.objID AND p.name = 'number' ORDER BY o.name"));
                 Assert.Equal(new[] { "objects.json", "objects.xml" }, l.Moved("success"));
+
+                // A user file that fails under the name the export takes goes to error; the export after it is still read.
+                l.AddObject("Gasket", "Gasket.prt");
+                File.WriteAllText(Path.Combine(l.Polling, "objects.xml"), "<parts>");
+                l.Run();
+                Assert.Contains("Gasket.prt", Names(l));
             }
         }
 
