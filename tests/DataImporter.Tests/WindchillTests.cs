@@ -35,6 +35,12 @@ namespace DataImporter.Tests
                 Assert.Equal(new[] { "Pump.prt=N-Pump.prt", "Seal&Ring.prt=N-Seal&Ring.prt", "Valve.prt=N-Valve.prt" },
                     l.Query("SELECT o.name || '=' || p.value FROM tblobjects o JOIN tblparamvalues p ON p.objID = o.objID AND p.name = 'number' ORDER BY o.name"));
                 Assert.Equal(new[] { "objects.json", "objects.xml" }, l.Moved("success"));
+
+                // A user file that fails under the name the export takes goes to error; the export after it is still read.
+                l.AddObject("Gasket", "Gasket.prt");
+                File.WriteAllText(Path.Combine(l.Polling, "objects.xml"), "<parts>");
+                l.Run();
+                Assert.Contains("Gasket.prt", Names(l));
             }
         }
 
@@ -74,6 +80,10 @@ namespace DataImporter.Tests
                 // Every item inside the window: the batches end when fewer come back than were asked for.
                 l.Run("-c", "gtl_dataimporter_rest_query_days", "60");
                 Assert.Equal(new[] { "LastMonth.prt", "LastWeek.prt", "Today.prt", "TwoDaysAgo.prt", "Yesterday.prt" }, Names(l));
+
+                // A query whose $select leaves out the modify stamp: the missing dates are logged, not thrown.
+                l.Run("-c", "gtl_dataimporter_wc_rest_query", server + "/servlet/rest/objects?$select=name,number&$top=");
+                Assert.Contains("At least one date is missing!", l.ReadLog());
             }
         }
 
