@@ -23,10 +23,11 @@ namespace Shared.Messages
             ButtonStyle = buttonStyle;
             Callback = callback;
 
-            CopyValues(StandardDialogSettings, dialogSettings ?? YesNoDialogSettings);
+            var settings = StandardDialogSettings;
+            CopyValues(settings, dialogSettings ?? YesNoDialogSettings);
 
-            // Keeps the caller's settings object as is, null included.
-            DialogSettings = dialogSettings;
+            // The standard settings with the caller's, or the yes/no ones, copied over them.
+            DialogSettings = settings;
             _title = title;
             _message = message;
         }
