@@ -38,7 +38,7 @@ namespace Shared.ViewModel
 		private static readonly SemaphoreSlim Semaphore = new(1);
 		/// <summary>
 		/// Guards creating and closing the shared progress dialog controller so the two never
-		/// overlap.
+		/// overlap, and the waiting queues and list.
 		/// </summary>
 		private static readonly SemaphoreSlim Semaphore2 = new(1);
 
@@ -239,44 +239,56 @@ namespace Shared.ViewModel
 		/// </summary>
 		private void CloseProgress(GTCloseProgressDialogMessage obj)
 		{
-			_msgWaiting.Remove(obj.Id);
-			_waitingDialog.RemoveAll(x => x.Id == obj.Id);
-
-			if (_msgWaiting.Count == 0)
+			Task.Run(async () =>
 			{
-				DoCloseProgress();
-				_currentOpenDialog = GTShowMessageConst.None;
-				return;
-			}
+				await Semaphore2.WaitAsync();
 
-			if (_waitingDialog.Count > 0)
-			{
-				var mId = _waitingDialog.Max(x => x.Id);
-				var waitingDialog = _waitingDialog.First(x => x.Id == mId);
-
-				_pdc?.SetTitle(waitingDialog.Title);
-
-				if (!_msgWaiting.ContainsKey(mId))
-					return;
-
-				var nextToShow = _msgWaiting[mId];
-				_currentOpenDialog = mId;
-
-				while (nextToShow.Count > 0)
+				try
 				{
-					ShowProgress(nextToShow.Dequeue());
+					_msgWaiting.Remove(obj.Id);
+					_waitingDialog.RemoveAll(x => x.Id == obj.Id);
+
+					if (_msgWaiting.Count == 0)
+					{
+						DoCloseProgress();
+						_currentOpenDialog = GTShowMessageConst.None;
+						return;
+					}
+
+					if (_waitingDialog.Count > 0)
+					{
+						var mId = _waitingDialog.Max(x => x.Id);
+						var waitingDialog = _waitingDialog.First(x => x.Id == mId);
+
+						_pdc?.SetTitle(waitingDialog.Title);
+
+						if (!_msgWaiting.ContainsKey(mId))
+							return;
+
+						var nextToShow = _msgWaiting[mId];
+						_currentOpenDialog = mId;
+
+						while (nextToShow.Count > 0)
+						{
+							ShowProgress(nextToShow.Dequeue());
+						}
+
+						_msgWaiting.Remove(mId);
+						_waitingDialog.Remove(waitingDialog);
+
+						if (_waitingDialog.Count == 0)
+							_currentOpenDialog = GTShowMessageConst.None;
+					}
+					else
+					{
+						_currentOpenDialog = GTShowMessageConst.None;
+					}
 				}
-
-				_msgWaiting.Remove(mId);
-				_waitingDialog.Remove(waitingDialog);
-
-				if (_waitingDialog.Count == 0)
-					_currentOpenDialog = GTShowMessageConst.None;
-			}
-			else
-			{
-				_currentOpenDialog = GTShowMessageConst.None;
-			}
+				finally
+				{
+					Semaphore2.Release();
+				}
+			});
 		}
 
 		/// <summary>
@@ -387,11 +399,20 @@ namespace Shared.ViewModel
 				{
 					entered = Semaphore.Wait(100);
 
-					if (_msgWaiting.ContainsKey(obj.Id))
-						return;
+					Semaphore2.Wait();
 
-					_msgWaiting[obj.Id] = new Queue<GTShowProgressDialogMessage>();
-					_waitingDialog.Add(obj);
+					try
+					{
+						if (_msgWaiting.ContainsKey(obj.Id))
+							return;
+
+						_msgWaiting[obj.Id] = new Queue<GTShowProgressDialogMessage>();
+						_waitingDialog.Add(obj);
+					}
+					finally
+					{
+						Semaphore2.Release();
+					}
 
 					if (_pdc == null)
 					{
@@ -444,8 +465,10 @@ namespace Shared.ViewModel
 		/// </summary>
 		private async Task ShowProgressAsync(GTShowProgressDialogMessage obj)
 		{
-			await Task.Run(() =>
+			await Task.Run(async () =>
 			{
+				await Semaphore2.WaitAsync();
+
 				try
 				{
 					if (_currentOpenDialog != GTShowMessageConst.None && _currentOpenDialog != obj.Id &&
@@ -473,6 +496,10 @@ namespace Shared.ViewModel
 				catch
 				{
 					// ignored
+				}
+				finally
+				{
+					Semaphore2.Release();
 				}
 			});
 		}
