@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -162,6 +163,26 @@ namespace GARDENOR.Tests
                 "/userdata/" + Environment.UserName + "/kept.txt=kept"
             }, Tree(_localEnv));
             Assert.Equal(Tree(_localEnv), Tree(treeEnv));
+        }
+
+        /// <summary>
+        /// The server scan of the given folders leaves out an excluded folder and every folder
+        /// below it. The application syncer names its exclude as a Windows path, which no folder
+        /// under Mono matches, so the scan runs here with the exclude in this platform's form.
+        /// </summary>
+        [Fact]
+        public void ServerScan_LeavesOutTheExcludedFolderAndItsSubfolders()
+        {
+            Write(_serverEnv, "software/x64/native/lib.dll", "x64");
+            Write(_serverEnv, "software/bin/a.dll", "a");
+            var found = new ConcurrentQueue<string>();
+
+            var scan = new GTFileSystemHandler().CreateServerThread("Application Syncher", new List<string> { Path.Combine(_serverEnv, "software") },
+                _serverEnv, found, new[] { Path.Combine("software", "x64") }, () => { });
+            scan.Start();
+            scan.Join();
+
+            Assert.Equal(new[] { "software", Path.Combine("software", "bin") }, found.Select(x => x.Substring(_serverEnv.Length + 1)).OrderBy(x => x));
         }
 
         /// <summary>

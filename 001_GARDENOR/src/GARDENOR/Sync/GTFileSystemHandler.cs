@@ -95,17 +95,17 @@ namespace GARDENOR.Sync
                 //we do not delete the x86 and x64 folders beside our own executable
                 try
                 {
-                    // Folders named x86 or x64 beside the executable are always kept; any other
-                    // path is deleted recursively. Failures, including a null directory name, are
-                    // swallowed.
-                    if (!string.Equals(localPath,
+                    // Folders named x86 or x64 beside the executable, and the folders below them,
+                    // are always kept; any other path is deleted recursively. Failures, including a
+                    // null directory name, are swallowed.
+                    if (!(localPath + Path.DirectorySeparatorChar).StartsWith(
                         Path.Combine(Path.GetDirectoryName(GTAppUtil.GetExecutable(GTAppUtil.GetRootDir()))
-                                ?? throw new InvalidOperationException(), "x86"), StringComparison.OrdinalIgnoreCase)
+                                ?? throw new InvalidOperationException(), "x86") + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase)
                         &&
-                        !string.Equals(localPath,
+                        !(localPath + Path.DirectorySeparatorChar).StartsWith(
                             Path.Combine(
                                 Path.GetDirectoryName(GTAppUtil.GetExecutable(GTAppUtil.GetRootDir()))
-                                    ?? throw new InvalidOperationException(), "x64"),
+                                    ?? throw new InvalidOperationException(), "x64") + Path.DirectorySeparatorChar,
                             StringComparison.OrdinalIgnoreCase))
                     {
                         Logger.Debug("Deleting folder {0}", localPath);
@@ -368,10 +368,10 @@ namespace GARDENOR.Sync
         {
             var r = excludedDirList != null && excludedDirList.Any(d =>
             {
-                // Exact, case-sensitive match on the path relative to origin; target must lie
-                // below origin.
-                return new DirectoryInfo(target).FullName.Substring(origin.Length + 1)
-                    .Equals(d);
+                // Case-sensitive match on the path relative to origin: the excluded folder itself
+                // and every folder below it; target must lie below origin.
+                var relative = new DirectoryInfo(target).FullName.Substring(origin.Length + 1);
+                return relative.Equals(d) || relative.StartsWith(d + Path.DirectorySeparatorChar, StringComparison.Ordinal);
             });
             if (r)
                 Logger.Debug("Folder {0} not handeld by {1}.", target, name);
