@@ -200,10 +200,9 @@ namespace GARDENOR.ViewModel
         // text from an earlier call.
         property.SetTitle(string.Empty);
         property.SetDefaultValue(string.Empty, string.Empty);
-        // The branch follows the value last passed to IsGlobal, not the isGlobal argument. Call
-        // IsGlobal first so the default is taken from the intended source. Until IsGlobal is
-        // called, the field is false and the stored settings are used.
-        if (_isGlobal)
+        // Global settings take their default from the built-in defaults, group settings from the
+        // stored system settings.
+        if (isGlobal)
         {
           var env = new GTTblSystemEnvDto().SetToDefault();
           GenerateGlobal(property, propertyName, projectValue, env);
@@ -224,8 +223,8 @@ namespace GARDENOR.ViewModel
     }
 
     /// <summary>
-    /// Sets where GenerateTooltip takes defaults from: built-in defaults when true, stored system
-    /// settings when false. The value stays in effect for every later call until it is set again.
+    /// Records whether the tooltips belong to the global record. GenerateTooltip takes the source of
+    /// its defaults from its own isGlobal argument.
     /// </summary>
     internal void IsGlobal(bool global)
     {
