@@ -166,23 +166,29 @@ namespace GARDENOR.Tests
         }
 
         /// <summary>
-        /// The server scan of the given folders leaves out an excluded folder and every folder
-        /// below it. The application syncer names its exclude as a Windows path, which no folder
-        /// under Mono matches, so the scan runs here with the exclude in this platform's form.
+        /// The server scan of the given folders, on the disk and on the filetree index, leaves out
+        /// an excluded folder and every folder below it. The application syncer names its exclude
+        /// as a Windows path, which no folder under Mono matches, so the scan runs here with the
+        /// exclude in this platform's form.
         /// </summary>
         [Fact]
         public void ServerScan_LeavesOutTheExcludedFolderAndItsSubfolders()
         {
             Write(_serverEnv, "software/x64/native/lib.dll", "x64");
             Write(_serverEnv, "software/bin/a.dll", "a");
-            var found = new ConcurrentQueue<string>();
+            WriteFileTreeIndex();
+            GTFileTreeHelper.ReadMetaFile(_serverEnv, _localEnv);
 
-            var scan = new GTFileSystemHandler().CreateServerThread("Application Syncher", new List<string> { Path.Combine(_serverEnv, "software") },
-                _serverEnv, found, new[] { Path.Combine("software", "x64") }, () => { });
-            scan.Start();
-            scan.Join();
+            foreach (var handler in new IGTSyncFileReadHandler[] { new GTFileSystemHandler(), new GTFileTreeGeneratorHandler() })
+            {
+                var found = new ConcurrentQueue<string>();
+                var scan = handler.CreateServerThread("Application Syncher", new List<string> { Path.Combine(_serverEnv, "software") },
+                    _serverEnv, found, new[] { Path.Combine("software", "x64") }, () => { });
+                scan.Start();
+                scan.Join();
 
-            Assert.Equal(new[] { "software", Path.Combine("software", "bin") }, found.Select(x => x.Substring(_serverEnv.Length + 1)).OrderBy(x => x));
+                Assert.Equal(new[] { "software", Path.Combine("software", "bin") }, found.Distinct().Select(x => x.Substring(_serverEnv.Length + 1)).OrderBy(x => x));
+            }
         }
 
         /// <summary>

@@ -237,11 +237,13 @@ namespace GARDENOR.Sync
             {
                 var r = excludedDirList != null && excludedDirList.Any(d =>
                 {
-                    // Two tests: exact match relative to origin, or a prefix match relative to
-                    // origin's parent (so d may start with origin's own name). A target not longer
-                    // than origin makes Substring throw.
+                    // Three tests: exact match relative to origin, a folder below d relative to
+                    // origin, or a prefix match relative to origin's parent (so d may start with
+                    // origin's own name). A target not longer than origin makes Substring throw.
                     return target.Substring(origin.Length + 1)
                         .Equals(d, StringComparison.OrdinalIgnoreCase)
+                    || target.Substring(origin.Length + 1)
+                        .StartsWith(d + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase)
                     || target.Substring(Directory.GetParent(origin).FullName.Length + 1)
                         .StartsWith(d, StringComparison.OrdinalIgnoreCase);
                 });
